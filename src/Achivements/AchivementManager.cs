@@ -1,0 +1,72 @@
+using melritec.unity.NGUI.Use;
+using melritec.unity.NGUI.UI;
+using UnityEngine;
+
+namespace melritec.unity.cosmo.achivements
+{
+	public class AchivementManager : MonoBehaviour
+	{
+		public delegate void EndAnimation();
+		public static AchivementManager Instance;
+		public event EndAnimation OnEndAnimationShow;
+		
+		public UITexture icon;
+		public UILabel name_;
+		public UILabel achivementValue;
+		public UILabel Reach;
+		public Shader c;
+		
+		void Start()
+		{
+			Instance = this;
+			if(Mission.Instance != null)
+			{
+				Mission.Instance.TurnOffAI();
+			}
+			if(InputManager.Instance != null)
+			{
+				InputManager.Instance.EnableMovingInput = false;
+				SceneManager.Instance.SpawnedUnitTime += 4.5f;
+			}
+			name_.material = new Material(name_.material);
+			name_.material.shader = c;
+			achivementValue.material = new Material(achivementValue.material);
+			achivementValue.material.shader = c;
+			Reach.text =  LocalizationManager.GetText("AchiveReached");
+			Reach.material = new Material(Reach.material);
+			Reach.material.shader = c;
+		}
+		
+		public void OnClose()
+		{
+			if(Achivement.Instance.achivStack.Count > 1)
+			{
+				Debug.Log(Achivement.Instance.achivStack.Count);
+				AchivementType a = Achivement.Instance.achivStack.Pop();
+				StartCoroutine(Achivement.Instance.ShowScreen(a.achivementName, a.reachValue.ToString(), a.texture));
+			}
+			else if(Achivement.Instance.achivStack.Count == 1)
+			{
+				Achivement.Instance.achivStack.Clear();
+				if(Mission.Instance.achiveScreen )
+				{
+					Mission.Instance.ShowResultScreen();
+				}
+				SceneManager.Instance.SpawnedUnitTime = 0;
+				if(OnEndAnimationShow != null)
+				{
+					OnEndAnimationShow();
+				}
+			}
+			if(InputManager.Instance != null)
+			{
+				InputManager.Instance.EnableMovingInput = true;
+			}
+			if(Mission.Instance != null)
+			{
+				Mission.Instance.TurnOnAI();
+			}
+			DestroyObject(gameObject);
+		}
+	}
+}

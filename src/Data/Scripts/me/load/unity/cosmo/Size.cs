@@ -1,0 +1,27 @@
+using System;
+using UnityEngine;
+using melritec.unity.NGUI.Use;
+
+namespace melritec.unity.cosmo
+{
+  public class Size : MonoBehaviour
+  {
+    public UIRoot2 panel;
+    public UIRoot4 panel4;
+    public GameObject cameraM;
+
+    private void Start()
+    {
+      if ((UnityEngine.Object) this.panel != (UnityEngine.Object) null)
+      {
+        UIRoot2 component = this.panel.GetComponent<UIRoot2>();
+        if (Screen.width < 1024)
+        {
+          component.manualHeight = 690;
+          if ((UnityEngine.Object) this.cameraM != (UnityEngine.Object) null)
+            this.cameraM.transform.localPosition = new Vector3(-41031f, -6427f, -59440f);
+        }
+      }
+    }
+  }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace melritec.unity
+{
+    public class BaseUnitAnimationManager : MonoBehaviour
+    {
+    }
+}
