@@ -20,6 +20,7 @@ namespace melritec.unity.cosmo
         public List<Unit> Units {
             get { return factionUnits; }
         }
+        public new bool IsAnybodyGotAmmo { get { return factionUnits.Exists(u => !u.IsDead && u.CurAmmo > 0); } }
         
         private List<BaseBuilding> factionBuildings = new List<BaseBuilding>();
         public List<BaseBuilding> Buildings {
@@ -99,18 +100,18 @@ namespace melritec.unity.cosmo
         public Unit AddUnit( Point mapPosition, GameObject prefab, bool isDead = false ) {
             bool isFly = prefab.GetComponent<Unit>().MoveType == UnitMoveType.Fly;
             // создаем объект
-            GameObject unitObject = Instantiate( prefab, MapManager.Instance.GetPositionByCellIndex( mapPosition, isFly ), Quaternion.identity ) as GameObject;
+            GameObject unitObject = UnityEngine.Object.Instantiate( prefab, MapManager.Instance.GetPositionByCellIndex( mapPosition, isFly ), Quaternion.identity ) as GameObject;
             // получаем ссылку на юнита
             Unit unit = unitObject.GetComponent<Unit>();
             Shadow.Instance.AddUnitToShadowControl( unit );
 
             if (!isDead) {
-                GameObject obj = Instantiate( UnitSpawnAnim, unitObject.transform.position, UnitSpawnAnim.transform.rotation ) as GameObject;
+                GameObject obj = UnityEngine.Object.Instantiate( UnitSpawnAnim, unitObject.transform.position, UnitSpawnAnim.transform.rotation ) as GameObject;
                 //обьект эффекта всплытия юнита на карте
                 obj.animation["pickup_001"].speed = 1f / AnimationSpeed;
                 obj.transform.localScale *= 1.30f;
                 ParticleSystem ps = obj.GetComponent<ParticleSystem>();
-            	Destroy( obj, ps.duration + ps.startLifetime );
+            	UnityEngine.Object.Destroy( obj, ps.duration + ps.startLifetime );
                 unit.RespawnEffect();
             }
 

@@ -184,7 +184,7 @@ namespace melritec.unity.cosmo
                 if (var.missionObjectiveType == MissionObjectiveTypes.CaptureCube ||
                     var.missionObjectiveType == MissionObjectiveTypes.CaptureFlag)
                 {
-                    if (var.status == MissionObjectiveStatuses.NotCompleted)
+                    if (var.status == MissionObjectiveStatus.InProgress)
                     {
                         foreach (var point in var.effectMarkers)
                         {

@@ -415,7 +415,7 @@ namespace melritec.unity.cosmo
             // decrease ammo
             if (curAmmo > 0)
             {
-                if(!IsEnemy || MissionsInfo.CurMissionDifficulty <= MissionsInfo.MissionDifficulty.Normal)
+                if(!IsEnemy || MissionsInfo.CurMissionDifficulty <= MissionDifficulty.Normal)
                     curAmmo--;
                 StatisticsManager.AmmoShot(this);
                 if (!IsEnemy)
@@ -776,7 +776,7 @@ namespace melritec.unity.cosmo
         /// </summary>
         /// <param name="path">way points array</param>
         /// <param name="moveEnd">Move end handler function</param>
-        public override void Move(Vector3[] path, EndOfTaskDelegate moveEnd)
+        public override void Move(Vector3[] path, EndOfTaskDelegate moveEnd = null)
         {
             if (unitType == UnitClassType.GunTuret || unitType == UnitClassType.LaserTuret)
             {
@@ -1403,7 +1403,7 @@ namespace melritec.unity.cosmo
         protected int isBonus()
         {
             // loop for numbers of bonusObjects
-            for (int i = 0; i < BaseBonusManager.BonusObjCount; i++)
+            for (int i = 0; i < BonusManager.BonusObjects.Count; i++)
             {
                 if (MapManager.Instance.GetCellIndexByPosition(movePath[movePathStep]) == BonusManager.BonusObjects[i].MapPosition)
                 {
@@ -1444,7 +1444,7 @@ namespace melritec.unity.cosmo
                     transform1 = (transform2.renderer != null) ? transform2 : null;
                     for (int k = 0; k < transform2.childCount; k++)
                     {
-                        transform1 = (transform2.GetChild(k).renderer != null) ? transform2.GetChild(k) : null;
+                        if (transform2.GetChild(k).renderer != null) transform1 = transform2.GetChild(k);
                     }
                     if (transform1 != null)
                     {
@@ -1589,7 +1589,7 @@ namespace melritec.unity.cosmo
             }
             if (endlessAmmo)
             {
-                PrefabsLibrary.Instance.SetMaxParamValue(UnitInfoParams.Ammo, 99);
+                PrefabsLibrary.Instance.SetMaxParamValue((int)UnitInfoParams.Ammo, 99);
             }
             return paramValue;
         }

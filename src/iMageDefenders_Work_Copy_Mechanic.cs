@@ -31,6 +31,12 @@ namespace melritec.unity.cosmo
     {
         public static Effects Instance;
 
+        // indices into Art: 0 and 2 are launch sounds (UnitAnimationManager), 1 the hit
+        public enum spEffArta
+        {
+            Boom = 1
+        }
+
         public List<AudioClip> Airplane = new List<AudioClip>();
         public List<AudioClip> Heavy = new List<AudioClip>();
         public List<AudioClip> Range = new List<AudioClip>();

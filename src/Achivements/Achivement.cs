@@ -232,12 +232,12 @@ namespace melritec.unity.cosmo.achivements
 					if(m_g >= allAchivements[17].reachValue)
 					{
 						allAchivements[17].SetBonusValue(allAchivements[17].achiveValue);
+						PlayerPrefs.SetInt("m_gOpen", 1);
 						achivStack.Push(allAchivements[17]);
 						if(achivStack.Count == 1)
 						{
 							AchivementType a = achivStack.Peek();
 							StartCoroutine(ShowScreen(a.achivementName, a.reachValue.ToString(), a.texture));
-							PlayerPrefs.SetInt("m_gOpen", 1);
 						}
 						Show(allAchivements[17].reachValue + " bonus "  + allAchivements[17].gameObject.name);
 					}

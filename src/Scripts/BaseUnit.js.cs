@@ -165,7 +165,7 @@ namespace melritec.unity
                     return;
                 if (trans.GetChild(i).childCount > 0) {
                     FindMeshRenderer(trans.GetChild(i));
-                    return;
+                    if (Model != null) return;
                 }
             }
         }

@@ -115,7 +115,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene {
         void Start() {
             removeNonActive.material = new Material (removeNonActive.material);
             removeNonActive.mainTexture = LocalizationManager.GetTexture ("Button - Remove (non-active)");
-            upgradeNonActive.material = new Material (removeNonActive.material);
+            upgradeNonActive.material = new Material (upgradeNonActive.material);
             upgradeNonActive.mainTexture = LocalizationManager.GetTexture ("Button - Upgrade (non-active)");
             addNonActive.material = new Material (addNonActive.material);
             addNonActive.mainTexture = LocalizationManager.GetTexture ("Button - ADD_non_active");
@@ -227,6 +227,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene {
                     tex.material = new Material(Instantiate(unitIconP.GetComponent<UITexture>().material) as Material);
                     tex.material.mainTexture = PrefabsLibrary.Instance.GetUnitBG(selUnit.unitType);
                     icon.GetComponent<ChooseUnitCell>().barIndex = i;
+                    icon.GetComponent<ChooseUnitCell>().unit = selUnit;
                     icon.transform.parent = menu.transform;
                     icon.transform.localScale = new Vector3(84, 84, 1);
                     Vector3 pos = emptyUnitsPos[i];

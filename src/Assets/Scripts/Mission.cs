@@ -93,7 +93,7 @@ namespace melritec.unity.cosmo
             unit.EndShoot += new BaseUnit.EndTaskEventHandler(CheckMissionStatus);
         }
 
-        public bool CheckMissionStatus(object sender)
+        public bool CheckMissionStatus(object sender = null)
         {
             if (ResultScreen.Instance != null) return false;
             switch (Status)
@@ -672,6 +672,7 @@ namespace melritec.unity.cosmo
         public List<BaseActiveTile> UsedActiveTiles { get { return m_UsedActiveTiles; } }
         public void AddActiveTile(BaseActiveTile tile)
         {
+            if (m_ActiveTiles.Contains(tile)) return;
             m_ActiveTiles.Add(tile);
         }
         public void RemoveActiveTile(BaseActiveTile tile)
@@ -706,7 +707,7 @@ namespace melritec.unity.cosmo
             return null;
         }
 
-        public void ActivateTileInCell(Point cell, BaseUnit unit, bool isFirstPass)
+        public void ActivateTileInCell(Point cell, BaseUnit unit, bool isFirstPass = false)
         {
             BaseActiveTile tile = GetActiveTileInCell(cell);
             BaseActiveTile usedTile = null;

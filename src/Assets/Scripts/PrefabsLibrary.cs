@@ -122,7 +122,7 @@ namespace melritec.unity.cosmo
 		
 		public void AtlasReplace()
 		{
-			if (LocalizationManager.CurrentLanguage == Language.zh) {
+			if (LocalizationManager.CurrentLanguage == (int)LocalizationManager.Languages.zh) {
 				for (int i = 0; i < Fonts.Length; ++i)
 					Fonts[i].replacement = Chine;
 			} else {

@@ -258,12 +258,12 @@ namespace melritec.unity.cosmo {
                                 }
                             }
 
-                            sIndex++;
 
                             if(us.health <= 0) {
                                 unit.gameObject.SetActive(false);
                             }
                         }
+                        sIndex++; // every saved unit, as GameSettings saves them
                     }
                     sIndex = 0;
                 }

@@ -57,6 +57,8 @@ namespace melritec.unity.cosmo
 
         void Start()
         {
+            // the HUD buttons may not have handed themselves over yet
+            if (UIMenuButtons.Instance != null) { bEnd = UIMenuButtons.Instance.EndTurnButton; bPause = UIMenuButtons.Instance.PauseButton; camera_ = UIMenuButtons.Instance.GUICamera; }
             if (bPause != null)
             {
                 bPause.AddCallback(new UIButtonClick.MouseUpClickHeadler(OnPause));
@@ -94,7 +96,7 @@ namespace melritec.unity.cosmo
             }
         }
         
-        public override void SelectUnit(BaseObject unitObj, bool state)
+        public override void SelectUnit(BaseObject unitObj, bool state = false)
         {
             groundController.ClearSelectionHexGrid();
 

@@ -32,6 +32,13 @@ namespace melritec.unity
 			BaseInstance = this;
 		}
 
+		/**
+		 * 放入地圖上的固定障礙 (the level's tiles); the base map has none
+		 */
+		protected virtual void AddAll ()
+		{
+		}
+
         /**
          * 設置地圖屬性
          */

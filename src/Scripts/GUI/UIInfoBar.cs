@@ -41,7 +41,7 @@ namespace melritec.unity.cosmo
             RefreshMoney();
             string tempStr = LocalizationManager.GetText("mission");
             int num = MissionsInfo.CurMissionIndex + 1;
-            CurrentMissionText.text = tempStr.Replace(tempStr[0], char.ToUpper(tempStr[0]));
+            CurrentMissionText.text = char.ToUpper(tempStr[0]) + tempStr.Substring(1);
             CurrentMission.text = (num < 99 ? num : 99).ToString();
             TurnNum = SceneManager.Instance.RoundId;
         }

@@ -73,5 +73,26 @@ namespace melritec.unity
         {
             
         }
+
+        // Health bar: Unit and BaseBuilding make their own
+        protected virtual void InitHealthBar()
+        {
+        }
+
+        // Text that floats up above the object ("-50" on a hit)
+        public virtual void ShowPopUpText(string text, Color color)
+        {
+            Vector3 pos = transform.position;
+            pos.y += 2.5f;
+            GameObject go = Instantiate(cosmo.PrefabsLibrary.Instance.HitAnimationPrefab, pos, Camera.mainCamera.transform.rotation) as GameObject;
+            go.transform.GetChild(0).GetComponent<NGUI.UI.UILabel>().color = color;
+            go.GetComponent<cosmo.HitAnimationText>().SetObject(pos, text);
+        }
+
+        // Killed: tell whoever listens
+        public virtual void OnDeath()
+        {
+            RiseOnDeath();
+        }
 	}
 }

@@ -246,7 +246,7 @@ namespace melritec.unity.cosmo {
 									break;
 								}
 							}
-							if (path == null && BaseBonusManager.BonusObjCount > 0)
+							if (path == null && BonusManager.BonusObjects.Count > 0)
 								path = GetPathToNearest(u, BonusManager.BonusObjects);
 						}
 						if (path != null) {
@@ -319,7 +319,7 @@ namespace melritec.unity.cosmo {
 				if (_allMovers != null && _allMovers.Contains(u))
 					continue;
 				BaseObject target = null;
-				if (_dfclt >= MissionDifficulty.Medium)
+				if (_dfclt >= MissionDifficulty.Normal)
 					target = GetHealTarget(u, _faction.Units);
 				Vector3[] path = null;
 				if (target == null)
@@ -633,7 +633,7 @@ namespace melritec.unity.cosmo {
 						if (pos != Point.Unspecified && MapManager.Instance.CellsDistance(u.MapPosition, pos) < distToBld)
 							distToBld = MapManager.Instance.CellsDistance(u.MapPosition, pos);
 					}
-					if (distToBld <= maxDist) {
+					if (distToBld <= maxDist && (target < 0 || distToBld < target)) {
 						target = distToBld;
 					}
 				}
@@ -646,7 +646,7 @@ namespace melritec.unity.cosmo {
 			foreach (Unit enemy in list) {
 				if (enemy != null && enemy != u && !enemy.IsDead) {
 					int distToEnemy = MapManager.Instance.CellsDistance(u.MapPosition, enemy.MapPosition);
-					if (distToEnemy <= maxDist) {
+					if (distToEnemy <= maxDist && (target < 0 || distToEnemy < target)) {
 						target = distToEnemy;
 					}
 				}

@@ -55,7 +55,9 @@ namespace melritec.unity.cosmo
 
     public enum MissionState
     {
+        Locked = -1, // never stored: a mission state that nothing has
         NotCompleted = 0, 		
+        NotOpen = NotCompleted, // name used by callers
         OneStar,
         TwoStar,
 		ThreeStar
@@ -66,6 +68,7 @@ namespace melritec.unity.cosmo
         MissionSucceded = 0,
         MissionInProgress,
         MissionFailed,
+        Win = MissionSucceded, // name used by callers
     }
 
     /// <summary>
@@ -108,6 +111,7 @@ namespace melritec.unity.cosmo
         Transport,
 
         Max,
+        Scout = Airplane, // name used by callers
     }
 
     public enum UnitInfoParams
@@ -120,5 +124,6 @@ namespace melritec.unity.cosmo
         RestoreHP,
 
         Max,		
+        Count = Max, // name used by callers
     }
 }

@@ -37,11 +37,11 @@ namespace melritec.unity.cosmo
 
 		public void RestoreUnit(BaseUnit unit)
 		{
-			if ( !healedUnits.Contains(unit) && unit.FactionId == FactionId )
+			if ( unit.FactionId == FactionId )
 			{
 				if ( unit.CurHealth < unit.health || unit.CurAmmo < unit.ammo )
 				{
-					if (unit.CurHealth < unit.health)
+					if (unit.CurHealth < unit.health && !healedUnits.Contains(unit))
 					{
                         StatisticsManager.HealthHealed(this, unit, Mathf.Min(addHP, unit.health - unit.CurHealth));
                         unit.ShowPopUpText("+" + Mathf.Min(unit.health - unit.CurHealth, addHP), new Color(0, 230, 0, 1f));
@@ -51,7 +51,7 @@ namespace melritec.unity.cosmo
 						aniMgr1.Shoot();
 					}
 
-					if (unit.CurAmmo < unit.ammo)
+					if (unit.CurAmmo < unit.ammo && !ammoRestoredUnits.Contains(unit))
 					{
                         StatisticsManager.AmmoRestored(this, unit, unit.ammo - unit.CurAmmo);
 						unit.RestoreAmmo();

@@ -510,7 +510,7 @@ using melritec.unity.NGUI.Use;
 
                     if (TutorialEvents[m_EventIndex].SaveAllPrevVisit)
                     {
-                        for (int i = m_EventIndex; i > 0; i--)
+                        for (int i = m_EventIndex; i >= 0; i--)
                         {
                             if (!TutorialEvents[i].SaveVisit && !TutorialEvents[i].WasVisit)
                             {

@@ -17,6 +17,7 @@ namespace melritec.unity.cosmo
 						playAnimation = 4,
 						turnOnLight = 5,
 						changeTile = 6,
+						explMine = explosion, // name used by callers
 				}
 			
 				public GameObject positionObject = null;
@@ -160,7 +161,7 @@ namespace melritec.unity.cosmo
 				IEnumerator meteoritFall (int count)
 				{
 						for (int i = 0; i < count; i++) {
-								position = MapManager.Instance.GetPositionByCellIndex (reachablePoints [Random.Range (0, reachablePoints.Count - 1)], false);
+								position = MapManager.Instance.GetPositionByCellIndex (reachablePoints [Random.Range (0, reachablePoints.Count)], false);
 								GameObject meteorit = Instantiate (meteorite, position, Quaternion.identity) as GameObject;
 								Destroy (meteorit, meteorit.animation ["asteroid"].length);
 								meteorit.animation.wrapMode = WrapMode.Once;

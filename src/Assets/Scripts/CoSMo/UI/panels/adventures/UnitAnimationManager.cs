@@ -38,7 +38,7 @@ namespace melritec.unity.cosmo
 			{
 				shootExpl.transform.position = firePos.transform.position;
 			}
-			if (unit.factionId == FactionType.Faction1) 
+			if (unit.factionId == Faction.User) 
 			{
 				m_Time += Time.deltaTime;
 				if (m_Time >= m_RndWait)

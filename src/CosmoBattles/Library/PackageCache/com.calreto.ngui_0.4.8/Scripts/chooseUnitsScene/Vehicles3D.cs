@@ -625,6 +625,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene
                             }
                             Vector3 newPos = new Vector3(Camera.mainCamera.ScreenToWorldPoint(Input.mousePosition).x, Camera.mainCamera.ScreenToWorldPoint(Input.mousePosition).y, 50);
                             GameObject icon = Instantiate(ChooseUnits.Instance.unitIconP, newPos, Quaternion.identity) as GameObject;
+                            icon.GetComponent<ChooseUnitCell>().unit = ChooseUnits.selUnit;
                             icon.gameObject.transform.parent = ChooseUnits.Instance.menu.transform;
                             icon.gameObject.transform.localScale = newScale;
                             icon.gameObject.transform.parent = ChooseUnits.Instance.gameObject.transform;

@@ -109,7 +109,7 @@ namespace melritec.unity.cosmo
       StatisticsManager.FactionData[(int) healer.factionId].HealthHealed += amount;
     }
 
-    public static void AmmoShot(BaseUnit shooter, int amount)
+    public static void AmmoShot(BaseUnit shooter, int amount = 1)
     {
       StatisticsManager.FactionData[(int) shooter.factionId].AmmoShot += amount;
     }

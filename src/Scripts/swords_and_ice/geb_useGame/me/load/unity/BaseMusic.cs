@@ -50,5 +50,11 @@ namespace melritec.unity
 			m_CurMusic.Play ();
 			StartCoroutine (FadeIn ());
 		}
+		// Fade the music in; here at once (Music fades slowly)
+		protected virtual System.Collections.IEnumerator FadeIn ()
+		{
+			m_CurMusic.volume = 1f;
+			yield break;
+		}
 	}
 }

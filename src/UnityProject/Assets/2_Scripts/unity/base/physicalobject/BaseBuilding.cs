@@ -41,6 +41,21 @@ namespace melritec.unity
 			// Create health bar
 			InitHealthBar();
 		}
+
+		// Health bar under the model, as a unit has
+		protected override void InitHealthBar()
+		{
+			if (melritec.unity.cosmo.SceneManager.Instance == null) return;
+			healthBar = Instantiate(melritec.unity.cosmo.PrefabsLibrary.Instance.healthBarPrefab) as GameObject;
+			healthController = healthBar.GetComponent<HealthBarController>();
+			healthBar.transform.rotation = Camera.mainCamera.transform.rotation;
+			Renderer r = Model != null ? (Renderer)Model : Model_;
+			if (r != null) {
+				healthYOffset = r.bounds.center.y - r.bounds.extents.y;
+				healthZOffset = r.bounds.extents.z / 2;
+			}
+			ShowHealthBar(true);
+		}
 				
 		protected void FindMeshRenderer(Transform trans) {
 			for (int i=0;i<trans.childCount;i++) {
@@ -59,7 +74,7 @@ namespace melritec.unity
 		// Get points occupied by building
 		public Point[] MapPoints {
 			get {
-				return occupiedPoints;
+				return occupiedPoints ?? (occupiedPoints = new[] { BaseMapManager.BaseInstance.GetCellIndexByPosition(transform.position) });
 			}
 		}
 		
@@ -153,7 +168,7 @@ namespace melritec.unity
 		
 		// Restore saved state
 		public void RestoreSavedState(int pHealth) {
-			if(pHealth <= 0f) TakeDamage(health);
+			if(pHealth <= 0f) curHealth = 0;
 			else curHealth = pHealth;
 		}
 		

@@ -180,7 +180,7 @@ namespace melritec.unity.cosmo
 			addStisticLine (2, "UnitsLost", StatisticsManager.FactionData [0].UnitsLost.ToString ());
 			addStisticLine (3, "BuildingsKilled", StatisticsManager.FactionData [0].BuildingsKilled.ToString ());
 			addStisticLine (4, "TotalTime", Utils.TimeToString (StatisticsManager.TotalTime));
-			addStisticLine (5, "BuildingsLost", "");
+			addStisticLine (5, "BuildingsLost", StatisticsManager.FactionData [0].BuildingsLost.ToString ());
 
 			int valPrev = GameSettings.Instance.Money;
 			int valFirstComp = Mission.Instance.moneyForKilledEnemy * StatisticsManager.FactionData [0].UnitsKilled ;

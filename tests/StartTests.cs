@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using UnityEngine;
+using melritec.unity.cosmo;
+using CosmoBattles.Host;
+using Xunit;
+
+namespace CosmoBattles.Tests
+{
+	// The start as a player meets it: a fresh PlayerPrefs file, Game.Boot() (StartScene), then typed commands.
+	public class StartTests
+	{
+		static void FreshStart()
+		{
+			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
+			PlayerPrefs.Reload();
+			Game.Boot();
+		}
+
+		static string Run(string command)
+		{
+			StringWriter output = new StringWriter();
+			Commands.Execute(command, output);
+			return output.ToString();
+		}
+
+		[Fact]
+		public void MainMenuShowsItsButtonsAndPlayLoadsSelectMission()
+		{
+			FreshStart();
+			string screen = Run("show");
+			Assert.Equal("StartScene", Application.loadedLevelName);
+			string buttons = screen.Substring(screen.IndexOf("buttons:"));
+			foreach (string b in new string[] { "Play", "Achievements", "Settings", "Help", "Exit", "Buy" })
+				Assert.Contains(" " + b, buttons);
+			Assert.DoesNotContain("Continue", buttons);
+			Assert.DoesNotContain("GiveMoney", buttons);
+
+			Run("click Play");
+			Assert.Equal("SelectMission", Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void OptionsVolumeAndLanguageSurviveARestart()
+		{
+			FreshStart();
+			Run("click Settings");
+			Assert.NotNull(OptionsWindows.Instance);
+			Run("slide MusicSlider 0.3");
+			Assert.Equal(0.3f, GameSettings.soundVolume, 3);
+			Run("click russian");
+			Assert.Equal("StartScene", Application.loadedLevelName);
+			Assert.NotNull(OptionsWindows.Instance);
+			Run("click Close");
+			Assert.True(OptionsWindows.Instance == null);
+
+			// A restart on the same PlayerPrefs file: GameSettings wakes again from what was saved.
+			PlayerPrefs.Reload();
+			GameSettings.soundVolume = 0;
+			Game.Boot();
+			Assert.Equal(0.3f, GameSettings.soundVolume, 3);
+			Assert.Equal((int)LocalizationManager.Languages.russian, LocalizationManager.CurrentLanguage);
+		}
+	}
+}
