@@ -206,11 +206,12 @@ namespace CosmoBattles.Host
 				s.mapCameraPosition = B.Obj("MapCameraPosition", s.parent);
 				GameObject borders = B.Obj("Borders", s.mapCamera.gameObject);
 				borders.AddComponent<BoxCollider>().size = new Vector3(20, 20, 1);
-				borders.transform.position = new Vector3(0, 0, 10);
+				borders.transform.position = new Vector3(5, 5, 10);
 				s.selectionRam = B.Obj("SelectionFrame", s.mapCamera.gameObject);
 				for (int i = 0; i < 20; i++)
 				{
 					UIButtonClick b = B.Button("Mission" + (i + 1), s.mapCamera.gameObject, i);
+					s.Mission.Add(b);
 					MissionBlock m = b.gameObject.AddComponent<MissionBlock>();
 					m.icon = B.Obj("Icon", b.gameObject);
 					m.missionClose = B.Texture("Closed", b.gameObject);

@@ -2,7 +2,7 @@
 // from standard input and runs frames in between. PlayerPrefs live in the file named by COSMOBATTLES_PREFS.
 //
 // Commands:
-//   show                 the screen: scene, active labels (object: text), active buttons, sliders; in a battle the round,
+//   show                 the screen: scene, active labels (object: text), active buttons, sliders, the menu music; in a battle the round,
 //                        whose turn it is, and every unit and building (faction, type, cell, health, ammo)
 //   click <name> [n]     clicks the active button of that object name (the n-th of that name, from 1), then 1 s passes
 //   slide <name> <0..1>  moves the slider of that object name to that value
@@ -257,6 +257,8 @@ namespace CosmoBattles.Host
 			foreach (UISlider s in UnityEngine.Object.FindObjectsOfType(typeof(UISlider)))
 				if (s.gameObject.activeInHierarchy)
 					sb.AppendLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "slider {0}: {1:0.00}{2}", s.name, s.sliderValue, s.enabled ? "" : " (off)"));
+			if (Music.Instance != null)
+				sb.AppendLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "music: {0}, volume {1:0.00}", Music.Instance.isPlay() ? "playing" : "stopped", Music.Instance.GetComponent<AudioSource>().volume));
 			if (SceneManager.Instance != null)
 				Battlefield(sb);
 			return sb.ToString();

@@ -418,7 +418,11 @@ namespace UnityEngine
 			}
 			if (!more)
 			{
+				// Coroutines waiting for this one go on at once.
 				c.done = true;
+				foreach (Coroutine waiting in routines.ToArray())
+					if (waiting.wait == c && !waiting.done && !waiting.owner.destroyed && waiting.owner.epoch == waiting.epoch)
+						Step(waiting);
 				return;
 			}
 			object y = c.routine.Current;

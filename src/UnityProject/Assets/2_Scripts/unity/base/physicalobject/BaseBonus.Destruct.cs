@@ -11,6 +11,7 @@ namespace melritec.unity
 		{
 			m_WasDestroyed = true;
 			cosmo.BonusManager.BonusObjects.Remove(this as cosmo.Bonus);
+			BaseBonusManager.BonusObjCount = cosmo.BonusManager.BonusObjects.Count;
 			if (BaseMapManager.BaseInstance != null && MapPosition != Point.Unspecified
 				&& BaseMapManager.BaseInstance.GetMiscType(MapPosition) == MiscType.Bonus)
 				BaseMapManager.BaseInstance.SetMiscBusy(MapPosition, MiscType.None);
