@@ -104,7 +104,7 @@ namespace CosmoBattles.Host
 				u.moveRadius = s[2];
 				u.shootRadius = s[3];
 				u.ammo = s[4];
-				u.rocket = s[1] > 0 ? rocket : null;
+				u.rocket = rocket;
 				u.rockSpeed = 8f;
 				u.nextUpgradeUnit = next;
 				u.nextUpgradeCost = next != null ? 300 * (level + 1) : 0;
@@ -186,9 +186,10 @@ namespace CosmoBattles.Host
 				{
 					go.AddComponent<PathGenerator>();
 					Mesh("Body", go);
+					// the shot lasts past the rockets' landing (Unit.GetDelayAnimation adds the blast's time)
 					ParticleSystem ps = B.Add<ParticleSystem>("Blast", go);
-					ps.duration = 0.5f;
-					ps.startLifetime = 0.3f;
+					ps.duration = 2f;
+					ps.startLifetime = 1f;
 				}
 				else if (type == UnitClassType.Fighter)
 				{

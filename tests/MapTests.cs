@@ -144,7 +144,7 @@ namespace CosmoBattles.Tests
 			Assert.Null(rows[(int)HexType.Shoot]);
 			GameObject marker = grid.GetSelectionGridObject((int)HexType.Move, 1);
 			Assert.Equal(map.GetPositionByCellIndex(P(0, 0)), marker.transform.position);
-			Assert.NotNull(marker.transform.GetChild(0).gameObject.renderer);
+			Assert.NotNull(marker.transform.GetChild(0).gameObject.renderer.material);
 			grid.ClearSelectionHexGrid();
 			Assert.Null(grid.GetSelectionGrids()[(int)HexType.Move]);
 		}

@@ -147,31 +147,29 @@ namespace melritec.unity.iTweens
 			}
 		}
 
-		// Like SendMessage (no receiver needed), but the value is converted to the receiver's parameter type (int or float).
+		// SendMessage (no receiver needed) with the value converted to the receiver's parameter type (int or float).
 		static void Send(GameObject target, string method, object value)
 		{
-			foreach (MonoBehaviour b in target.GetComponents<MonoBehaviour>())
-			{
-				for (Type ty = b.GetType(); ty != null && ty != typeof(MonoBehaviour); ty = ty.BaseType)
+			if (value != null)
+				foreach (MonoBehaviour b in target.GetComponents<MonoBehaviour>())
 				{
-					MethodInfo m = FindMethod(ty, method);
-					if (m == null)
-						continue;
-					ParameterInfo[] ps = m.GetParameters();
-					if (ps.Length == 0)
-						m.Invoke(b, null);
-					else
-						m.Invoke(b, new object[] { value == null ? null : Convert.ChangeType(value, ps[0].ParameterType) });
-					break;
+					MethodInfo m = FindMethod(b.GetType(), method);
+					if (m != null && m.GetParameters().Length == 1)
+					{
+						value = Convert.ChangeType(value, m.GetParameters()[0].ParameterType);
+						break;
+					}
 				}
-			}
+			target.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
 		}
 
-		static MethodInfo FindMethod(Type ty, string name)
+		// the most derived method of that name with at most one parameter, any access level
+		static MethodInfo FindMethod(Type type, string name)
 		{
-			foreach (MethodInfo m in ty.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if (m.Name == name && m.GetParameters().Length <= 1)
-					return m;
+			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (m.Name == name && m.GetParameters().Length <= 1)
+						return m;
 			return null;
 		}
 	}

@@ -70,7 +70,8 @@ namespace melritec.unity
 				GameObject hexagon = new GameObject("hexagon");
 				hexagon.transform.parent = marker.transform;
 				hexagon.transform.localPosition = Vector3.zero;
-				hexagon.AddComponent<MeshRenderer>();
+				// A plain material of its own (Tutorial fades a copy of it)
+				hexagon.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
 				m_markers[type][i] = marker;
 			}
 		}

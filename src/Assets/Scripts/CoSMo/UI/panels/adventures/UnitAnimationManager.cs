@@ -63,7 +63,7 @@ namespace melritec.unity.cosmo
 				ScoutEngine(unit.airplane.TimeSmallMove, unit.airplane.SpeedSmallMove, unit.airplane.SizeSmallMove, 2, 4);
 			}
 			
-			Effects.Instance.PlaySound(Effects.Instance.MoveUnit, GetSoundMoveType());
+			if (GetSoundMoveType() >= 0) Effects.Instance.PlaySound(Effects.Instance.MoveUnit, GetSoundMoveType()); // no move sound for -1
 			
 			if (unitType == UnitClassType.Support)
 			{
