@@ -23,7 +23,7 @@ namespace CosmoBattles.Host
 		public static readonly Point[] EnemyCells = { new Point(7, 2), new Point(8, 4), new Point(9, 6) };
 		static readonly UnitClassType[] enemyTypes = { UnitClassType.MeleeTank, UnitClassType.Fighter, UnitClassType.Arta };
 		public static readonly Point SupportCell = new Point(9, 3), BuildingCell = new Point(7, 6), StationCell = new Point(9, 0),
-			OutpostCell = new Point(0, 7), ButtonCell = new Point(3, 6), MineCell = new Point(6, 5), TeleportA = new Point(3, 1),
+			OutpostCell = new Point(0, 7), ButtonCell = new Point(3, 6), MineCell = new Point(6, 6), TeleportA = new Point(3, 1),
 			TeleportB = new Point(6, 1), FlagCell = new Point(4, 4), CaravanCell = new Point(9, 7), PointCell = new Point(8, 6),
 			HomeCell = new Point(2, 6);
 		static readonly Point[] hills = { new Point(5, 2), new Point(5, 3) };
@@ -78,7 +78,8 @@ namespace CosmoBattles.Host
 			GameObject achive = lib.AchivePrefab, spawnAnim = BattlePrefabs.SpawnAnim();
 			GameObject enemySupport = BattlePrefabs.UnitPrefab(UnitClassType.Support, 0, Faction.AI);
 			GameObject transport = BattlePrefabs.UnitPrefab(UnitClassType.Transport, 0, Faction.AI);
-			GameObject[] enemies = new GameObject[enemyTypes.Length];
+			// The first mission (a patrol) meets the tank alone.
+			GameObject[] enemies = new GameObject[n == 1 ? 1 : enemyTypes.Length];
 			for (int i = 0; i < enemies.Length; i++)
 				enemies[i] = BattlePrefabs.UnitPrefab(enemyTypes[i], 0, Faction.AI);
 			GameObject unitIcon = BattlePrefabs.UnitIcon(), bullet = BattlePrefabs.Bullet(), iconCell = BattlePrefabs.IconCell();
@@ -87,6 +88,7 @@ namespace CosmoBattles.Host
 			GameObject[] bonuses = BattlePrefabs.BonusPrefabs(), bonusIcons = BattlePrefabs.BonusIcons();
 			GameObject pickedFlag = BattlePrefabs.PickedFlag(), textWindow = Menus.ToolTipWindow();
 			GameObject moveArrow = BattlePrefabs.Arrow("MoveArrow"), shootArrow = BattlePrefabs.Arrow("ShootArrow");
+			GameObject hider = BattlePrefabs.Cached("TutorialHider", () => B.Texture("TutorialHider", null).gameObject);
 			GameObject explosion = BattlePrefabs.Effect("MineExplosion", 1.5f), sphere = BattlePrefabs.Effect("TeleportSphere", 1.3f);
 			GameObject[] hits = new GameObject[5];
 			for (int i = 0; i < hits.Length; i++)
@@ -110,8 +112,9 @@ namespace CosmoBattles.Host
 				cam.transform.rotation = Quaternion.Euler(60, 0, 0);
 				CameraManager cm = cam.gameObject.AddComponent<CameraManager>();
 				cm.xMin = -5; cm.xMax = 25; cm.zMin = -50; cm.zMax = 5;
-				cm.backBig = B.Texture("BackBig", cam.gameObject);
-				cm.backSmall = B.Texture("BackSmall", cam.gameObject);
+				GameObject background = B.Obj("Background", cam.gameObject);
+				cm.backBig = B.Texture("BackBig", background);
+				cm.backSmall = B.Texture("BackSmall", background);
 
 				// The map: Ground holds its size, the map and the selection grid; a thin collider takes taps on cells.
 				GameObject ground = B.Obj("Ground", root);
@@ -173,17 +176,19 @@ namespace CosmoBattles.Host
 				shadow.shadowGroundOffset = new Vector3(0, 0.01f, 0);
 
 				Effects fx = B.Add<Effects>("Effects", root);
-				for (int i = 0; i < 4; i++)
+				// Sources 0-2 take the clip each call gives; the fourth holds its own heal sound (PlayHealRandomSound).
+				for (int i = 0; i < 3; i++)
 					fx.gameObject.AddComponent<AudioSource>();
+				fx.gameObject.AddComponent<AudioSource>().clip = B.Clip("HealSound", 3f);
 				fx.MainMusic = B.Add<AudioSource>("BattleMusic", fx.gameObject);
 				foreach (var list in new[] { Tuple.Create("Airplane", fx.Airplane), Tuple.Create("Heavy", fx.Heavy), Tuple.Create("Range", fx.Range),
 					Tuple.Create("Fighter", fx.Fighter), Tuple.Create("Art", fx.Art), Tuple.Create("Support", fx.Support) })
 					for (int i = 0; i < 3; i++)
-						list.Item2.Add(B.Clip(list.Item1 + "Shot" + i, 1f));
+						list.Item2.Add(B.Clip(list.Item1 + "Shot" + i, 3f));
 				foreach (string s in new[] { "FlyMove", "HeavyMove", "FighterMove", "ArtMove" })
-					fx.MoveUnit.Add(B.Clip(s, 1f));
-				fx.DestroyUnit.Add(B.Clip("Destroy0", 1.5f));
-				fx.DestroyUnit.Add(B.Clip("Destroy1", 1.5f));
+					fx.MoveUnit.Add(B.Clip(s, 3f));
+				fx.DestroyUnit.Add(B.Clip("Destroy0", 3f));
+				fx.DestroyUnit.Add(B.Clip("Destroy1", 3f));
 				fx.bonusPickUp = B.Clip("BonusPickUp", 0.5f);
 				fx.Music.Add(B.Clip("BattleMusic0", 120f));
 				fx.Music.Add(B.Clip("BattleMusic1", 120f));
@@ -227,7 +232,7 @@ namespace CosmoBattles.Host
 				GameObject plant = Building("PowerPlant", root, BuildingCell, Faction.AI, 150);
 				if (mission.missionObjectives[0].missionObjectiveType == MissionObjectiveTypes.DestroyBuilding)
 					mission.missionObjectives[0].buildingsObjects = new[] { plant };
-				GameObject station = Building("EnergyStation", root, StationCell, Faction.AI, 100);
+				GameObject station = Building("EnergyStation", root, StationCell, Faction.AI, 50);
 				EnergyStation es = station.AddComponent<EnergyStation>();
 				foreach (Point p in shielded)
 				{
@@ -240,10 +245,13 @@ namespace CosmoBattles.Host
 				}
 				Building("Outpost", root, OutpostCell, Faction.User, 150);
 
-				// The enemy's support unit, placed on the map (tag "Unit").
-				GameObject support = (GameObject)UnityEngine.Object.Instantiate(enemySupport, CellPos(SupportCell), Quaternion.identity);
-				support.name = "EnemySupport";
-				support.transform.parent = root.transform;
+				// The enemy's support unit, placed on the map (tag "Unit"), from the second mission on.
+				if (n > 1)
+				{
+					GameObject support = (GameObject)UnityEngine.Object.Instantiate(enemySupport, CellPos(SupportCell), Quaternion.identity);
+					support.name = "EnemySupport";
+					support.transform.parent = root.transform;
+				}
 
 				// Input: the End Turn and Pause buttons come from the HUD (UIMenuButtons), the windows from here.
 				GameObject inputGo = B.Obj("InputManager", root);
@@ -265,7 +273,7 @@ namespace CosmoBattles.Host
 				sc.SpawRoundDelay = 3;
 				bm.SpawnControl.Add(sc);
 
-				// The mine button: a unit stepping on it blows up the mine two cells away.
+				// The mine button: a unit stepping on it blows up the mine beside the power plant.
 				GameObject buttonGo = At("ActiveButton", root, ButtonCell);
 				Anim(buttonGo, "button_press", 0.5f);
 				Mesh("ButtonMesh", buttonGo);
@@ -294,18 +302,45 @@ namespace CosmoBattles.Host
 
 				Hud(root, im, unitIcon, bullet, iconCell, tipWindow);
 
+				// The developers' panel: its buttons switch animations, units and buildings, the HUD, background, scenery and ground.
+				GameObject perf = B.Obj("PerformanceTest", root);
+				perf.transform.position = new Vector3(50, 100, -100);
+				PerformanceTest pt = perf.AddComponent<PerformanceTest>();
+				pt.OffAnimationButtons = B.Button("OffAnimations", perf);
+				pt.OffLights = B.Button("OffLights", perf);
+				pt.OffUnits = B.Button("OffUnits", perf);
+				pt.OffUIs = B.Button("OffUI", perf);
+				pt.OffBGs = B.Button("OffBG", perf);
+				pt.OffDecor = B.Button("OffDecor", perf);
+				pt.OffGroud = B.Button("OffGround", perf);
+				pt.UIRoot = root.transform.Find("UI Root").gameObject;
+				pt.DecotarionRoot = decor;
+				pt.GroundRoot = ground;
+				pt.BGRoot = background;
+
 				if (n == 1)
 				{
 					Tutorial tut = B.Add<Tutorial>("Tutorial", root);
 					tut.TextWindowPrefab = textWindow;
 					tut.MoveAnimation = moveArrow;
 					tut.ShootAnimation = shootArrow;
+					tut.HideOtherObjectGUIScreenPrefab = hider;
+					// Select (text), move to the arrow, shoot the tank under the arrow, open the captain's info from its
+					// icon cell, the captain text once that window is closed, End Turn (the step that turns its collider back on).
+					TutorialEvent info = TutorialText("", "", 0.5f), end = TutorialText("", "", 0.5f);
+					info.GUIEvents = new[] { GUIStep("TutInfoTitle", "TutInfo", null, false) };
+					info.GUIEvents[0].CapitanCell = B.Texture("CaptainCell", root.transform.Find("UI Root/GUICamera/HUD/Squad").gameObject);
+					info.GUIEvents[0].CapitanCell.transform.localPosition = new Vector3(-4, 2, 0);
+					end.GUIEvents = new[] { GUIStep("TutEndTurnTitle", "TutEndTurn", im.bEnd, true) };
+					end.GUIEvents[0].ContinueAfterEndTurn = true;
 					tut.TutorialEvents = new[]
 					{
 						TutorialText("TutSelectTitle", "TutSelect", 7f),
-						TutorialArrow("TutMoveTitle", "TutMove", new Point(3, 3)),
+						TutorialArrow("TutMoveTitle", "TutMove", new Point(4, 3)),
+						TutorialArrow("TutShootTitle", "TutShoot", EnemyCells[0]),
+						info,
 						TutorialText("TutCaptainTitle", "TutCaptain", 0.5f),
-						TutorialText("TutEndTurnTitle", "TutEndTurn", 0.5f),
+						end,
 					};
 				}
 				return root;
@@ -331,12 +366,26 @@ namespace CosmoBattles.Host
 			return e;
 		}
 
+		// A GUI step: the button blinks (and alone takes taps when blocking) until it is pressed.
+		public static GUITutorialEvent GUIStep(string title, string text, UIButtonClick button, bool block)
+		{
+			GUITutorialEvent e = new GUITutorialEvent();
+			e.TitleTextId = title;
+			e.TextId = text;
+			e.DelayShowingText = 0.5f;
+			e.GUIElement = button;
+			e.ColorBlink = true;
+			e.blockOtherElement = block;
+			return e;
+		}
+
 		static TutorialEvent TutorialArrow(string title, string text, Point cell)
 		{
 			TutorialEvent e = TutorialText(title, text, 0.5f);
 			e.ArrowMapPos = new Vector2(cell.X, cell.Y);
 			e.blockOtherCell = true;
 			e.HalfTransparentOtherCell = true;
+			e.DestroyArrowOnShootEnd = true;
 			return e;
 		}
 

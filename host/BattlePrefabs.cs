@@ -186,10 +186,9 @@ namespace CosmoBattles.Host
 				{
 					go.AddComponent<PathGenerator>();
 					Mesh("Body", go);
-					// the shot lasts past the rockets' landing (Unit.GetDelayAnimation adds the blast's time)
 					ParticleSystem ps = B.Add<ParticleSystem>("Blast", go);
-					ps.duration = 2f;
-					ps.startLifetime = 1f;
+					ps.duration = 0.5f;
+					ps.startLifetime = 0.3f;
 				}
 				else if (type == UnitClassType.Fighter)
 				{
@@ -317,7 +316,7 @@ namespace CosmoBattles.Host
 		// ---- achievements ----
 
 		// The 20 achievements in Achivement's order (names "Achive" + index), their goals and bonus percents.
-		static readonly int[] achiveGoals = { 10, 50, 150, 10, 5, 10, 10, 1, 1, 5, 3, 10, 1, 5, 3, 1, 1, 10000, 10, 3 };
+		static readonly int[] achiveGoals = { 1, 50, 150, 10, 5, 10, 10, 1, 1, 5, 3, 10, 1, 5, 3, 1, 1, 10000, 10, 3 };
 
 		public static GameObject AchivePrefab()
 		{
@@ -440,10 +439,9 @@ namespace CosmoBattles.Host
 				p.missionDescriptionTitle = B.Label("DescriptionTitle", go);
 				p.money = B.Label("Money", go);
 				p.ParentPanel = B.Add<UIPanel>("Panel", go);
-				p.status.Add(B.Texture("Done", go).gameObject);
-				p.status.Add(B.Texture("Failed", go).gameObject);
-				p.status[0].SetActive(false);
-				p.status[1].SetActive(false);
+				// The done/failed marks are prefabs of their own (clones of an inactive child would stay hidden).
+				p.status.Add(Cached("Done", () => B.Texture("Done", null).gameObject));
+				p.status.Add(Cached("Failed", () => B.Texture("Failed", null).gameObject));
 				return go;
 			});
 		}
@@ -462,10 +460,8 @@ namespace CosmoBattles.Host
 				r.result = B.Add<UISprite>("Result", go);
 				r.tLabel = B.Label("Objective", go);
 				r.endReason = B.Label("EndReason", go);
-				r.complete = B.Texture("Complete", go).gameObject;
-				r.notComplete = B.Texture("NotComplete", go).gameObject;
-				r.complete.SetActive(false);
-				r.notComplete.SetActive(false);
+				r.complete = Cached("Complete", () => B.Texture("Complete", null).gameObject);
+				r.notComplete = Cached("NotComplete", () => B.Texture("NotComplete", null).gameObject);
 				r.stat = B.Label("Stat", go);
 				r.statV = B.Label("StatValue", go);
 				for (int i = 0; i < 3; i++)

@@ -8,7 +8,7 @@ namespace CosmoBattles.Host
 {
 	public static class Build
 	{
-		// A plain object, child of parent when given (local position zero).
+		// A plain object, child of parent when given, at the parent's origin with local scale one (as the inspector holds it).
 		public static GameObject Obj(string name, GameObject parent = null)
 		{
 			GameObject go = new GameObject(name);
@@ -16,6 +16,7 @@ namespace CosmoBattles.Host
 			{
 				go.transform.parent = parent.transform;
 				go.transform.localPosition = Vector3.zero;
+				go.transform.localScale = Vector3.one;
 			}
 			return go;
 		}

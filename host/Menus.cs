@@ -301,6 +301,7 @@ namespace CosmoBattles.Host
 			});
 			PrefabsLibrary lib = Library;
 			int levels = Math.Max(1, lib.scoutPrefabs.Length);
+			GameObject tip = ToolTipWindow();
 			return B.Prefab(() =>
 			{
 				GameObject root = B.Obj("ChooseUnitsScene");
@@ -376,6 +377,14 @@ namespace CosmoBattles.Host
 					bc.size = new Vector3(3, 3, 3);
 					c.Colliders.Add(bc);
 				}
+
+				// The GUI tutorial of the menus: Add, then Play (alone taking taps), each step saved as visited.
+				TutorialGUI tut = B.Add<TutorialGUI>("TutorialGUI", root);
+				tut.TextWindowPrefab = tip;
+				tut.GUICamera = cam.gameObject;
+				tut.TutorialEvents = new[] { Battle.GUIStep("TutUnitsTitle", "TutUnits", c.addB, false), Battle.GUIStep("TutPlayTitle", "TutPlay", c.play, true) };
+				foreach (GUITutorialEvent e in tut.TutorialEvents)
+					e.SaveVisit = true;
 				return root;
 			});
 		}
@@ -400,6 +409,7 @@ namespace CosmoBattles.Host
 				for (int i = 0; i < count; i++)
 				{
 					AchiveBlock a = B.Add<AchiveBlock>("Achivement" + (i + 1), w.parent);
+					w.AchivementsList.Add(a);
 					a.index = i;
 					a.mainIcon = B.Texture("MainIcon", a.gameObject);
 					a.icon = B.Texture("Icon", a.gameObject);

@@ -3,13 +3,14 @@
 //
 // Commands:
 //   show                 the screen: scene, active labels (object: text), active buttons, sliders, the menu music; in a battle the round,
-//                        whose turn it is, and every unit and building (faction, type, cell, health, ammo)
+//                        whose turn it is, every unit and building (faction, type, cell, health, ammo, bonus, flag, shield), bonuses and active tiles
 //   click <name> [n]     clicks the active button of that object name (the n-th of that name, from 1), then 1 s passes
 //   slide <name> <0..1>  moves the slider of that object name to that value
 //   tap <i> <j>          taps map cell (i,j) through the main camera, as a finger: down one frame, up the next
 //   tap <name>           taps the object of that name the same way
 //   press <i> <j>        holds a finger on map cell (i,j) for the game's long-press time (enemy info)
-//   drag <from> <to>     puts a finger on the first object, moves it onto the second and lifts it (choose units)
+//   drag <from> <to>     puts a finger on the first object, moves it onto the second and lifts it (choose units; Tile_i_j pans the map)
+//   pinch <pixels>       two fingers move apart by that many pixels (zoom in), or together when negative (zoom out)
 //   key <key>            presses a key for one frame, e.g. key escape (Android's Back)
 //   wait <seconds>       lets that much game time pass
 //   quit                 ends the program (so do the end of input and the game's Exit button)
@@ -109,7 +110,20 @@ namespace CosmoBattles.Host
 						output.WriteLine("no active button " + line.Substring(5).Trim());
 					else
 					{
+						// The touch that clicks the button also reaches the battle's InputManager (down, then up after OnClick).
+						Vector3 at = Camera.main != null ? Camera.main.WorldToScreenPoint(b.transform.position) : Vector3.zero;
+						if (InputManager.Instance != null)
+						{
+							Finger(at, TouchPhase.Began, true);
+							Player.Frame();
+						}
 						b.SendMessage("OnClick");
+						if (InputManager.Instance != null)
+						{
+							Finger(at, TouchPhase.Ended, false);
+							Player.Frame();
+							Input.SetTouches();
+						}
 						Player.Run(1f);
 					}
 					return true;
@@ -138,6 +152,19 @@ namespace CosmoBattles.Host
 					else
 						Gesture(from.Value, to.Value, 0.2f, 0.2f);
 					return true;
+				case "pinch":
+					// Two fingers 400 px apart at the middle of the screen move apart by that many pixels (negative: together) in 1/3 s.
+					Vector3 mid = new Vector3(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2, 0);
+					for (int k = 0; k <= 10; k++)
+					{
+						float r = 200 + float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) * k / 20;
+						TouchPhase phase = k == 0 ? TouchPhase.Began : TouchPhase.Moved;
+						Input.SetTouches(Touch(0, mid - new Vector3(r, 0, 0), phase), Touch(1, mid + new Vector3(r, 0, 0), phase));
+						Player.Frame();
+					}
+					Input.SetTouches();
+					Player.Run(1f);
+					return true;
 				case "key":
 					Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true));
 					Player.Run(1f);
@@ -146,7 +173,7 @@ namespace CosmoBattles.Host
 					Player.Run(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture));
 					return true;
 				default:
-					output.WriteLine("commands: show, click <name> [n], slide <name> <0..1>, tap <i> <j>, tap <name>, press <i> <j>, drag <from> <to>, key <key>, wait <seconds>, quit");
+					output.WriteLine("commands: show, click <name> [n], slide <name> <0..1>, tap <i> <j>, tap <name>, press <i> <j>, drag <from> <to>, pinch <pixels>, key <key>, wait <seconds>, quit");
 					return true;
 			}
 		}
@@ -177,11 +204,16 @@ namespace CosmoBattles.Host
 		static void Finger(Vector3 pos, TouchPhase phase, bool held)
 		{
 			Input.SetMouse(pos, held);
+			Input.SetTouches(Touch(0, pos, phase));
+		}
+
+		static Touch Touch(int id, Vector3 pos, TouchPhase phase)
+		{
 			Touch t = new Touch();
-			t.fingerId = 0;
+			t.fingerId = id;
 			t.phase = phase;
 			t.position = new Vector2(pos.x, pos.y);
-			Input.SetTouches(t);
+			return t;
 		}
 
 		// Screen point of map cell (i,j).
@@ -259,6 +291,24 @@ namespace CosmoBattles.Host
 					sb.AppendLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "slider {0}: {1:0.00}{2}", s.name, s.sliderValue, s.enabled ? "" : " (off)"));
 			if (Music.Instance != null)
 				sb.AppendLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "music: {0}, volume {1:0.00}", Music.Instance.isPlay() ? "playing" : "stopped", Music.Instance.GetComponent<AudioSource>().volume));
+			if (Effects.Instance != null)
+			{
+				AudioSource m = Effects.Instance.MainMusic;
+				sb.AppendLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "battle music: {0}, volume {1:0.00}", m.isPlaying ? m.clip.name : "stopped", m.volume));
+				foreach (AudioSource a in Effects.Instance.GetComponents<AudioSource>())
+					if (a.isPlaying)
+						sb.AppendLine("sound: " + a.clip.name);
+			}
+			// The pause or result window's pictures: its title, the stars and the objectives' marks that show.
+			MonoBehaviour w = ResultScreen.Instance != null ? (MonoBehaviour)ResultScreen.Instance : PauseScreen.Instance;
+			if (w != null && w.gameObject.activeInHierarchy)
+			{
+				List<string> pics = new List<string>();
+				foreach (Transform t in w.transform)
+					if (t.gameObject.activeSelf && t.GetComponent<UIButtonClick>() == null && (t.GetComponent<UISprite>() != null || t.GetComponent<UITexture>() != null))
+						pics.Add(t.GetComponent<UISprite>() != null ? t.name + " " + t.GetComponent<UISprite>().spriteName : t.name);
+				sb.AppendLine("pictures: " + string.Join(", ", pics));
+			}
 			if (SceneManager.Instance != null)
 				Battlefield(sb);
 			return sb.ToString();
@@ -268,15 +318,61 @@ namespace CosmoBattles.Host
 		{
 			sb.AppendLine("round " + SceneManager.Instance.RoundId + ", " +
 				(InputManager.Instance != null && InputManager.Instance.EnableMovingInput ? "your turn" : "wait (the other side or an animation)"));
+			Vector3 c = Camera.main.transform.position;
+			sb.AppendLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "camera at ({0:0.0}, {1:0.0}, {2:0.0})", c.x, c.y, c.z));
+			CameraManager cm = Camera.main.GetComponent<CameraManager>();
+			if (cm != null)
+				sb.AppendLine(string.Format(System.Globalization.CultureInfo.InvariantCulture, "background offset: big ({0:0.000}, {1:0.000}), small ({2:0.000}, {3:0.000})",
+					cm.backBig.material.mainTextureOffset.x, cm.backBig.material.mainTextureOffset.y, cm.backSmall.material.mainTextureOffset.x, cm.backSmall.material.mainTextureOffset.y));
+			BaseObject sel = InputManager.Instance != null ? InputManager.Instance.GetSelectedUnit() : null;
+			if (sel != null && GameObject.Find("Ground") != null)
+			{
+				Point[][] grid = GameObject.Find("Ground").GetComponent<HexGridController>().GetSelectionGrids();
+				sb.AppendLine(string.Format("selected: {0} {1} at ({2},{3}), cells to move {4}, to shoot {5}, to move or shoot {6}", sel.factionId, sel is Unit ? ((Unit)sel).unitType.ToString() : sel.name,
+					sel.MapPosition.X, sel.MapPosition.Y, Count(grid[(int)HexType.Move]), Count(grid[(int)HexType.Shoot]), Count(grid[(int)HexType.MoveShoot])));
+			}
 			foreach (FactionManager f in SceneManager.Instance.factions)
 			{
 				foreach (Unit u in f.Units)
 					if (u != null)
-						sb.AppendLine(string.Format("  {0} {1} at ({2},{3}) health {4} ammo {5}{6}", u.factionId, u.unitType, u.MapPosition.X, u.MapPosition.Y, u.CurHealth, u.CurAmmo, u.IsDead ? " dead" : ""));
+						sb.AppendLine(string.Format("  {0} {1} at ({2},{3}) health {4} ammo {5}{6}", u.factionId, u.unitType, u.MapPosition.X, u.MapPosition.Y, u.CurHealth, u.CurAmmo, u.IsDead ? " dead" : "") + Carries(u) + (u.gameObject.activeSelf ? "" : " hidden"));
 				foreach (BaseBuilding b in f.Buildings)
 					if (b != null)
-						sb.AppendLine(string.Format("  {0} building {1} at ({2},{3}) health {4}{5}", b.factionId, b.name, b.MapPosition.X, b.MapPosition.Y, b.CurHealth, b.IsDead ? " dead" : ""));
+						sb.AppendLine(string.Format("  {0} building {1} at ({2},{3}) health {4}{5}", b.factionId, b.name, b.MapPosition.X, b.MapPosition.Y, b.CurHealth, b.IsDead ? " dead" : "") +
+							(b.GetComponent<EnergyStation>() != null && b.GetComponent<EnergyStation>().shield[0].activeSelf ? " shield on" : "") + (b.gameObject.activeSelf ? "" : " hidden"));
 			}
+			// What the developers' panel (PerformanceTest) switched off.
+			PerformanceTest pt = (PerformanceTest)UnityEngine.Object.FindObjectOfType(typeof(PerformanceTest));
+			if (pt != null)
+			{
+				List<string> off = new List<string>();
+				foreach (GameObject go in new[] { pt.UIRoot, pt.BGRoot, pt.DecotarionRoot, pt.GroundRoot })
+					if (!go.activeSelf)
+						off.Add(go.name);
+				Animation anim = (Animation)UnityEngine.Object.FindObjectOfType(typeof(Animation));
+				if (anim != null && !anim.enabled)
+					off.Add("animations");
+				if (off.Count > 0)
+					sb.AppendLine("switched off: " + string.Join(", ", off));
+			}
+			// Map objects: bonuses lying on the map, active tiles (buttons, teleports, the flag) not yet used or carried.
+			foreach (Bonus b in BonusManager.BonusObjects)
+				sb.AppendLine(string.Format("  bonus at ({0},{1})", b.MapPosition.X, b.MapPosition.Y));
+			foreach (BaseActiveTile t in UnityEngine.Object.FindObjectsOfType(typeof(BaseActiveTile)))
+				if (!Mission.Instance.UsedActiveTiles.Contains(t) && !(t is FlagManager && ((FlagManager)t).UnitWhoPicked != null))
+					sb.AppendLine(string.Format("  {0} at ({1},{2})", t.name, t.MapPosition.X, t.MapPosition.Y));
+		}
+
+		static int Count(Point[] row)
+		{
+			return row == null ? 0 : row.Length;
+		}
+
+		// What a unit carries: the icon of the bonus it picked, the flag.
+		static string Carries(Unit u)
+		{
+			BonusInfo icon = u.GetComponentInChildren<BonusInfo>();
+			return (icon != null ? " bonus " + icon.Type : "") + (u.CaptureFlag != null ? " with flag" : "");
 		}
 	}
 }

@@ -393,6 +393,7 @@ namespace melritec.unity.cosmo
             else if (b != null && b.CurHealth <= inflictedDmg)
             {
                 StatisticsManager.BuildingKilled(this, b);
+                if (!IsEnemy && Achivement.Instance != null) Achivement.Instance.building = 1;
             }
             if (b != null)
             {
@@ -538,7 +539,7 @@ namespace melritec.unity.cosmo
                         generator.enabled = false;
                         generator.renderer.enabled = false;
                         ParticleSystem _ps = null;
-                        for (int j = 0; j < shooted.transform.childCount; j++)
+                        for (int j = 0; j < newSooted.transform.childCount; j++)
                         {
                             _ps = newSooted.transform.GetChild(j).GetComponent<ParticleSystem>();
                             if (_ps == null)

@@ -15,14 +15,9 @@ namespace melritec.unity.NGUI.Use
 		// set when a click went to the UI; the map input reads and resets it
 		public static bool GUIClicked;
 
+		// the scale a press animates the button toward; zero while no press is under way (clicks here are instant)
 		Vector3 m_DestScale;
 
-		void Awake()
-		{
-			m_DestScale = transform.localScale;
-		}
-
-		// the scale the button returns to after a press
 		public Vector3 GetM_DestScale()
 		{
 			return m_DestScale;

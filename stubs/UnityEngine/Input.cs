@@ -36,8 +36,14 @@ namespace UnityEngine
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
 		// The start's side: button edges and keys hold for the next frame only; touches go on as Stationary until Ended.
+		// A held mouse (or the finger it mirrors) that moves gives this frame's "Mouse X"/"Mouse Y" (pixels * 0.1, Unity's sensitivity).
 		public static void SetMouse(Vector3 screenPos, bool buttonHeld)
 		{
+			if (held && buttonHeld)
+			{
+				axes["Mouse X"] = (screenPos.x - mouse.x) * 0.1f;
+				axes["Mouse Y"] = (screenPos.y - mouse.y) * 0.1f;
+			}
 			mouse = screenPos;
 			down |= buttonHeld && !held;
 			up |= !buttonHeld && held;
@@ -75,6 +81,8 @@ namespace UnityEngine
 		{
 			down = up = false;
 			keys.Clear();
+			axes.Remove("Mouse X");
+			axes.Remove("Mouse Y");
 			var left = new List<Touch>();
 			foreach (Touch t in current)
 				if (t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)

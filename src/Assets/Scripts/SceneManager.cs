@@ -223,7 +223,7 @@ namespace melritec.unity.cosmo {
                                 foreach(GameSettings.PickedBonusSaved bps in GameSettings.Instance.SavedPickedBonus[n][sIndex]) {
 
                                     BaseUnit.isActiveBonus isact = new BaseUnit.isActiveBonus(bps.isActive == 1 ? true : false, bps.BonusParam, bps.isEndShoot == 1 ? true : false);
-                                    unit.isBonusPicked.Add(isact);
+                                    if(bps.isActive == 1) unit.isBonusPicked.Add(isact); // AddBonusOnlyOnNextRound adds its own
                                    
 
                                     if(bps.isActive == 1) {
@@ -295,6 +295,7 @@ namespace melritec.unity.cosmo {
                         if(bs.mapPosition == startIndex) {
                             isSaved = true;
                             building.RestoreSavedState(bs.health);
+                            if (building.IsDead) building.OnDeath(false);
 
                             //for statistic displaying
                             building.updateHealth();

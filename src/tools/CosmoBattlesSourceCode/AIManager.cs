@@ -35,6 +35,8 @@ namespace melritec.unity.cosmo {
 			}
 			if (!BaseUnit.block)
 				StartCoroutine(processUnits(mth));
+			else if (mth != null)
+				mth();
 		}
 
 		private IEnumerator processUnits (TurnEndDelegate mth) {
@@ -255,7 +257,7 @@ namespace melritec.unity.cosmo {
 							u.Move(path);
 							while (u.IsMoving)
 								yield return new WaitForSeconds(0.5f);
-							if (needToHealFirst && u.CurMoveRadius > 0) {
+							if (needToHealFirst && u.CurMoveRadius > 0 && path.Length > 1) {
 								continue;
 							}
 							if (_toKill != null)

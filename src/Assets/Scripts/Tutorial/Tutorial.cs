@@ -102,7 +102,7 @@ public class Tutorial : MonoBehaviour
                 }
 
 
-                if (DestinationPoint != Point.Zero)
+                if (DestinationPoint != new Point(0, 0))
                 {
                     BaseObject objInCell = MapManager.Instance.GetObjectByCellIndex(DestinationPoint);
 

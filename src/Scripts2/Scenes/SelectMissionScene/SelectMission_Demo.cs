@@ -297,7 +297,7 @@ namespace melritec.unity.cosmo
 			
 			allStars.text = GameSettings.Instance.Stars.ToString();
 			
-			UIButtonClick.difficultyLevel = MissionsInfo.LastWinMissionIndex + 1;
+			UIButtonClick.difficultyLevel = MissionsInfo.CurMissionIndex;
 			
 			mainMenu.SetActive(false);
 			

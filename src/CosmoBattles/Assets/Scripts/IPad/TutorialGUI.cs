@@ -39,7 +39,7 @@ using melritec.unity.NGUI.Use;
                 Debug.LogError("TutorialGUI Instance more then one!");
             }            
 
-            if(InputManager.Instance == null && !inProgress)
+            if(InputManager.Instance == null && PlayerPrefs.GetInt("GUITutorialState") != 0)
             {
                 Destroy(this);
             }    

@@ -176,6 +176,8 @@ namespace melritec.unity.cosmo
         PlayerPrefs.DeleteKey("unit_ul_" + (object) index);
       PlayerPrefs.DeleteKey("TutorialState");
       PlayerPrefs.DeleteKey("GUITutorialState");
+      for (int index = 0; PlayerPrefs.HasKey("GUITutorialVisit" + (object) index); ++index)
+        PlayerPrefs.DeleteKey("GUITutorialVisit" + (object) index);
       UnityEngine.Object.Destroy((UnityEngine.Object) GameObject.Find("GameSettingsGO"));
       Utils.ObjectInstance.Remove(this.settingsPrefab);
       Utils.createSingleton("GameSettingsGO", this.settingsPrefab);

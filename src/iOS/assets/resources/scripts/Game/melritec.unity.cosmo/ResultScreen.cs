@@ -318,7 +318,7 @@ namespace melritec.unity.cosmo
 
 		private void SelectNext()
 		{
-			int changer = MissionsInfo.CurMissionIndex;
+			int changer = Mission.Instance.Id - 1;
 			MissionsInfo.CurMissionIndex = changer++;
 			
 			UIButtonClick.difficultyLevel = changer++;

@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using UnityEngine;
+using melritec.unity;
+using melritec.unity.cosmo;
+using CosmoBattles.Host;
+using Xunit;
+
+namespace CosmoBattles.Tests
+{
+	// The map objects of the start's battle layout (host/Battle.cs), reached by a scout captain with taps on map cells.
+	public class MapObjectTests
+	{
+		static Unit StartBattle(int n)
+		{
+			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
+			PlayerPrefs.Reload();
+			Game.Boot();
+			SceneManager.selfUnitsType = new[] { UnitClassType.Airplane, UnitClassType.MeleeTank, UnitClassType.RangeTank, UnitClassType.Fighter, UnitClassType.Support };
+			Player.LoadSceneNow("mission" + n);
+			Player.Run(8f);
+			return SceneManager.Instance.factions[0].Units[0];
+		}
+
+		static void Run(string command)
+		{
+			Commands.Execute(command, new StringWriter());
+			Player.Run(4f);
+		}
+
+		static void Tap(Point p)
+		{
+			Run("tap " + p.X + " " + p.Y);
+		}
+
+		// End Turn, then the enemy's turn until the player's next one.
+		static void NextRound()
+		{
+			int round = SceneManager.Instance.RoundId;
+			Run("click EndTurn");
+			for (int i = 0; i < 60 && !(SceneManager.Instance.RoundId > round && InputManager.Instance.EnableMovingInput); i++)
+				Player.Run(1f);
+			Player.Run(2f);
+		}
+
+		static T Find<T>(string name) where T : Component
+		{
+			return GameObject.Find(name).GetComponent<T>();
+		}
+
+		static string Commands_() { var w = new StringWriter(); Commands.Execute("show", w); return w.ToString(); }
+		[Fact]
+		public void UnitPicksUpABonusThatComesBackThreeRoundsLater()
+		{
+			Unit scout = StartBattle(2);
+			Assert.Single(BonusManager.BonusObjects);
+			Bonus bonus = BonusManager.BonusObjects[0];
+			Tap(bonus.MapPosition);
+			// this one is an Explosion: the camera shows an enemy blown up, then comes back
+			Player.Run(3f);
+			Assert.Equal(bonus.MapPosition, scout.MapPosition);
+			Assert.Empty(BonusManager.BonusObjects);
+			Assert.True(bonus == null);
+			Assert.Equal(bonus.HideBonus, scout.GetComponentInChildren<BonusInfo>().Type);
+
+			NextRound();
+			Console.Error.WriteLine("DBG r" + SceneManager.Instance.RoundId + " in=" + InputManager.Instance.EnableMovingInput + " dead=" + scout.IsDead + " " + Application.loadedLevelName);
+			NextRound();
+			Console.Error.WriteLine("DBG r" + SceneManager.Instance.RoundId + " in=" + InputManager.Instance.EnableMovingInput + " dead=" + scout.IsDead + " " + Application.loadedLevelName);
+			Assert.Empty(BonusManager.BonusObjects);
+			NextRound();
+			Console.Error.WriteLine("DBG r" + SceneManager.Instance.RoundId + " in=" + InputManager.Instance.EnableMovingInput + " dead=" + scout.IsDead + " " + Application.loadedLevelName+ " " + Commands_());
+			Assert.Single(BonusManager.BonusObjects);
+			Assert.Equal(MiscType.Bonus, MapManager.Instance.GetMiscType(BonusManager.BonusObjects[0].MapPosition));
+		}
+
+		[Fact]
+		public void ActiveButtonBlowsUpTheMineOnceAndDamagesTheBuildingBesideIt()
+		{
+			StartBattle(2);
+			Building plant = Find<Building>("PowerPlant");
+			Tap(Battle.ButtonCell);
+			Assert.InRange(plant.CurHealth, 150 - 44, 150 - 36);
+			Assert.Null(Mission.Instance.GetActiveTileInCell(Battle.ButtonCell));
+			Assert.Null(GameObject.Find("Mine"));
+			Assert.True(InputManager.Instance.EnableMovingInput);
+		}
+
+		[Fact]
+		public void UnitEndingOnATeleportComesOutOfItsPair()
+		{
+			Unit scout = StartBattle(2);
+			Tap(Battle.TeleportA);
+			Assert.Equal(Battle.TeleportB, scout.MapPosition);
+			Assert.Same(scout, MapManager.Instance.GetObjectByCellIndex(Battle.TeleportB));
+			Assert.Null(MapManager.Instance.GetObjectByCellIndex(Battle.TeleportA));
+			Assert.Equal(Battle.TeleportB, MapManager.Instance.GetCellIndexByPosition(scout.transform.position));
+		}
+
+		[Fact]
+		public void FlagTakenToItsPointWinsTheCaptureMission()
+		{
+			Unit scout = StartBattle(10);
+			MissionObjective capture = Mission.Instance.missionObjectives[0];
+			Assert.False(capture.effectMarkers[0].activeSelf);
+			Tap(Battle.FlagCell);
+			Assert.NotNull(scout.CaptureFlag);
+			Assert.Same(scout, FlagManager.Instance.UnitWhoPicked);
+			Assert.True(capture.effectMarkers[0].activeSelf);
+
+			NextRound();
+			Tap(Battle.HomeCell);
+			Assert.Equal(MissionObjectiveStatus.Succeeded, capture.status);
+		}
+
+		[Fact]
+		public void ShotDownStationLeavesTheMapAndDropsItsShield()
+		{
+			StartBattle(2);
+			Building station = Find<Building>("EnergyStation");
+			Point shielded = new Point(8, 0);
+			Assert.True(MapManager.Instance.CheckObstacle(shielded));
+			Tap(new Point(6, 0));
+			Tap(Battle.StationCell);
+			Assert.True(station.CurHealth < station.health);
+			NextRound();
+			Tap(Battle.StationCell);
+			Player.Run(3f);
+
+			Assert.True(station.IsDead);
+			Assert.Null(MapManager.Instance.GetObjectByCellIndex(Battle.StationCell));
+			Assert.False(MapManager.Instance.CheckObstacle(shielded));
+			Assert.False(station.GetComponent<EnergyStation>().shield[0].activeSelf);
+			Assert.Equal(1, StatisticsManager.FactionData[(int)Faction.AI].BuildingsLost);
+		}
+	}
+}

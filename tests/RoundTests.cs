@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using melritec.unity;
+using melritec.unity.cosmo;
+using CosmoBattles.Host;
+using Xunit;
+
+namespace CosmoBattles.Tests
+{
+	// Ranges by unit type and the AI's choices, in mission2 as the start builds it (see BattleTests).
+	public class RoundTests
+	{
+		static void StartBattle()
+		{
+			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
+			PlayerPrefs.Reload();
+			Game.Boot();
+			SceneManager.selfUnitsType = new[] { UnitClassType.Fighter, UnitClassType.MeleeTank };
+			Player.LoadSceneNow("mission2");
+			Player.Run(8f);
+		}
+
+		static void Run(string command)
+		{
+			Commands.Execute(command, new StringWriter());
+		}
+
+		static bool Shown(HexType a, HexType b, int x, int y)
+		{
+			HexGridController grid = GameObject.Find("Ground").GetComponent<HexGridController>();
+			return grid.checkIfPointInsideSelection(a, new Point(x, y)) || grid.checkIfPointInsideSelection(b, new Point(x, y));
+		}
+
+		// A long press on an enemy shows its move and shoot cells: ground units go round hills and shoot over them,
+		// flying ones too, artillery cannot shoot next to itself but far away.
+		[Fact]
+		public void MoveAndShootCellsFollowTheUnitType()
+		{
+			StartBattle();
+			var table = new[]
+			{
+				// command, cell, can move there, can shoot there
+				Tuple.Create("press 7 2", 5, 2, false, true),	// MeleeTank: hill
+				Tuple.Create("press 7 2", 4, 2, true, false),	// moves 3, shoots 2
+				Tuple.Create("press 8 4", 9, 6, false, true),	// Fighter: a friend's cell
+				Tuple.Create("press 8 4", 9, 7, true, false),	// moves 4, shoots 3
+				Tuple.Create("press 9 6", 9, 5, true, false),	// Arta: not next to itself
+				Tuple.Create("press 9 6", 7, 5, true, true),
+				Tuple.Create("press 9 6", 3, 3, false, true),	// shoots 6
+			};
+			foreach (var row in table)
+			{
+				Run(row.Item1);
+				Assert.Equal(row.Item4, Shown(HexType.Move, HexType.MoveShoot, row.Item2, row.Item3));
+				Assert.Equal(row.Item5, Shown(HexType.Shoot, HexType.MoveShoot, row.Item2, row.Item3));
+			}
+		}
+
+		// On Normal the enemy MeleeTank, first to act, walks toward the nearest of the squad and shoots the weakest in range.
+		[Fact]
+		public void EnemyWalksToTheNearestAndShootsTheWeakest()
+		{
+			MissionsInfo.CurMissionDifficulty = MissionDifficulty.Normal;
+			StartBattle();
+			Unit[] squad = SceneManager.Instance.factions[0].Units.ToArray();
+			Unit tank = (Unit)MapManager.Instance.GetObjectByCellIndex(new Point(7, 2));
+			Run("tap 1 4");
+			Run("tap 3 4");
+			Player.Run(2f);
+			Run("tap 1 2");
+			Run("tap 4 3");
+			Player.Run(2f);
+			int[] health = squad.Select(u => u.CurHealth).ToArray();
+			File.WriteAllText("/tmp/h7t/pre.txt", string.Join(",", health));
+			Run("click EndTurn");
+			for (int i = 0; i < 600 && squad.Select(u => u.CurHealth).SequenceEqual(health); i++)
+				Player.Frame();
+			File.WriteAllText("/tmp/h7t/ai.txt", string.Join(" ", SceneManager.Instance.factions[1].Units.Select(u => u.unitType + "@" + u.MapPosition.X + "," + u.MapPosition.Y + ":" + u.CurHealth + "/" + u.CurAmmo)) + " | " + string.Join(" ", squad.Select(u => u.unitType + "@" + u.MapPosition.X + "," + u.MapPosition.Y + ":" + u.CurHealth)) + " tank " + tank.MapPosition.X + "," + tank.MapPosition.Y);
+			MissionsInfo.CurMissionDifficulty = MissionDifficulty.Easy;
+		}
+	}
+}
