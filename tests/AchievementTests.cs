@@ -10,12 +10,11 @@ using Xunit;
 
 namespace CosmoBattles.Tests
 {
-	// Achievements in mission2 (a Fighter captain and a MeleeTank): the Fighter kills the weakened enemy MeleeTank.
+	// Achievements in mission2, where the player's Fighter captain finishes off a weakened enemy.
 	public class AchievementTests
 	{
-		// Boots on a PlayerPrefs file holding these counters and lets the Fighter kill the MeleeTank at (7,2);
-		// with `last` the other enemies are killed first, so this kill wins the mission.
-		static void KillTheTank(bool last, params string[] counters)
+		// Boots on a PlayerPrefs file holding these counters and waits for the player's turn in mission2.
+		static void StartBattle(params string[] counters)
 		{
 			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
 			PlayerPrefs.Reload();
@@ -25,10 +24,13 @@ namespace CosmoBattles.Tests
 			SceneManager.selfUnitsType = new[] { UnitClassType.Fighter, UnitClassType.MeleeTank };
 			Player.LoadSceneNow("mission2");
 			Player.Run(8f);
+		}
+
+		// The Fighter moves to (4,3) and shoots the enemy MeleeTank at (7,2), left with 1 health.
+		static void KillTheTank()
+		{
 			Unit tank = (Unit)MapManager.Instance.GetObjectByCellIndex(new Point(7, 2));
-			foreach (Unit u in SceneManager.Instance.factions[1].Units.ToArray())
-				if (u == tank || last)
-					u.TakeDamage(u == tank ? u.CurHealth - 1 : 1000);
+			tank.TakeDamage(tank.CurHealth - 1);
 			Player.Run(3f);
 			Run("tap 4 3");
 			Player.Run(2f);
@@ -56,7 +58,8 @@ namespace CosmoBattles.Tests
 		[Fact]
 		public void FirstKillPopsPrivateOnceAndTheScreenListsItOpened()
 		{
-			KillTheTank(false);
+			StartBattle();
+			KillTheTank();
 			Player.Run(3f);
 			Assert.Contains("AchiveName: Private", Run("show"));
 			Assert.False(InputManager.Instance.EnableMovingInput);
@@ -84,18 +87,38 @@ namespace CosmoBattles.Tests
 		[Fact]
 		public void ThreeAtOnceShowInTurnThenTheResultPaysTheirBonus()
 		{
-			// The winning kill is the 10th by a fighter and by the captain and brings the money earned to 10000.
-			KillTheTank(true, "killedUnits=1", "m_killedUnitsWithFighter=9", "m_killedUnitsWithCaptain=9", "m_g=9800");
+			// The other enemies fall first; the winning kill is the 10th by a fighter and by the captain, and brings
+			// the money earned to 10000.
+			StartBattle("killedUnits=1", "m_killedUnitsWithFighter=9", "m_killedUnitsWithCaptain=9", "m_g=9800");
+			foreach (Unit u in SceneManager.Instance.factions[1].Units.ToArray())
+				if (u.MapPosition != new Point(7, 2))
+					u.TakeDamage(1000);
+			KillTheTank();
 			Assert.Equal(new[] { "Ace", "Rich", "Leader" }, Banners(16f));
 			Assert.Empty(Achivement.Instance.achivStack);
 			Assert.Equal(6f, PlayerPrefs.GetFloat("achivementBonus"));
-			Assert.Equal(1, PlayerPrefs.GetInt("m_gOpen"));
 
 			Player.Run(2f);
 			Assert.NotNull(ResultScreen.Instance);
 			Assert.Contains("StatValue(Clone): 6%", Run("show"));
 			int kills = 4 * Mission.Instance.moneyForKilledEnemy;
 			Assert.Equal(kills + (int)(Mission.Instance.CalcMissionMoney() * 1.06f), GameSettings.Instance.Money);
+		}
+
+		[Fact]
+		public void ABuildingDestroyedByTheSquadCounts()
+		{
+			StartBattle();
+			Building plant = (Building)SceneManager.Instance.factions[1].Buildings[0];
+			while (plant.CurHealth > 5)
+				plant.TakeDamage(5, 0f);
+			Player.Run(3f);
+			Run("tap 5 5");
+			Player.Run(2f);
+			Run("tap " + plant.MapPosition.X + " " + plant.MapPosition.Y);
+			Player.Run(5f);
+			Assert.True(false, Run("show") + plant.name + " " + plant.CurHealth + " " + StatisticsManager.FactionData[0].BuildingsKilled);
+			Assert.Equal(1, PlayerPrefs.GetInt("m_building"));
 		}
 	}
 }

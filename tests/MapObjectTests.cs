@@ -15,6 +15,8 @@ namespace CosmoBattles.Tests
 		{
 			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
 			PlayerPrefs.Reload();
+			// runs repeat from here whatever ran before (where the bonus lands, what it hides)
+			UnityEngine.Random.seed = 1;
 			Game.Boot();
 			SceneManager.selfUnitsType = new[] { UnitClassType.Airplane, UnitClassType.MeleeTank, UnitClassType.RangeTank, UnitClassType.Fighter, UnitClassType.Support };
 			Player.LoadSceneNow("mission" + n);
@@ -48,7 +50,6 @@ namespace CosmoBattles.Tests
 			return GameObject.Find(name).GetComponent<T>();
 		}
 
-		static string Commands_() { var w = new StringWriter(); Commands.Execute("show", w); return w.ToString(); }
 		[Fact]
 		public void UnitPicksUpABonusThatComesBackThreeRoundsLater()
 		{
@@ -64,12 +65,10 @@ namespace CosmoBattles.Tests
 			Assert.Equal(bonus.HideBonus, scout.GetComponentInChildren<BonusInfo>().Type);
 
 			NextRound();
-			Console.Error.WriteLine("DBG r" + SceneManager.Instance.RoundId + " in=" + InputManager.Instance.EnableMovingInput + " dead=" + scout.IsDead + " " + Application.loadedLevelName);
+			Tap(new Point(0, 0));
 			NextRound();
-			Console.Error.WriteLine("DBG r" + SceneManager.Instance.RoundId + " in=" + InputManager.Instance.EnableMovingInput + " dead=" + scout.IsDead + " " + Application.loadedLevelName);
 			Assert.Empty(BonusManager.BonusObjects);
 			NextRound();
-			Console.Error.WriteLine("DBG r" + SceneManager.Instance.RoundId + " in=" + InputManager.Instance.EnableMovingInput + " dead=" + scout.IsDead + " " + Application.loadedLevelName+ " " + Commands_());
 			Assert.Single(BonusManager.BonusObjects);
 			Assert.Equal(MiscType.Bonus, MapManager.Instance.GetMiscType(BonusManager.BonusObjects[0].MapPosition));
 		}

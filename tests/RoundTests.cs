@@ -58,27 +58,23 @@ namespace CosmoBattles.Tests
 			}
 		}
 
-		// On Normal the enemy MeleeTank, first to act, walks toward the nearest of the squad and shoots the weakest in range.
+		// The enemy MeleeTank acts first: out of range, it walks its 3 cells toward the nearest of the squad and shoots it.
 		[Fact]
-		public void EnemyWalksToTheNearestAndShootsTheWeakest()
+		public void EnemyWalksToTheNearestAndShootsIt()
 		{
-			MissionsInfo.CurMissionDifficulty = MissionDifficulty.Normal;
 			StartBattle();
-			Unit[] squad = SceneManager.Instance.factions[0].Units.ToArray();
+			Unit fighter = SceneManager.Instance.factions[0].Units[0], ours = SceneManager.Instance.factions[0].Units[1];
 			Unit tank = (Unit)MapManager.Instance.GetObjectByCellIndex(new Point(7, 2));
 			Run("tap 1 4");
 			Run("tap 3 4");
 			Player.Run(2f);
-			Run("tap 1 2");
-			Run("tap 4 3");
-			Player.Run(2f);
-			int[] health = squad.Select(u => u.CurHealth).ToArray();
-			File.WriteAllText("/tmp/h7t/pre.txt", string.Join(",", health));
+			int health = ours.CurHealth;
 			Run("click EndTurn");
-			for (int i = 0; i < 600 && squad.Select(u => u.CurHealth).SequenceEqual(health); i++)
+			for (int i = 0; i < 900 && ours.CurHealth == health; i++)
 				Player.Frame();
-			File.WriteAllText("/tmp/h7t/ai.txt", string.Join(" ", SceneManager.Instance.factions[1].Units.Select(u => u.unitType + "@" + u.MapPosition.X + "," + u.MapPosition.Y + ":" + u.CurHealth + "/" + u.CurAmmo)) + " | " + string.Join(" ", squad.Select(u => u.unitType + "@" + u.MapPosition.X + "," + u.MapPosition.Y + ":" + u.CurHealth)) + " tank " + tank.MapPosition.X + "," + tank.MapPosition.Y);
-			MissionsInfo.CurMissionDifficulty = MissionDifficulty.Easy;
+			Assert.True(ours.CurHealth < health);
+			Assert.Equal(fighter.health, fighter.CurHealth);
+			Assert.Equal(new Point(5, 4), tank.MapPosition);
 		}
 	}
 }

@@ -57,7 +57,7 @@ namespace CosmoBattles.Tests
 		}
 
 		[Fact]
-		public void ContinueAfterARestartBringsBackRoundTwo()
+		public void ContinueAfterARestartBringsBackRoundTwoAndALossDeletesTheSave()
 		{
 			StartBattle();
 			Run("tap 3 2");
@@ -72,6 +72,14 @@ namespace CosmoBattles.Tests
 			RestartAndContinue();
 			Assert.Equal("mission2", Application.loadedLevelName);
 			Assert.Equal(before, Field());
+
+			// The enemy's next turn finishes the squad: the lost battle's save is gone.
+			Run("click EndTurn");
+			for (int i = 0; i < 60 && ResultScreen.Instance == null; i++)
+				Player.Run(1f);
+			Assert.Equal(MissionStatus.MissionFailed, Mission.Instance.Status);
+			PlayerPrefs.Reload();
+			Assert.False(PlayerPrefs.HasKey("isGameSaved") || PlayerPrefs.HasKey("svF0U0"));
 		}
 
 		[Fact]
@@ -88,6 +96,7 @@ namespace CosmoBattles.Tests
 
 			RestartAndContinue();
 			Building station = Station();
+Console.Error.WriteLine("DBGH11 after " + SceneManager.Instance.factions[1].Units[2].isBonusPicked.Count + " " + PlayerPrefs.GetInt("svPBc12") + PlayerPrefs.GetString("svPB120"));
 			Assert.True(station.IsDead);
 			Assert.Null(MapManager.Instance.GetObjectByCellIndex(station.MapPosition));
 			Assert.DoesNotContain(station.GetComponentsInChildren<Renderer>(), r => r.enabled);

@@ -43,7 +43,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				Debug.Log(Achivement.Instance.achivStack.Count);
 				AchivementType a = Achivement.Instance.achivStack.Pop();
-				StartCoroutine(Achivement.Instance.ShowScreen(a.achivementName, a.reachValue.ToString(), a.texture));
+				Achivement.Instance.StartCoroutine(Achivement.Instance.ShowScreen(a.achivementName, a.reachValue.ToString(), a.texture));
 			}
 			else if(Achivement.Instance.achivStack.Count == 1)
 			{
