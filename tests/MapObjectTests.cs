@@ -16,7 +16,7 @@ namespace CosmoBattles.Tests
 			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
 			PlayerPrefs.Reload();
 			// runs repeat from here whatever ran before (where the bonus lands, what it hides)
-			UnityEngine.Random.seed = 1;
+			UnityEngine.Random.seed = 12345;
 			Game.Boot();
 			SceneManager.selfUnitsType = new[] { UnitClassType.Airplane, UnitClassType.MeleeTank, UnitClassType.RangeTank, UnitClassType.Fighter, UnitClassType.Support };
 			Player.LoadSceneNow("mission" + n);

@@ -88,7 +88,8 @@ namespace CosmoBattles.Tests
 				(null, Objective(MissionObjectiveTypes.ReachPoint, points: far), 1, false, true),
 				(null, Objective(MissionObjectiveTypes.CaptureFlag, points: reached), 1, false, false),
 				(null, Objective(MissionObjectiveTypes.CaptureCube, points: far), 1, false, true),
-				(null, Objective(MissionObjectiveTypes.Caravan, points: far), 0, true, false),
+				// Caravan: won when no enemy unit without damage (a transport; the support unit counts) lives.
+				(null, Objective(MissionObjectiveTypes.Caravan, points: far), 0, false, false),
 				(null, Objective(MissionObjectiveTypes.DontLetReachPoint, new[] { enemyTank }, far), 0, false, false),
 				(null, Objective(MissionObjectiveTypes.DestroyBuilding, buildings: new[] { plant }), 0, false, false),
 				(null, Objective(MissionObjectiveTypes.SaveAllBuildings), 1, false, false),
@@ -102,6 +103,7 @@ namespace CosmoBattles.Tests
 				(killEnemies, Objective(MissionObjectiveTypes.KillAll), 0, true, false),
 				(null, Objective(MissionObjectiveTypes.Survive), 0, true, false),
 				(null, Objective(MissionObjectiveTypes.SaveAtLeastOneUnit), 0, true, false),
+				(null, Objective(MissionObjectiveTypes.Caravan, points: far), 0, true, false),
 			};
 			for (int i = 0; i < rows.Length; i++)
 			{

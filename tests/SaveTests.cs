@@ -96,7 +96,6 @@ namespace CosmoBattles.Tests
 
 			RestartAndContinue();
 			Building station = Station();
-Console.Error.WriteLine("DBGH11 after " + SceneManager.Instance.factions[1].Units[2].isBonusPicked.Count + " " + PlayerPrefs.GetInt("svPBc12") + PlayerPrefs.GetString("svPB120"));
 			Assert.True(station.IsDead);
 			Assert.Null(MapManager.Instance.GetObjectByCellIndex(station.MapPosition));
 			Assert.DoesNotContain(station.GetComponentsInChildren<Renderer>(), r => r.enabled);

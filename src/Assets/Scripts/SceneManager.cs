@@ -223,8 +223,7 @@ namespace melritec.unity.cosmo {
                                 foreach(GameSettings.PickedBonusSaved bps in GameSettings.Instance.SavedPickedBonus[n][sIndex]) {
 
                                     BaseUnit.isActiveBonus isact = new BaseUnit.isActiveBonus(bps.isActive == 1 ? true : false, bps.BonusParam, bps.isEndShoot == 1 ? true : false);
-                                    unit.isBonusPicked.Add(isact);//TMP
-Debug.Log("DBGH11 restored " + unit.unitType + " " + unit.isBonusPicked.Count);
+                                    if(bps.isActive == 1) unit.isBonusPicked.Add(isact); // AddBonusOnlyOnNextRound adds its own
                                    
 
                                     if(bps.isActive == 1) {
