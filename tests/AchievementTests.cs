@@ -110,14 +110,14 @@ namespace CosmoBattles.Tests
 		{
 			StartBattle();
 			Building plant = (Building)SceneManager.Instance.factions[1].Buildings[0];
-			while (plant.CurHealth > 5)
+			for (int i = 5; i < plant.CurHealth; i += 5)
 				plant.TakeDamage(5, 0f);
 			Player.Run(3f);
 			Run("tap 5 5");
 			Player.Run(2f);
 			Run("tap " + plant.MapPosition.X + " " + plant.MapPosition.Y);
 			Player.Run(5f);
-			Assert.True(false, Run("show") + plant.name + " " + plant.CurHealth + " " + StatisticsManager.FactionData[0].BuildingsKilled);
+			Assert.True(plant.IsDead);
 			Assert.Equal(1, PlayerPrefs.GetInt("m_building"));
 		}
 	}

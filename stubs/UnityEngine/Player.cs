@@ -163,6 +163,7 @@ namespace UnityEngine
 			Application.loadedLevelName = "";
 			Time.Reset();
 			Input.Reset();
+			Random.seed = 12345;
 		}
 
 		// ---- prefabs ----
