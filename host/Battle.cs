@@ -24,8 +24,8 @@ namespace CosmoBattles.Host
 		static readonly UnitClassType[] enemyTypes = { UnitClassType.MeleeTank, UnitClassType.Fighter, UnitClassType.Arta };
 		public static readonly Point SupportCell = new Point(9, 3), BuildingCell = new Point(7, 6), StationCell = new Point(9, 0),
 			OutpostCell = new Point(0, 7), ButtonCell = new Point(3, 6), MineCell = new Point(6, 6), TeleportA = new Point(3, 1),
-			TeleportB = new Point(6, 1), FlagCell = new Point(4, 4), CaravanCell = new Point(9, 7), PointCell = new Point(8, 6),
-			HomeCell = new Point(2, 6);
+			TeleportB = new Point(6, 1), FlagCell = new Point(4, 4), CaravanCell = new Point(3, 7), PointCell = new Point(8, 6),
+			HomeCell = new Point(2, 6), ConvoyCell = new Point(2, 0);
 		static readonly Point[] hills = { new Point(5, 2), new Point(5, 3) };
 		static readonly Point[] holes = { new Point(4, 6) };
 		static readonly Point[] shielded = { new Point(8, 0), new Point(9, 1) };
@@ -55,21 +55,6 @@ namespace CosmoBattles.Host
 			return go;
 		}
 
-		static MeshRenderer Mesh(string name, GameObject parent)
-		{
-			MeshRenderer r = B.Add<MeshRenderer>(name, parent);
-			r.gameObject.AddComponent<MeshFilter>();
-			r.sharedMaterial = B.Mat(name);
-			return r;
-		}
-
-		static Animation Anim(GameObject go, string clip, float length)
-		{
-			Animation a = go.AddComponent<Animation>();
-			a.clip = B.Anim(clip, length);
-			return a;
-		}
-
 		static GameObject Template(int n)
 		{
 			MissionInfo info = MissionsInfo.missionsInfo[n - 1];
@@ -77,18 +62,18 @@ namespace CosmoBattles.Host
 			PrefabsLibrary lib = library.GetComponent<PrefabsLibrary>();
 			GameObject achive = lib.AchivePrefab, spawnAnim = BattlePrefabs.SpawnAnim();
 			GameObject enemySupport = BattlePrefabs.UnitPrefab(UnitClassType.Support, 0, Faction.AI);
-			GameObject transport = BattlePrefabs.UnitPrefab(UnitClassType.Transport, 0, Faction.AI);
+			GameObject transport = BattlePrefabs.UnitPrefab(UnitClassType.Transport, 0, n == 8 ? Faction.AI : Faction.User);
 			// The first mission (a patrol) meets the tank alone.
 			GameObject[] enemies = new GameObject[n == 1 ? 1 : enemyTypes.Length];
 			for (int i = 0; i < enemies.Length; i++)
 				enemies[i] = BattlePrefabs.UnitPrefab(enemyTypes[i], 0, Faction.AI);
-			GameObject unitIcon = BattlePrefabs.UnitIcon(), bullet = BattlePrefabs.Bullet(), iconCell = BattlePrefabs.IconCell();
+			GameObject unitIcon = BattlePrefabs.UnitIcon(), bullet = B.Picture("Bullet"), iconCell = B.Picture("IconCell");
 			GameObject banner = BattlePrefabs.EndTurnBanner(), pause = BattlePrefabs.PauseScreen(), result = BattlePrefabs.ResultScreen();
 			GameObject infoScreen = BattlePrefabs.UnitInfoScreen(), tipWindow = BattlePrefabs.TipWindow();
 			GameObject[] bonuses = BattlePrefabs.BonusPrefabs(), bonusIcons = BattlePrefabs.BonusIcons();
 			GameObject pickedFlag = BattlePrefabs.PickedFlag(), textWindow = Menus.ToolTipWindow();
 			GameObject moveArrow = BattlePrefabs.Arrow("MoveArrow"), shootArrow = BattlePrefabs.Arrow("ShootArrow");
-			GameObject hider = BattlePrefabs.Cached("TutorialHider", () => B.Texture("TutorialHider", null).gameObject);
+			GameObject hider = B.Picture("TutorialHider");
 			GameObject explosion = BattlePrefabs.Effect("MineExplosion", 1.5f), sphere = BattlePrefabs.Effect("TeleportSphere", 1.3f);
 			GameObject[] hits = new GameObject[5];
 			for (int i = 0; i < hits.Length; i++)
@@ -106,9 +91,7 @@ namespace CosmoBattles.Host
 				main.AchivePrefab = achive;
 
 				// The map camera looks down at the map at 60 degrees.
-				Camera cam = B.Add<Camera>("Main Camera", root);
-				cam.gameObject.tag = "MainCamera";
-				cam.transform.position = new Vector3(5, 20, -20);
+				Camera cam = B.MainCamera("Main Camera", root, new Vector3(5, 20, -20));
 				cam.transform.rotation = Quaternion.Euler(60, 0, 0);
 				CameraManager cm = cam.gameObject.AddComponent<CameraManager>();
 				cm.xMin = -5; cm.xMax = 25; cm.zMin = -50; cm.zMax = 5;
@@ -152,11 +135,12 @@ namespace CosmoBattles.Host
 					rp.spawnCondition = SpawnCondition.Once;
 					enemyPoints.Add(rp);
 				}
+				// Mission 8: the enemy caravan; 9 and 16: the player's own caravan, beside the squad.
 				RespawnPoint caravan = null;
-				if (n == 8)
+				if (n == 8 || n == 9 || n == 16)
 				{
-					caravan = tiles[CaravanCell].gameObject.AddComponent<RespawnPoint>();
-					caravan.faction = Faction.AI;
+					caravan = tiles[n == 8 ? CaravanCell : ConvoyCell].gameObject.AddComponent<RespawnPoint>();
+					caravan.faction = n == 8 ? Faction.AI : Faction.User;
 					caravan.unitToSpawn = transport;
 					caravan.spawnCondition = SpawnCondition.Once;
 				}
@@ -165,11 +149,7 @@ namespace CosmoBattles.Host
 				GameObject decor = B.Obj("StaticObjects", root);
 				decor.tag = "StaticObjects";
 				foreach (Point p in hills)
-				{
-					GameObject rock = At("Rock", decor, p);
-					Anim(rock, "rock_idle", 4f);
-					Mesh("RockMesh", rock);
-				}
+					B.Anim(At("Rock", decor, p), "RockMesh", "rock_idle", 4f);
 
 				Shadow shadow = B.Add<Shadow>("Shadow", root);
 				shadow.shadowFlyOffset = new Vector3(0, -0.58f, 0);
@@ -207,7 +187,6 @@ namespace CosmoBattles.Host
 					FactionManager fm = new FactionManager();
 					fm.FactionId = (Faction)f;
 					fm.Name = f == 0 ? "Player" : "Enemy";
-					fm.factionMaterial = B.Mat(fm.Name);
 					fm.UnitSpawnAnim = spawnAnim;
 					fm.AnimationSpeed = 2;
 					sm.factions[f] = fm;
@@ -222,7 +201,6 @@ namespace CosmoBattles.Host
 				mission.description = "mission" + n + "Desc";
 				mission.ResultScreenPrefab = result;
 				mission.basicBonusCost = 100;
-				mission.AdditionalBonusCost = 50;
 				mission.CutMoveRadius = 1;
 				mission.ToolTips = new[] { Tip("TipBackShoot"), Tip("TipAmmo"), Tip("TipRepair"), Tip("TipBonus"), Tip("TipTeleport"), Tip("TipButton"), Tip("TipFlag") };
 				GameObject points = B.Obj("Points", root);
@@ -238,8 +216,7 @@ namespace CosmoBattles.Host
 				{
 					es.stopTiles.Add(tiles[p]);
 					GameObject field = At("ForceField", station, p);
-					Anim(field, "force_field_fade", 1f);
-					Mesh("FieldMesh", field);
+					B.Anim(field, "FieldMesh", "force_field_fade", 1f);
 					field.SetActive(false);
 					es.shield.Add(field);
 				}
@@ -261,7 +238,6 @@ namespace CosmoBattles.Host
 				im.endTurnPrefab = banner;
 				im.pause = pause;
 				im.info = infoScreen;
-				im.unitInfoScreenPrefab = infoScreen;
 				im.captainResPoint = squad[0];
 
 				// Bonuses: one spawn controller puts a bonus on a free cell and brings it back 3 rounds after it is taken.
@@ -275,14 +251,12 @@ namespace CosmoBattles.Host
 
 				// The mine button: a unit stepping on it blows up the mine beside the power plant.
 				GameObject buttonGo = At("ActiveButton", root, ButtonCell);
-				Anim(buttonGo, "button_press", 0.5f);
-				Mesh("ButtonMesh", buttonGo);
+				B.Anim(buttonGo, "ButtonMesh", "button_press", 0.5f);
 				ActiveButton button = buttonGo.AddComponent<ActiveButton>();
 				button.tileType = ActiveButton.ActiveTileType.explosion;
 				button.exlMine = At("Mine", root, MineCell);
-				Mesh("MineMesh", button.exlMine);
+				B.Mesh("MineMesh", button.exlMine);
 				button.explosion = explosion;
-				button.damageCenter = 60;
 				button.damageRange = 40;
 
 				// The teleport pair.
@@ -296,8 +270,7 @@ namespace CosmoBattles.Host
 				flag.PickedFlagPrefab = pickedFlag;
 				flag.YOffset = 1f;
 				GameObject tesseract = B.Obj("Tesseract", flagGo);
-				Anim(tesseract, "Tesseract_dissect", 1.5f);
-				Mesh("TesseractMesh", tesseract);
+				B.Anim(tesseract, "TesseractMesh", "Tesseract_dissect", 1.5f);
 				tesseract.AddComponent<RandomAnimPlayer>().enabled = false;
 
 				Hud(root, im, unitIcon, bullet, iconCell, tipWindow);
@@ -397,7 +370,7 @@ namespace CosmoBattles.Host
 			b.factionId = faction;
 			b.health = health;
 			b.ObstacleKind = ObstacleType.Hill;
-			Mesh(name + "Mesh", go).transform.localPosition = new Vector3(0, 1, 0);
+			B.Mesh(name + "Mesh", go).transform.localPosition = new Vector3(0, 1, 0);
 			return go;
 		}
 
@@ -408,13 +381,8 @@ namespace CosmoBattles.Host
 			t.teleportationSphere = B.Add<ParticleSystem>("Sphere", go);
 			t.teleportationSphere.duration = 1.3f;
 			t.teleportSides = B.Obj("Sides", go);
-			Mesh("SidesMesh", t.teleportSides);
+			B.Mesh("SidesMesh", t.teleportSides);
 			return t;
-		}
-
-		static GameObject Marker(string name, GameObject parent, Point cell)
-		{
-			return At(name, parent, cell);
 		}
 
 		// The mission's objectives, as Localization.txt's "missionN" + "Objective" describes them.
@@ -432,7 +400,10 @@ namespace CosmoBattles.Host
 				case 9:
 				case 16:
 				case 17:
-					list.Add(Objective(MissionObjectiveTypes.ReachPoint, Marker("PointA", points, PointCell)));
+					MissionObjective reach = Objective(MissionObjectiveTypes.ReachPoint, At("PointA", points, PointCell));
+					if (caravan != null)
+						reach.unitsRespawn = new[] { caravan };
+					list.Add(reach);
 					mission.roundsLimit = 10;
 					break;
 				case 5:
@@ -449,20 +420,20 @@ namespace CosmoBattles.Host
 					list.Add(Objective(MissionObjectiveTypes.SaveAllUnits));
 					break;
 				case 8:
-					MissionObjective stop = Objective(MissionObjectiveTypes.Caravan, Marker("PointA", points, HomeCell));
+					MissionObjective stop = Objective(MissionObjectiveTypes.Caravan, At("PointA", points, PointCell));
 					stop.unitsRespawn = new[] { caravan };
 					list.Add(stop);
 					break;
 				case 10:
 				case 19:
-					list.Add(Objective(MissionObjectiveTypes.CaptureFlag, Marker("FlagPoint", points, HomeCell)));
+					list.Add(Objective(MissionObjectiveTypes.CaptureFlag, At("FlagPoint", points, HomeCell)));
 					mission.roundsLimit = 10;
 					break;
 				case 11:
 					list.Add(Objective(MissionObjectiveTypes.SaveAllBuildings));
 					break;
 				case 12:
-					list.Add(Objective(MissionObjectiveTypes.CaptureCube, Marker("CubePoint", points, HomeCell)));
+					list.Add(Objective(MissionObjectiveTypes.CaptureCube, At("CubePoint", points, HomeCell)));
 					mission.roundsLimit = 10;
 					break;
 				case 18:

@@ -1,7 +1,6 @@
 // The prefabs a battle uses, with what the Unity inspector would hold: PrefabsLibraryGO (unit prefabs per class, level
 // and faction, health bar, hit text, destination markers, AchivePrefab, Versions) and the windows, icons, bonuses and
 // effects the battle scene's components point at. Templates built once per Player.Reset.
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using melritec.unity;
@@ -20,46 +19,19 @@ namespace CosmoBattles.Host
 	{
 		public const int Levels = 3;
 
-		static Dictionary<string, GameObject> cache = new Dictionary<string, GameObject>();
-
-		// A template built once; again after Player.Reset destroyed it.
-		public static GameObject Cached(string key, Func<GameObject> build)
+		// A ParticleSystem on go lasting 'duration' seconds, its particles 'life'.
+		static GameObject Particles(GameObject go, float duration, float life)
 		{
-			GameObject go;
-			if (!cache.TryGetValue(key, out go) || go == null)
-				cache[key] = go = B.Prefab(build);
+			ParticleSystem ps = go.AddComponent<ParticleSystem>();
+			ps.duration = duration;
+			ps.startLifetime = life;
 			return go;
 		}
 
 		// An effect: a ParticleSystem that lasts 'duration' seconds.
 		public static GameObject Effect(string name, float duration = 1f)
 		{
-			return Cached(name, () =>
-			{
-				GameObject go = B.Obj(name);
-				ParticleSystem ps = go.AddComponent<ParticleSystem>();
-				ps.duration = duration;
-				ps.startLifetime = 0.5f;
-				return go;
-			});
-		}
-
-		static Animation Anim(GameObject go, params object[] clips)
-		{
-			Animation a = go.AddComponent<Animation>();
-			for (int i = 0; i < clips.Length; i += 2)
-				a.AddClip(B.Anim((string)clips[i], (float)clips[i + 1]), (string)clips[i]);
-			if (clips.Length > 0)
-				a.clip = a[(string)clips[0]].clip;
-			return a;
-		}
-
-		static MeshRenderer Mesh(string name, GameObject parent)
-		{
-			MeshRenderer r = B.Add<MeshRenderer>(name, parent);
-			r.gameObject.AddComponent<MeshFilter>();
-			r.sharedMaterial = B.Mat(name);
-			return r;
+			return B.Cached(name, () => Particles(B.Obj(name), duration, 0.5f));
 		}
 
 		// ---- units ----
@@ -89,7 +61,7 @@ namespace CosmoBattles.Host
 			GameObject next = level + 1 < Levels && type < UnitClassType.LaserTuret ? UnitPrefab(type, level + 1, faction) : null;
 			GameObject rocket = Rocket(type);
 			GameObject muzzle = Effect("Muzzle", 0.5f);
-			return Cached(name, () =>
+			return B.Cached(name, () =>
 			{
 				GameObject go = B.Obj(name);
 				go.tag = "Unit";
@@ -123,12 +95,12 @@ namespace CosmoBattles.Host
 				SkinnedMeshRenderer model = B.Add<SkinnedMeshRenderer>("Model", go);
 				model.sharedMaterial = B.Mat(name);
 				model.localBounds = new Bounds(new Vector3(0, 0.6f, 0), new Vector3(1.6f, 1.2f, 2f));
-				Mesh("shadow_plane", go);
+				B.Mesh("shadow_plane", go);
 				B.Obj("flag_pivot", go).transform.localPosition = new Vector3(0, 1.5f, -0.5f);
 				GameObject fire = B.Obj("FirePos", go);
 				fire.transform.localPosition = new Vector3(0, 1f, 0.9f);
 
-				Anim(go, "passive_idle", 2f, "move", 1f, "shoot", 1f, "hit", 0.8f, "active_idle", 2f, "got_powerup", 1f);
+				B.Anim(go, null, "passive_idle", 2f, "move", 1f, "shoot", 1f, "hit", 0.8f, "active_idle", 2f, "got_powerup", 1f);
 				UnitAnimationManager am = go.AddComponent<UnitAnimationManager>();
 				am.firePos = fire;
 				am.shootExp = muzzle;
@@ -178,24 +150,18 @@ namespace CosmoBattles.Host
 		static GameObject Rocket(UnitClassType type)
 		{
 			string name = type == UnitClassType.Arta ? "ArtRocket" : type == UnitClassType.Fighter ? "FighterShot" : "Shell";
-			return Cached(name, () =>
+			return B.Cached(name, () =>
 			{
 				GameObject go = B.Obj(name);
 				go.AddComponent<MeshRenderer>().sharedMaterial = B.Mat(name);
 				if (type == UnitClassType.Arta)
 				{
 					go.AddComponent<PathGenerator>();
-					Mesh("Body", go);
-					ParticleSystem ps = B.Add<ParticleSystem>("Blast", go);
-					ps.duration = 0.5f;
-					ps.startLifetime = 0.3f;
+					B.Mesh("Body", go);
+					Particles(B.Obj("Blast", go), 0.5f, 0.3f);
 				}
 				else if (type == UnitClassType.Fighter)
-				{
-					ParticleSystem ps = go.AddComponent<ParticleSystem>();
-					ps.duration = 0.5f;
-					ps.startLifetime = 0.3f;
-				}
+					Particles(go, 0.5f, 0.3f);
 				return go;
 			});
 		}
@@ -222,9 +188,6 @@ namespace CosmoBattles.Host
 
 		public static GameObject PrefabsLibrary()
 		{
-			GameObject library;
-			if (cache.TryGetValue("PrefabsLibraryGO", out library) && library != null)
-				return library;
 			Dictionary<UnitClassType, GameObject[]> own = new Dictionary<UnitClassType, GameObject[]>(), enemy = new Dictionary<UnitClassType, GameObject[]>();
 			foreach (UnitClassType t in playerTypes)
 			{
@@ -235,7 +198,7 @@ namespace CosmoBattles.Host
 				enemy[t] = Units(t, Faction.AI);
 			GameObject healthBar = HealthBar(), hitText = HitText(), achive = AchivePrefab(), versions = VersionsPrefab();
 			GameObject destination = Effect("fxDestination"), enemyDestination = Effect("fxEnemyDestination");
-			return Cached("PrefabsLibraryGO", () =>
+			return B.Cached("PrefabsLibraryGO", () =>
 			{
 				GameObject go = B.Obj("PrefabsLibraryGO");
 				PrefabsLibrary p = go.AddComponent<PrefabsLibrary>();
@@ -274,7 +237,7 @@ namespace CosmoBattles.Host
 		// The test version: TestVesrion on, 5 of the 20 missions open; nothing lifts it.
 		static GameObject VersionsPrefab()
 		{
-			return Cached("Versions", () =>
+			return B.Cached("Versions", () =>
 			{
 				GameObject go = B.Obj("Versions");
 				Versions v = go.AddComponent<Versions>();
@@ -287,7 +250,7 @@ namespace CosmoBattles.Host
 		// Health bar: child 0 the health left (full width 1.6), child 1 the part a shot would take off.
 		static GameObject HealthBar()
 		{
-			return Cached("HealthBar", () =>
+			return B.Cached("HealthBar", () =>
 			{
 				GameObject go = B.Obj("HealthBar");
 				go.AddComponent<HealthBarController>();
@@ -304,7 +267,7 @@ namespace CosmoBattles.Host
 		// Text popping up over an object: child 0 holds the label.
 		static GameObject HitText()
 		{
-			return Cached("HitAnimation", () =>
+			return B.Cached("HitAnimation", () =>
 			{
 				GameObject go = B.Obj("HitAnimation");
 				go.AddComponent<HitAnimationText>();
@@ -321,7 +284,7 @@ namespace CosmoBattles.Host
 		public static GameObject AchivePrefab()
 		{
 			GameObject window = AchiveWindow();
-			return Cached("AchivePrefab", () =>
+			return B.Cached("AchivePrefab", () =>
 			{
 				GameObject go = B.Obj("AchivePrefab");
 				Achivement a = go.AddComponent<Achivement>();
@@ -347,7 +310,7 @@ namespace CosmoBattles.Host
 		// The window that slides in when an achievement is reached (AchivementManager + AchiveAnimation).
 		static GameObject AchiveWindow()
 		{
-			return Cached("AchiveWindow", () =>
+			return B.Cached("AchiveWindow", () =>
 			{
 				GameObject go = B.Obj("AchiveWindow");
 				AchivementManager m = go.AddComponent<AchivementManager>();
@@ -361,8 +324,6 @@ namespace CosmoBattles.Host
 				m.c = Shader.Find("Unlit/Transparent Colored");
 				an.leftSide = B.Obj("LeftSide", panel);
 				an.blackIcon = B.Texture("BlackIcon", an.leftSide);
-				an.GrayScale = Shader.Find("Effect/Grayscale");
-				an.Transparent = m.c;
 				return go;
 			});
 		}
@@ -372,7 +333,7 @@ namespace CosmoBattles.Host
 		// The squad icon (UIController.UnitPrefab), see UnitView.
 		public static GameObject UnitIcon()
 		{
-			return Cached("UnitIcon", () =>
+			return B.Cached("UnitIcon", () =>
 			{
 				GameObject go = B.Obj("UnitIcon");
 				go.AddComponent<BoxCollider>();
@@ -387,20 +348,10 @@ namespace CosmoBattles.Host
 			});
 		}
 
-		public static GameObject Bullet()
-		{
-			return Cached("Bullet", () => B.Texture("Bullet", null).gameObject);
-		}
-
-		public static GameObject IconCell()
-		{
-			return Cached("IconCell", () => B.Texture("IconCell", null).gameObject);
-		}
-
 		// The "your turn" / "enemy turn" banner: its child holds EndTurnerController and the tween whose end removes it.
 		public static GameObject EndTurnBanner()
 		{
-			return Cached("EndTurn", () =>
+			return B.Cached("EndTurn", () =>
 			{
 				GameObject go = B.Obj("EndTurnBanner");
 				GameObject inner = B.Obj("Banner", go);
@@ -424,7 +375,7 @@ namespace CosmoBattles.Host
 
 		public static GameObject PauseScreen()
 		{
-			return Cached("PauseScreen", () =>
+			return B.Cached("PauseScreen", () =>
 			{
 				GameObject go = B.Obj("PauseScreen");
 				PauseScreen p = go.AddComponent<PauseScreen>();
@@ -440,15 +391,15 @@ namespace CosmoBattles.Host
 				p.money = B.Label("Money", go);
 				p.ParentPanel = B.Add<UIPanel>("Panel", go);
 				// The done/failed marks are prefabs of their own (clones of an inactive child would stay hidden).
-				p.status.Add(Cached("Done", () => B.Texture("Done", null).gameObject));
-				p.status.Add(Cached("Failed", () => B.Texture("Failed", null).gameObject));
+				p.status.Add(B.Picture("Done"));
+				p.status.Add(B.Picture("Failed"));
 				return go;
 			});
 		}
 
 		public static GameObject ResultScreen()
 		{
-			return Cached("ResultScreen", () =>
+			return B.Cached("ResultScreen", () =>
 			{
 				GameObject go = B.Obj("ResultScreen");
 				go.AddComponent<AudioSource>();
@@ -460,8 +411,8 @@ namespace CosmoBattles.Host
 				r.result = B.Add<UISprite>("Result", go);
 				r.tLabel = B.Label("Objective", go);
 				r.endReason = B.Label("EndReason", go);
-				r.complete = Cached("Complete", () => B.Texture("Complete", null).gameObject);
-				r.notComplete = Cached("NotComplete", () => B.Texture("NotComplete", null).gameObject);
+				r.complete = B.Picture("Complete");
+				r.notComplete = B.Picture("NotComplete");
 				r.stat = B.Label("Stat", go);
 				r.statV = B.Label("StatValue", go);
 				for (int i = 0; i < 3; i++)
@@ -480,7 +431,7 @@ namespace CosmoBattles.Host
 		// The unit info window (InputManager.info) with its parameter lines and the bonuses on sale.
 		public static GameObject UnitInfoScreen()
 		{
-			return Cached("UnitsInfoScreen", () =>
+			return B.Cached("UnitsInfoScreen", () =>
 			{
 				GameObject go = B.Obj("UnitsInfoScreen");
 				UnitsInfoScreen s = go.AddComponent<UnitsInfoScreen>();
@@ -502,7 +453,6 @@ namespace CosmoBattles.Host
 					UICellBonus c = b.gameObject.AddComponent<UICellBonus>();
 					c.BonusType = sale[i];
 					c.Cost = B.Label("Cost", b.gameObject);
-					c.MoneyIcon = B.Texture("MoneyIcon", b.gameObject);
 					s.BonusCells[i] = c;
 				}
 				s.CloseButton = B.Button("Close", go);
@@ -513,7 +463,7 @@ namespace CosmoBattles.Host
 		// The mission hints window (ToolTipsController.ToolTipWindowPrefab).
 		public static GameObject TipWindow()
 		{
-			return Cached("TipWindow", () =>
+			return B.Cached("TipWindow", () =>
 			{
 				GameObject go = B.Obj("TipWindow");
 				ToolTipWindow w = go.AddComponent<ToolTipWindow>();
@@ -535,12 +485,10 @@ namespace CosmoBattles.Host
 		// The tutorial's arrows over a cell: child 0 plays "arrow_idle".
 		public static GameObject Arrow(string name)
 		{
-			return Cached(name, () =>
+			return B.Cached(name, () =>
 			{
 				GameObject go = B.Obj(name);
-				GameObject arrow = B.Obj("Arrow", go);
-				Anim(arrow, "arrow_idle", 1f);
-				Mesh("ArrowMesh", arrow);
+				B.Anim(B.Obj("Arrow", go), "ArrowMesh", "arrow_idle", 1f);
 				return go;
 			});
 		}
@@ -548,14 +496,11 @@ namespace CosmoBattles.Host
 		// The puff a spawned unit rises from (FactionManager.UnitSpawnAnim).
 		public static GameObject SpawnAnim()
 		{
-			return Cached("UnitSpawnAnim", () =>
+			return B.Cached("UnitSpawnAnim", () =>
 			{
 				GameObject go = B.Obj("UnitSpawnAnim");
-				Anim(go, "pickup_001", 1f);
-				ParticleSystem ps = go.AddComponent<ParticleSystem>();
-				ps.duration = 1f;
-				ps.startLifetime = 0.5f;
-				return go;
+				B.Anim(go, null, "pickup_001", 1f);
+				return Particles(go, 1f, 0.5f);
 			});
 		}
 
@@ -566,12 +511,11 @@ namespace CosmoBattles.Host
 			for (int i = 0; i < list.Length; i++)
 			{
 				string name = "Bonus" + (BonusInfoType)i;
-				list[i] = Cached(name, () =>
+				list[i] = B.Cached(name, () =>
 				{
 					GameObject go = B.Obj(name);
 					go.AddComponent<Bonus>();
-					Anim(go, "Bonus_idle", 2f, "Pickup_pickup", 0.5f);
-					Mesh("Crate", go);
+					B.Anim(go, "Crate", "Bonus_idle", 2f, "Pickup_pickup", 0.5f);
 					return go;
 				});
 			}
@@ -585,7 +529,7 @@ namespace CosmoBattles.Host
 			for (int i = 0; i < list.Length; i++)
 			{
 				BonusInfoParam type = (BonusInfoParam)i;
-				list[i] = Cached("Icon" + type, () =>
+				list[i] = B.Cached("Icon" + type, () =>
 				{
 					UITexture t = B.Texture("Icon" + type, null);
 					t.gameObject.AddComponent<BonusInfo>().Type = type;
@@ -598,10 +542,10 @@ namespace CosmoBattles.Host
 		// The flag a carrier holds (FlagManager.PickedFlagPrefab).
 		public static GameObject PickedFlag()
 		{
-			return Cached("PickedFlag", () =>
+			return B.Cached("PickedFlag", () =>
 			{
 				GameObject go = B.Obj("PickedFlag");
-				Mesh("FlagMesh", go);
+				B.Mesh("FlagMesh", go);
 				return go;
 			});
 		}

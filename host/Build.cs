@@ -1,5 +1,6 @@
 // The start's construction helpers: plain objects, buttons, labels, prefabs and blank placeholder art.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using melritec.unity.NGUI.Use;
 using melritec.unity.NGUI.UI;
@@ -19,11 +20,6 @@ namespace CosmoBattles.Host
 				go.transform.localScale = Vector3.one;
 			}
 			return go;
-		}
-
-		public static T Add<T>(GameObject go) where T : Component
-		{
-			return go.AddComponent<T>();
 		}
 
 		// A new child object holding one component.
@@ -60,6 +56,35 @@ namespace CosmoBattles.Host
 			return t;
 		}
 
+		// The scene's main camera (tag MainCamera) at pos.
+		public static Camera MainCamera(string name, GameObject parent, Vector3 pos)
+		{
+			Camera cam = Add<Camera>(name, parent);
+			cam.gameObject.tag = "MainCamera";
+			cam.transform.position = pos;
+			return cam;
+		}
+
+		// A mesh child with its own material.
+		public static MeshRenderer Mesh(string name, GameObject parent)
+		{
+			MeshRenderer r = Add<MeshRenderer>(name, parent);
+			r.gameObject.AddComponent<MeshFilter>();
+			r.sharedMaterial = Mat(name);
+			return r;
+		}
+
+		// An Animation with its clips (name, length pairs; the first is the default) and, when named, a mesh child.
+		public static void Anim(GameObject go, string mesh, params object[] clips)
+		{
+			Animation a = go.AddComponent<Animation>();
+			for (int i = 0; i < clips.Length; i += 2)
+				a.AddClip(new AnimationClip((string)clips[i], (float)clips[i + 1]), (string)clips[i]);
+			a.clip = a[(string)clips[0]].clip;
+			if (mesh != null)
+				Mesh(mesh, go);
+		}
+
 		// A template built without its scripts waking (Player.BeginPrefab/EndPrefab).
 		public static GameObject Prefab(Func<GameObject> build)
 		{
@@ -67,6 +92,29 @@ namespace CosmoBattles.Host
 			GameObject root = build();
 			Player.EndPrefab(root);
 			return root;
+		}
+
+		static Dictionary<string, GameObject> cache = new Dictionary<string, GameObject>();
+
+		// A template built once; again after Player.Reset destroyed it.
+		public static GameObject Cached(string key, Func<GameObject> build)
+		{
+			GameObject go;
+			if (!cache.TryGetValue(key, out go) || go == null)
+				cache[key] = go = Prefab(build);
+			return go;
+		}
+
+		// A cached template: an object of that name with one component.
+		public static GameObject Cached<T>(string name) where T : Component
+		{
+			return Cached(name, () => Add<T>(name, null).gameObject);
+		}
+
+		// A cached template that is only a placeholder picture.
+		public static GameObject Picture(string name)
+		{
+			return Cached(name, () => Texture(name, null).gameObject);
 		}
 
 		// Blank placeholder art and sound, each with a name.
@@ -87,11 +135,6 @@ namespace CosmoBattles.Host
 		public static AudioClip Clip(string name, float length)
 		{
 			return new AudioClip(name, length);
-		}
-
-		public static AnimationClip Anim(string name, float length)
-		{
-			return new AnimationClip(name, length);
 		}
 	}
 }

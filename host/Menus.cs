@@ -15,17 +15,6 @@ namespace CosmoBattles.Host
 {
 	public static class Menus
 	{
-		static Dictionary<string, GameObject> cache = new Dictionary<string, GameObject>();
-
-		// A template built once; again after Player.Reset destroyed it.
-		static GameObject Cached(string key, Func<GameObject> build)
-		{
-			GameObject go;
-			if (!cache.TryGetValue(key, out go) || go == null)
-				cache[key] = go = B.Prefab(build);
-			return go;
-		}
-
 		static PrefabsLibrary Library
 		{
 			get { return BattlePrefabs.PrefabsLibrary().GetComponent<PrefabsLibrary>(); }
@@ -33,17 +22,12 @@ namespace CosmoBattles.Host
 
 		public static GameObject GameSettingsGO()
 		{
-			return Cached("GameSettingsGO", () =>
-			{
-				GameObject go = B.Obj("GameSettingsGO");
-				go.AddComponent<GameSettings>();
-				return go;
-			});
+			return B.Cached<GameSettings>("GameSettingsGO");
 		}
 
 		public static GameObject MusicPrefab()
 		{
-			return Cached("MusicPrefab", () =>
+			return B.Cached("MusicPrefab", () =>
 			{
 				GameObject go = B.Obj("MusicPrefab");
 				AudioSource a = go.AddComponent<AudioSource>();
@@ -56,12 +40,7 @@ namespace CosmoBattles.Host
 
 		public static GameObject LevelLoaderPrefab()
 		{
-			return Cached("LevelLoaderPrefab", () =>
-			{
-				GameObject go = B.Obj("LevelLoaderPrefab");
-				go.AddComponent<LevelLoader>();
-				return go;
-			});
+			return B.Cached<LevelLoader>("LevelLoaderPrefab");
 		}
 
 		// A slider with its thumb and foreground (checkbox textures and colliders are switched by OptionsWindows).
@@ -79,7 +58,7 @@ namespace CosmoBattles.Host
 		// The Options window (StartScene.settings).
 		public static GameObject OptionsWindow()
 		{
-			return Cached("OptionsWindow", () =>
+			return B.Cached("OptionsWindow", () =>
 			{
 				GameObject go = B.Obj("OptionsWindow");
 				go.AddComponent<AudioSource>().clip = B.Clip("Click", 0.2f);
@@ -158,7 +137,7 @@ namespace CosmoBattles.Host
 		// The hint window shown over the map for a locked mission (TutorialTextWindow).
 		public static GameObject ToolTipWindow()
 		{
-			return Cached("ToolTipWindow", () =>
+			return B.Cached("ToolTipWindow", () =>
 			{
 				GameObject go = B.Obj("ToolTipWindow");
 				TutorialTextWindow w = go.AddComponent<TutorialTextWindow>();
@@ -175,16 +154,12 @@ namespace CosmoBattles.Host
 		public static GameObject SelectMission()
 		{
 			GameObject settings = GameSettingsGO(), music = MusicPrefab(), library = BattlePrefabs.PrefabsLibrary(), tip = ToolTipWindow();
-			GameObject versionTip = Cached("VersionToolTip", () => B.Obj("VersionToolTip"));
-			GameObject starOn = Cached("StarOn", () => B.Texture("StarOn", null).gameObject);
-			GameObject starOff = Cached("StarOff", () => B.Texture("StarOff", null).gameObject);
+			GameObject versionTip = B.Cached("VersionToolTip", () => B.Obj("VersionToolTip"));
+			GameObject starOn = B.Picture("StarOn"), starOff = B.Picture("StarOff");
 			return B.Prefab(() =>
 			{
 				GameObject root = B.Obj("SelectMission");
-				GameObject cam = B.Obj("Camera", root);
-				cam.tag = "MainCamera";
-				cam.AddComponent<Camera>();
-				cam.transform.position = new Vector3(0, 0, -10);
+				B.MainCamera("Camera", root, new Vector3(0, 0, -10));
 				SelectMission_Demo s = root.AddComponent<SelectMission_Demo>();
 				s.settingsPrefab = settings;
 				s.prefabsLibraryPrefab = library;
@@ -203,7 +178,6 @@ namespace CosmoBattles.Host
 
 				// The map of missions, seen through the map camera; a tap on its "Borders" closes the mission panel.
 				s.mapCamera = B.Add<UIViewport>("MapCamera", s.parent);
-				s.mapCameraPosition = B.Obj("MapCameraPosition", s.parent);
 				GameObject borders = B.Obj("Borders", s.mapCamera.gameObject);
 				borders.AddComponent<BoxCollider>().size = new Vector3(20, 20, 1);
 				borders.transform.position = new Vector3(5, 5, 10);
@@ -227,7 +201,6 @@ namespace CosmoBattles.Host
 				}
 
 				s.leftMenu = B.Obj("LeftMenu", s.parent);
-				s.MissionChooseTitle = B.Texture("MissionChooseTitle", s.leftMenu);
 				s.allStars = B.Label("AllStars", s.leftMenu);
 				s.info = B.Button("Info", s.leftMenu);
 
@@ -255,12 +228,15 @@ namespace CosmoBattles.Host
 			});
 		}
 
-		static UITexture Place(string name)
+		// A placeholder picture taking taps; the unit icon also holds its ChooseUnitCell.
+		static UITexture Place(string name, bool cell = false)
 		{
-			return Cached(name, () =>
+			return B.Cached(cell ? "ChooseUnitCell" : name, () =>
 			{
 				UITexture t = B.Texture(name, null);
 				t.gameObject.AddComponent<BoxCollider>();
+				if (cell)
+					t.gameObject.AddComponent<ChooseUnitCell>();
 				return t.gameObject;
 			}).GetComponent<UITexture>();
 		}
@@ -268,7 +244,7 @@ namespace CosmoBattles.Host
 		// One line of the unit's parameters: its name and 8 boxes.
 		public static GameObject UnitInfoLine()
 		{
-			return Cached("UnitInfoLine", () =>
+			return B.Cached("UnitInfoLine", () =>
 			{
 				GameObject go = B.Obj("UnitInfoLine");
 				UnitInfoLine l = go.AddComponent<UnitInfoLine>();
@@ -291,23 +267,15 @@ namespace CosmoBattles.Host
 			GameObject settings = GameSettingsGO(), library = BattlePrefabs.PrefabsLibrary(), achive = Library.AchivePrefab;
 			UITexture slot = Place("Slot"), captainSlot = Place("CaptainSlot"), closedSlot = Place("ClosedSlot");
 			GameObject infoLine = UnitInfoLine();
-			GameObject test = Cached("TestAchivement", () => B.Obj("TestAchivement"));
-			GameObject icon = Cached("UnitIcon", () =>
-			{
-				UITexture t = B.Texture("UnitIcon", null);
-				t.gameObject.AddComponent<BoxCollider>();
-				t.gameObject.AddComponent<ChooseUnitCell>();
-				return t.gameObject;
-			});
+			GameObject test = B.Cached("TestAchivement", () => B.Obj("TestAchivement"));
+			GameObject icon = Place("UnitIcon", true).gameObject;
 			PrefabsLibrary lib = Library;
 			int levels = Math.Max(1, lib.scoutPrefabs.Length);
 			GameObject tip = ToolTipWindow();
 			return B.Prefab(() =>
 			{
 				GameObject root = B.Obj("ChooseUnitsScene");
-				Camera cam = B.Add<Camera>("Camera", root);
-				cam.gameObject.tag = "MainCamera";
-				cam.transform.position = new Vector3(0, 0, -10);
+				Camera cam = B.MainCamera("Camera", root, new Vector3(0, 0, -10));
 				ChooseUnits c = B.Add<ChooseUnits>("ChooseUnits", root);
 				c.cam = cam;
 				c.settingsPrefab = settings;
@@ -404,7 +372,6 @@ namespace CosmoBattles.Host
 				w.title = B.Add<UISprite>("Title", w.parent);
 				w.ProgressBarTexture = B.Tex("ProgressBarReached");
 				w.BodyReachTexture = B.Tex("BodyReached");
-				w.grayScaleShader = Shader.Find("Effect/Grayscale");
 				w.ColShader = Shader.Find("Unlit/Transparent Colored");
 				for (int i = 0; i < count; i++)
 				{
