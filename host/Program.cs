@@ -17,6 +17,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Text;
 using UnityEngine;
 using melritec.unity;
@@ -82,9 +84,32 @@ namespace CosmoBattles.Host
 		{
 			Register();
 			Player.Reset();
-			Utils.ObjectInstance.Clear();
+			FreshStatics();
 			Player.LoadSceneNow("StartScene");
 			Player.Frames(5);
+		}
+
+		// The statics of the game's classes (and NGUI's) as a new process has them: defaults, then the static initializers.
+		// The engine stand-in's (Player.Reset; PlayerPrefs keeps its file) and the start's own are left alone.
+		static void FreshStatics()
+		{
+			List<Type> types = new List<Type>();
+			foreach (Type t in typeof(Game).Assembly.GetTypes())
+				if (t.Namespace != "UnityEngine" && t.Namespace != typeof(Game).Namespace && !t.ContainsGenericParameters)
+				{
+					types.Add(t);
+					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (!f.IsLiteral && !f.IsInitOnly)
+							f.SetValue(null, null);
+				}
+			// Reflection only makes sure a static initializer ran once; a call in IL runs it again.
+			DynamicMethod init = new DynamicMethod("FreshStatics", null, Type.EmptyTypes, typeof(Game).Module, true);
+			ILGenerator il = init.GetILGenerator();
+			foreach (Type t in types)
+				if (t.TypeInitializer != null)
+					il.Emit(OpCodes.Call, t.TypeInitializer);
+			il.Emit(OpCodes.Ret);
+			init.Invoke(null, null);
 		}
 	}
 

@@ -1,47 +1,24 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using melritec.unity;
 using melritec.unity.cosmo;
 using melritec.unity.cosmo.achivements;
-using CosmoBattles.Host;
 using Xunit;
+using static CosmoBattles.Tests.Play;
 
 namespace CosmoBattles.Tests
 {
 	// Achievements in mission2, where the player's Fighter captain finishes off a weakened enemy.
 	public class AchievementTests
 	{
-		// Boots on a PlayerPrefs file holding these counters and waits for the player's turn in mission2.
-		static void StartBattle(params string[] counters)
-		{
-			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
-			PlayerPrefs.Reload();
-			foreach (string c in counters)
-				PlayerPrefs.SetInt(c.Split('=')[0], int.Parse(c.Split('=')[1]));
-			Game.Boot();
-			SceneManager.selfUnitsType = new[] { UnitClassType.Fighter, UnitClassType.MeleeTank };
-			Player.LoadSceneNow("mission2");
-			Player.Run(8f);
-		}
-
 		// The Fighter moves to (4,3) and shoots the enemy MeleeTank at (7,2), left with 1 health.
 		static void KillTheTank()
 		{
 			Unit tank = (Unit)MapManager.Instance.GetObjectByCellIndex(new Point(7, 2));
 			tank.TakeDamage(tank.CurHealth - 1);
 			Player.Run(3f);
-			Run("tap 4 3");
-			Player.Run(2f);
+			Tap(new Point(4, 3), 2f);
 			Run("tap 7 2");
-		}
-
-		static string Run(string command)
-		{
-			StringWriter output = new StringWriter();
-			Commands.Execute(command, output);
-			return output.ToString();
 		}
 
 		// Runs frames for that long and returns the banners seen, in order.
@@ -58,7 +35,8 @@ namespace CosmoBattles.Tests
 		[Fact]
 		public void FirstKillPopsPrivateOnceAndTheScreenListsItOpened()
 		{
-			StartBattle();
+			FreshStart();
+			LoadBattle(2);
 			KillTheTank();
 			Player.Run(3f);
 			Assert.Contains("AchiveName: Private", Run("show"));
@@ -89,7 +67,8 @@ namespace CosmoBattles.Tests
 		{
 			// The other enemies fall first; the winning kill is the 10th by a fighter and by the captain, and brings
 			// the money earned to 10000.
-			StartBattle("killedUnits=1", "m_killedUnitsWithFighter=9", "m_killedUnitsWithCaptain=9", "m_g=9800");
+			FreshStart("killedUnits=1", "m_killedUnitsWithFighter=9", "m_killedUnitsWithCaptain=9", "m_g=9800");
+			LoadBattle(2);
 			foreach (Unit u in SceneManager.Instance.factions[1].Units.ToArray())
 				if (u.MapPosition != new Point(7, 2))
 					u.TakeDamage(1000);
@@ -108,15 +87,14 @@ namespace CosmoBattles.Tests
 		[Fact]
 		public void ABuildingDestroyedByTheSquadCounts()
 		{
-			StartBattle();
+			FreshStart();
+			LoadBattle(2);
 			Building plant = (Building)SceneManager.Instance.factions[1].Buildings[0];
 			for (int i = 5; i < plant.CurHealth; i += 5)
 				plant.TakeDamage(5, 0f);
 			Player.Run(3f);
-			Run("tap 5 5");
-			Player.Run(2f);
-			Run("tap " + plant.MapPosition.X + " " + plant.MapPosition.Y);
-			Player.Run(5f);
+			Tap(new Point(5, 5), 2f);
+			Tap(plant.MapPosition, 5f);
 			Assert.True(plant.IsDead);
 			Assert.Equal(1, PlayerPrefs.GetInt("m_building"));
 		}

@@ -1,11 +1,9 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using melritec.unity;
 using melritec.unity.cosmo;
-using CosmoBattles.Host;
 using Xunit;
+using static CosmoBattles.Tests.Play;
 
 namespace CosmoBattles.Tests
 {
@@ -18,21 +16,11 @@ namespace CosmoBattles.Tests
 		// Boots on a fresh PlayerPrefs file, loads mission2 with the chosen squad and waits for the player's turn.
 		static Unit StartBattle()
 		{
-			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
-			PlayerPrefs.Reload();
-			Game.Boot();
-			SceneManager.selfUnitsType = new[] { UnitClassType.Fighter, UnitClassType.MeleeTank };
-			Player.LoadSceneNow("mission2");
-			Player.Run(8f);
+			FreshStart();
+			Unit captain = LoadBattle(2);
 			Assert.True(InputManager.Instance.EnableMovingInput);
-			Unit captain = SceneManager.Instance.factions[0].Units[0];
 			Assert.Equal(UnitClassType.Fighter, captain.unitType);
 			return captain;
-		}
-
-		static void Run(string command)
-		{
-			Commands.Execute(command, new StringWriter());
 		}
 
 		static Unit EnemyAt(int x, int y)

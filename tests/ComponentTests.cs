@@ -1,10 +1,8 @@
 using System;
-using System.IO;
 using UnityEngine;
-using melritec.unity;
 using melritec.unity.cosmo;
-using CosmoBattles.Host;
 using Xunit;
+using static CosmoBattles.Tests.Play;
 
 namespace CosmoBattles.Tests
 {
@@ -13,18 +11,11 @@ namespace CosmoBattles.Tests
 	{
 		static void Battle()
 		{
-			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
-			PlayerPrefs.Reload();
-			Game.Boot();
+			FreshStart();
 			SceneManager.selfUnitsType = new[] { UnitClassType.Fighter, UnitClassType.MeleeTank };
 			LevelLoader.Instance.LoadLevel("mission2");
 			Player.Run(8f);
 			Assert.Equal("mission2", Application.loadedLevelName);
-		}
-
-		static void Run(string command)
-		{
-			Commands.Execute(command, new StringWriter());
 		}
 
 		static void AssertOne(Type type)

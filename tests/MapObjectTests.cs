@@ -1,10 +1,9 @@
-using System;
-using System.IO;
 using UnityEngine;
 using melritec.unity;
 using melritec.unity.cosmo;
 using CosmoBattles.Host;
 using Xunit;
+using static CosmoBattles.Tests.Play;
 
 namespace CosmoBattles.Tests
 {
@@ -13,36 +12,10 @@ namespace CosmoBattles.Tests
 	{
 		static Unit StartBattle(int n)
 		{
-			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
-			PlayerPrefs.Reload();
 			// runs repeat from here whatever ran before (where the bonus lands, what it hides)
 			UnityEngine.Random.seed = 12345;
-			Game.Boot();
-			SceneManager.selfUnitsType = new[] { UnitClassType.Airplane, UnitClassType.MeleeTank, UnitClassType.RangeTank, UnitClassType.Fighter, UnitClassType.Support };
-			Player.LoadSceneNow("mission" + n);
-			Player.Run(8f);
-			return SceneManager.Instance.factions[0].Units[0];
-		}
-
-		static void Run(string command)
-		{
-			Commands.Execute(command, new StringWriter());
-			Player.Run(4f);
-		}
-
-		static void Tap(Point p)
-		{
-			Run("tap " + p.X + " " + p.Y);
-		}
-
-		// End Turn, then the enemy's turn until the player's next one.
-		static void NextRound()
-		{
-			int round = SceneManager.Instance.RoundId;
-			Run("click EndTurn");
-			for (int i = 0; i < 60 && !(SceneManager.Instance.RoundId > round && InputManager.Instance.EnableMovingInput); i++)
-				Player.Run(1f);
-			Player.Run(2f);
+			FreshStart();
+			return LoadBattle(n, UnitClassType.Airplane, UnitClassType.MeleeTank, UnitClassType.RangeTank, UnitClassType.Fighter, UnitClassType.Support);
 		}
 
 		static T Find<T>(string name) where T : Component
@@ -64,11 +37,11 @@ namespace CosmoBattles.Tests
 			Assert.True(bonus == null);
 			Assert.Equal(bonus.HideBonus, scout.GetComponentInChildren<BonusInfo>().Type);
 
-			NextRound();
+			EndTurn();
 			Tap(new Point(0, 0));
-			NextRound();
+			EndTurn();
 			Assert.Empty(BonusManager.BonusObjects);
-			NextRound();
+			EndTurn();
 			Assert.Single(BonusManager.BonusObjects);
 			Assert.Equal(MiscType.Bonus, MapManager.Instance.GetMiscType(BonusManager.BonusObjects[0].MapPosition));
 		}
@@ -107,7 +80,7 @@ namespace CosmoBattles.Tests
 			Assert.Same(scout, FlagManager.Instance.UnitWhoPicked);
 			Assert.True(capture.effectMarkers[0].activeSelf);
 
-			NextRound();
+			EndTurn();
 			Tap(Battle.HomeCell);
 			Assert.Equal(MissionObjectiveStatus.Succeeded, capture.status);
 		}
@@ -122,7 +95,7 @@ namespace CosmoBattles.Tests
 			Tap(new Point(6, 0));
 			Tap(Battle.StationCell);
 			Assert.True(station.CurHealth < station.health);
-			NextRound();
+			EndTurn();
 			Tap(Battle.StationCell);
 			Player.Run(3f);
 

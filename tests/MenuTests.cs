@@ -1,11 +1,10 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using melritec.unity.cosmo;
 using melritec.unity.cosmo.chooseUnitsScene;
 using CosmoBattles.Host;
 using Xunit;
+using static CosmoBattles.Tests.Play;
 
 namespace CosmoBattles.Tests
 {
@@ -15,20 +14,13 @@ namespace CosmoBattles.Tests
 		// Boots on a fresh PlayerPrefs file with these stars won in missions 1, 2, ... and loads SelectMission.
 		static SelectMission_Demo MissionMap(params int[] stars)
 		{
-			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
-			PlayerPrefs.Reload();
-			Game.Boot();
+			FreshStart();
 			for (int i = 0; i < stars.Length; i++)
 				if (stars[i] > 0)
 					GameSettings.Instance.SetMissionState("mission" + (i + 1), (MissionState)stars[i]);
 			Player.LoadSceneNow("SelectMission");
 			Player.Frames(3);
 			return SelectMission_Demo.Instance;
-		}
-
-		static void Run(string command)
-		{
-			Commands.Execute(command, new StringWriter());
 		}
 
 		// A mission opens when at most one past the last won one and its stars are there; the test version keeps

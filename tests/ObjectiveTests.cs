@@ -1,11 +1,10 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using melritec.unity;
 using melritec.unity.cosmo;
-using CosmoBattles.Host;
 using Xunit;
+using static CosmoBattles.Tests.Play;
 
 namespace CosmoBattles.Tests
 {
@@ -13,31 +12,6 @@ namespace CosmoBattles.Tests
 	// Fighter, artillery and support unit; the player's Outpost, the enemy PowerPlant), and what a win records.
 	public class ObjectiveTests
 	{
-		// A fresh PlayerPrefs file with these mission states, SelectMission once (it rebuilds the last won mission),
-		// then mission n on that difficulty, until the player's turn.
-		internal static void StartBattle(int n, MissionDifficulty difficulty, params MissionState[] states)
-		{
-			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
-			PlayerPrefs.Reload();
-			Game.Boot();
-			for (int m = 0; m < states.Length; m++)
-				GameSettings.Instance.SetMissionState("mission" + (m + 1), states[m]);
-			Run("click Play");
-			MissionsInfo.CurMissionIndex = n - 1;
-			MissionsInfo.CurMissionDifficulty = difficulty;
-			SceneManager.selfUnitsType = new[] { UnitClassType.Fighter, UnitClassType.MeleeTank };
-			Player.LoadSceneNow("mission" + n);
-			Player.Run(8f);
-			Assert.True(InputManager.Instance.EnableMovingInput);
-		}
-
-		internal static string Run(string command)
-		{
-			StringWriter output = new StringWriter();
-			Commands.Execute(command, output);
-			return output.ToString();
-		}
-
 		static MissionObjective Objective(MissionObjectiveTypes type, Unit[] units = null, BaseObject[] points = null, BaseObject[] buildings = null)
 		{
 			MissionObjective o = new MissionObjective();
@@ -51,7 +25,7 @@ namespace CosmoBattles.Tests
 		[Fact]
 		public void ObjectiveRulesDecideWinAndLossForEachFamily()
 		{
-			StartBattle(2, MissionDifficulty.Easy, MissionState.OneStar);
+			StartMission(2, MissionDifficulty.Easy, MissionState.OneStar);
 			Mission m = Mission.Instance;
 			FactionManager user = SceneManager.Instance.factions[0], ai = SceneManager.Instance.factions[1];
 			Unit captain = user.Units[0], tank = user.Units[1], enemyTank = ai.Units.First(u => u.unitType == UnitClassType.MeleeTank);
@@ -122,7 +96,7 @@ namespace CosmoBattles.Tests
 		public void AWinKeepsTheBestStarsPaysAndNextGoesToTheFollowingMission()
 		{
 			// Missions 1-3 won; mission 2 replayed on Hard: three stars instead of one, no first-win bonus.
-			StartBattle(2, MissionDifficulty.Hard, MissionState.ThreeStar, MissionState.OneStar, MissionState.OneStar);
+			StartMission(2, MissionDifficulty.Hard, MissionState.ThreeStar, MissionState.OneStar, MissionState.OneStar);
 			SceneManager.Instance.factions[1].Units.ForEach(u => u.TakeDamage(1000));
 			Player.Run(1f);
 			int money = GameSettings.Instance.Money;

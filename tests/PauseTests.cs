@@ -1,9 +1,8 @@
 using System.Linq;
 using UnityEngine;
-using melritec.unity;
 using melritec.unity.cosmo;
 using Xunit;
-using static CosmoBattles.Tests.ObjectiveTests;
+using static CosmoBattles.Tests.Play;
 
 namespace CosmoBattles.Tests
 {
@@ -18,11 +17,8 @@ namespace CosmoBattles.Tests
 		[Fact]
 		public void PauseThenContinueLeavesTheBattleAndRestartGivesRoundOne()
 		{
-			StartBattle(2, MissionDifficulty.Easy, MissionState.OneStar);
-			Run("click EndTurn");
-			for (int i = 0; i < 60 && !(SceneManager.Instance.RoundId == 2 && InputManager.Instance.EnableMovingInput); i++)
-				Player.Run(1f);
-			Player.Run(2f);
+			StartMission(2, MissionDifficulty.Easy, MissionState.OneStar);
+			EndTurn();
 			Assert.True(GameSettings.Instance.IsSavedGameState);
 			string before = State();
 

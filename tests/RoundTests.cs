@@ -1,32 +1,15 @@
 using System;
-using System.IO;
-using System.Linq;
 using UnityEngine;
 using melritec.unity;
 using melritec.unity.cosmo;
-using CosmoBattles.Host;
 using Xunit;
+using static CosmoBattles.Tests.Play;
 
 namespace CosmoBattles.Tests
 {
 	// Ranges by unit type and the AI's choices, in mission2 as the start builds it (see BattleTests).
 	public class RoundTests
 	{
-		static void StartBattle()
-		{
-			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
-			PlayerPrefs.Reload();
-			Game.Boot();
-			SceneManager.selfUnitsType = new[] { UnitClassType.Fighter, UnitClassType.MeleeTank };
-			Player.LoadSceneNow("mission2");
-			Player.Run(8f);
-		}
-
-		static void Run(string command)
-		{
-			Commands.Execute(command, new StringWriter());
-		}
-
 		static bool Shown(HexType a, HexType b, int x, int y)
 		{
 			HexGridController grid = GameObject.Find("Ground").GetComponent<HexGridController>();
@@ -38,7 +21,8 @@ namespace CosmoBattles.Tests
 		[Fact]
 		public void MoveAndShootCellsFollowTheUnitType()
 		{
-			StartBattle();
+			FreshStart();
+			LoadBattle(2);
 			var table = new[]
 			{
 				// command, cell, can move there, can shoot there
@@ -62,12 +46,12 @@ namespace CosmoBattles.Tests
 		[Fact]
 		public void EnemyWalksToTheNearestAndShootsIt()
 		{
-			StartBattle();
+			FreshStart();
+			LoadBattle(2);
 			Unit fighter = SceneManager.Instance.factions[0].Units[0], ours = SceneManager.Instance.factions[0].Units[1];
 			Unit tank = (Unit)MapManager.Instance.GetObjectByCellIndex(new Point(7, 2));
 			Run("tap 1 4");
-			Run("tap 3 4");
-			Player.Run(2f);
+			Tap(new Point(3, 4), 2f);
 			int health = ours.CurHealth;
 			Run("click EndTurn");
 			for (int i = 0; i < 900 && ours.CurHealth == health; i++)

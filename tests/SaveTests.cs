@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -7,6 +5,7 @@ using melritec.unity;
 using melritec.unity.cosmo;
 using CosmoBattles.Host;
 using Xunit;
+using static CosmoBattles.Tests.Play;
 
 namespace CosmoBattles.Tests
 {
@@ -17,21 +16,10 @@ namespace CosmoBattles.Tests
 		// Boots on a fresh PlayerPrefs file where mission1 is won and starts mission2 as the select screen would.
 		static void StartBattle()
 		{
-			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
-			PlayerPrefs.Reload();
-			Game.Boot();
+			FreshStart();
 			GameSettings.Instance.SetMissionState("mission1", MissionState.OneStar);
 			MissionsInfo.CurMissionIndex = 1;
-			SceneManager.selfUnitsType = new[] { UnitClassType.Airplane, UnitClassType.MeleeTank };
-			Player.LoadSceneNow("mission2");
-			Player.Run(8f);
-		}
-
-		static string Run(string command)
-		{
-			StringWriter w = new StringWriter();
-			Commands.Execute(command, w);
-			return w.ToString();
+			LoadBattle(2, UnitClassType.Airplane, UnitClassType.MeleeTank);
 		}
 
 		// The battle part of the printed screen: round, turn, every unit and building with cell, health and ammo
@@ -60,12 +48,8 @@ namespace CosmoBattles.Tests
 		public void ContinueAfterARestartBringsBackRoundTwoAndALossDeletesTheSave()
 		{
 			StartBattle();
-			Run("tap 3 2");
-			Player.Run(3f);
-			Run("click EndTurn");
-			for (int i = 0; i < 60 && !(SceneManager.Instance.RoundId == 2 && InputManager.Instance.EnableMovingInput); i++)
-				Player.Run(1f);
-			Player.Run(2f);
+			Tap(new Point(3, 2), 3f);
+			EndTurn();
 			string before = Field();
 			Assert.StartsWith("round 2, your turn", before);
 

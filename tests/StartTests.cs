@@ -1,29 +1,14 @@
-using System;
-using System.IO;
 using UnityEngine;
 using melritec.unity.cosmo;
 using CosmoBattles.Host;
 using Xunit;
+using static CosmoBattles.Tests.Play;
 
 namespace CosmoBattles.Tests
 {
 	// The start as a player meets it: a fresh PlayerPrefs file, Game.Boot() (StartScene), then typed commands.
 	public class StartTests
 	{
-		static void FreshStart()
-		{
-			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
-			PlayerPrefs.Reload();
-			Game.Boot();
-		}
-
-		static string Run(string command)
-		{
-			StringWriter output = new StringWriter();
-			Commands.Execute(command, output);
-			return output.ToString();
-		}
-
 		[Fact]
 		public void MainMenuShowsItsButtonsAndPlayLoadsSelectMission()
 		{

@@ -1,40 +1,22 @@
-using System;
-using System.IO;
 using UnityEngine;
 using melritec.unity;
 using melritec.unity.cosmo;
 using CosmoBattles.Host;
 using Xunit;
+using static CosmoBattles.Tests.Play;
 
 namespace CosmoBattles.Tests
 {
 	// The mission tutorial (mission1 on Normal), the menus' GUI tutorial and the battle hints, as the start builds them.
 	public class TutorialTests
 	{
-		static void FreshStart()
-		{
-			Environment.SetEnvironmentVariable("COSMOBATTLES_PREFS", Path.GetTempFileName());
-			PlayerPrefs.Reload();
-			Game.Boot();
-		}
-
-		static string Run(string command)
-		{
-			StringWriter output = new StringWriter();
-			Commands.Execute(command, output);
-			return output.ToString();
-		}
-
 		[Fact]
 		public void MissionTutorialAdvancesOnTheAwaitedActionAndEnds()
 		{
 			FreshStart();
 			MissionsInfo.CurMissionIndex = 0;
 			MissionsInfo.CurMissionDifficulty = MissionDifficulty.Normal;
-			SceneManager.selfUnitsType = new[] { UnitClassType.Airplane };
-			Player.LoadSceneNow("mission1");
-			Player.Run(8f);
-			Unit scout = SceneManager.Instance.factions[0].Units[0];
+			Unit scout = LoadBattle(1, UnitClassType.Airplane);
 			Assert.Contains("Tap one of your units", Run("show"));
 			Assert.True(GameObject.Find("MoveArrow(Clone)") == null);
 			Run("click OK");
@@ -109,9 +91,7 @@ namespace CosmoBattles.Tests
 		public void HintWindowPagesThroughTheMissionHintsAndCloses()
 		{
 			FreshStart();
-			SceneManager.selfUnitsType = new[] { UnitClassType.Airplane };
-			Player.LoadSceneNow("mission2");
-			Player.Run(8f);
+			LoadBattle(2);
 			Run("click ToolTip");
 			Assert.Contains("TipCount: 1/7", Run("show"));
 			Assert.Equal(1, PlayerPrefs.GetInt("TT2"));
