@@ -114,12 +114,9 @@ namespace UnityEngine
 		static Vector3 Turn(Vector3 a, Vector3 b, float radians)
 		{
 			Vector3 axis = Cross(a, b);
-			if (axis.magnitude < 1e-6f)
-			{
-				axis = Cross(a, Vector3.up);
-				if (axis.magnitude < 1e-6f)
-					axis = Cross(a, Vector3.right);
-			}
+			// (Nearly) opposite or equal directions: Unity's orthonormal axis, the y axis for a horizontal vector (turns stay level).
+			if (axis.magnitude < 1e-6f || Dot(a, b) < -0.99999f)
+				axis = System.Math.Abs(a.z) > 0.7071f ? new Vector3(0, -a.z, a.y) : new Vector3(-a.y, a.x, 0);
 			return Quaternion.AngleAxis(radians * Mathf.Rad2Deg, axis) * a;
 		}
 
