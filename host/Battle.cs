@@ -227,6 +227,9 @@ namespace CosmoBattles.Host
 				{
 					GameObject support = (GameObject)UnityEngine.Object.Instantiate(enemySupport, CellPos(SupportCell), Quaternion.identity);
 					support.name = "EnemySupport";
+					// the station's force field guards it until the station is down
+					support.GetComponent<Unit>().forceField = true;
+					support.GetComponent<Unit>().goEnergyStations = new[] { station };
 					support.transform.parent = root.transform;
 				}
 

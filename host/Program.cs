@@ -397,7 +397,7 @@ namespace CosmoBattles.Host
 		static string Carries(Unit u)
 		{
 			BonusInfo icon = u.GetComponentInChildren<BonusInfo>();
-			return (icon != null ? " bonus " + icon.Type : "") + (u.CaptureFlag != null ? " with flag" : "");
+			return (icon != null ? " bonus " + icon.Type : "") + (u.CaptureFlag != null ? " with flag" : "") + (u.LockUnit ? " force field" : "");
 		}
 	}
 }

@@ -145,6 +145,7 @@ namespace melritec.unity.cosmo
         protected override void Update() 
         {
             base.Update();
+            if (LockUnit && unitEnergyStations != null && unitEnergyStations.TrueForAll(b => b.IsDead)) LockUnit = false; // its stations are down
 
             // if the rocket exist - it will fly
             if (shooted != null)

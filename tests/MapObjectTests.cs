@@ -90,6 +90,8 @@ namespace CosmoBattles.Tests
 		{
 			StartBattle(2);
 			Building station = Find<Building>("EnergyStation");
+			Unit guarded = Find<Unit>("EnemySupport");
+			Assert.True(guarded.LockUnit);
 			Point shielded = new Point(8, 0);
 			Assert.True(MapManager.Instance.CheckObstacle(shielded));
 			Tap(new Point(6, 0));
@@ -104,6 +106,7 @@ namespace CosmoBattles.Tests
 			Assert.False(MapManager.Instance.CheckObstacle(shielded));
 			Assert.False(station.GetComponent<EnergyStation>().shield[0].activeSelf);
 			Assert.Equal(1, StatisticsManager.FactionData[(int)Faction.AI].BuildingsLost);
+			Assert.False(guarded.LockUnit);
 		}
 	}
 }
