@@ -124,6 +124,7 @@ namespace melritec.unity.cosmo
 		private void OnBonusClick(UICellBonus cell)
 		{
 			unit.BuyBonus(cell.BonusType, bonusCost);
+			UIInfoBar.Instance.RefreshMoney();
 			OnCloseClick();
 		}
 
