@@ -201,6 +201,7 @@ namespace CosmoBattles.Host
 				mission.description = "mission" + n + "Desc";
 				mission.ResultScreenPrefab = result;
 				mission.basicBonusCost = 100;
+				mission.winMoney = new int[] { 100 * n, 150 * n, 200 * n }; // as SelectMission's reward says
 				mission.CutMoveRadius = 1;
 				mission.ToolTips = new[] { Tip("TipBackShoot"), Tip("TipAmmo"), Tip("TipRepair"), Tip("TipBonus"), Tip("TipTeleport"), Tip("TipButton"), Tip("TipFlag") };
 				GameObject points = B.Obj("Points", root);
