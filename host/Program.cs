@@ -9,7 +9,8 @@
 //   tap <i> <j>          taps map cell (i,j) through the main camera, as a finger: down one frame, up the next
 //   tap <name>           taps the object of that name the same way
 //   press <i> <j>        holds a finger on map cell (i,j) for the game's long-press time (enemy info)
-//   drag <from> <to>     puts a finger on the first object, moves it onto the second and lifts it (choose units; Tile_i_j pans the map)
+//   drag <from> <to> [n] puts a finger on the first object, moves it onto the second (the n-th of that name) and lifts it
+//                        (choose units; Tile_i_j pans the map)
 //   pinch <pixels>       two fingers move apart by that many pixels (zoom in), or together when negative (zoom out)
 //   key <key>            presses a key for one frame, e.g. key escape (Android's Back)
 //   wait <seconds>       lets that much game time pass
@@ -171,7 +172,7 @@ namespace CosmoBattles.Host
 						Gesture(p.Value, p.Value, w[0] == "press" ? InputManager.Instance.timeToSelectEnemy + 0.2f : 0f, 0f);
 					return true;
 				case "drag":
-					Vector3? from = w.Length == 3 ? At(w[1]) : null, to = w.Length == 3 ? At(w[2]) : null;
+					Vector3? from = w.Length >= 3 ? At(w[1]) : null, to = w.Length >= 3 ? At(w[2], w.Length > 3 ? int.Parse(w[3]) : 1) : null;
 					if (from == null || to == null)
 						output.WriteLine("nothing to " + line);
 					else
@@ -198,7 +199,7 @@ namespace CosmoBattles.Host
 					Player.Run(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture));
 					return true;
 				default:
-					output.WriteLine("commands: show, click <name> [n], slide <name> <0..1>, tap <i> <j>, tap <name>, press <i> <j>, drag <from> <to>, pinch <pixels>, key <key>, wait <seconds>, quit");
+					output.WriteLine("commands: show, click <name> [n], slide <name> <0..1>, tap <i> <j>, tap <name>, press <i> <j>, drag <from> <to> [n], pinch <pixels>, key <key>, wait <seconds>, quit");
 					return true;
 			}
 		}
@@ -250,9 +251,9 @@ namespace CosmoBattles.Host
 		}
 
 		// Screen point of the active object of that name (the middle of its collider if it has one).
-		static Vector3? At(string name)
+		static Vector3? At(string name, int n = 1)
 		{
-			GameObject go = Find(name);
+			GameObject go = Find(name, n);
 			if (go == null || Camera.main == null)
 				return null;
 			Vector3 pos = go.collider != null ? go.collider.bounds.center : go.transform.position;
@@ -264,10 +265,11 @@ namespace CosmoBattles.Host
 			return go.name == name || go.name == name + "(Clone)";
 		}
 
-		static GameObject Find(string name)
+		// The n-th (from 1) active object of that name.
+		static GameObject Find(string name, int n = 1)
 		{
 			foreach (Transform t in UnityEngine.Object.FindObjectsOfType(typeof(Transform)))
-				if (t.gameObject.activeInHierarchy && Named(t.gameObject, name))
+				if (t.gameObject.activeInHierarchy && Named(t.gameObject, name) && --n == 0)
 					return t.gameObject;
 			return null;
 		}
