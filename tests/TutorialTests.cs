@@ -7,16 +7,22 @@ using static CosmoBattles.Tests.Play;
 
 namespace CosmoBattles.Tests
 {
-	// The mission tutorial (mission1 on Normal), the menus' GUI tutorial and the battle hints, as the start builds them.
+	// The mission tutorial (mission1 on its first level), the menus' GUI tutorial and the battle hints, as the start builds them.
 	public class TutorialTests
 	{
 		[Fact]
 		public void MissionTutorialAdvancesOnTheAwaitedActionAndEnds()
 		{
+			// A new player's first battle: mission 1 on the first level, the squad screen's tips closed.
 			FreshStart();
-			MissionsInfo.CurMissionIndex = 0;
-			MissionsInfo.CurMissionDifficulty = MissionDifficulty.Normal;
-			Unit scout = LoadBattle(1, UnitClassType.Airplane);
+			ToChooseUnits();
+			Run("click OK");
+			Run("click Add");
+			Run("click OK");
+			Run("click Play");
+			Player.Run(8f);
+			Unit scout = SceneManager.Instance.factions[0].Units[0];
+			Assert.Equal(UnitClassType.Airplane, scout.unitType);
 			Assert.Contains("Tap one of your units", Run("show"));
 			Assert.True(GameObject.Find("MoveArrow(Clone)") == null);
 			Run("click OK");

@@ -38,7 +38,7 @@ public class Tutorial : MonoBehaviour
         }
         Instance = this;
 
-        if (MissionsInfo.CurMissionDifficulty != MissionDifficulty.Normal)
+        if (MissionsInfo.CurMissionDifficulty != MissionDifficulty.Easy)
         {
             m_EventIndex = 100; //выйти из циклов проверки
             return;
