@@ -2,7 +2,7 @@
 // from standard input and runs frames in between. PlayerPrefs live in the file named by COSMOBATTLES_PREFS.
 //
 // Commands:
-//   show                 the screen: scene, active labels (object: text), active buttons, sliders, the menu music; in a battle the round,
+//   show                 the screen: scene, active labels (object: text), active buttons, sliders, the Options check boxes, the menu music; in a battle the round,
 //                        whose turn it is, every unit and building (faction, type, cell, health, ammo, bonus, flag, shield), bonuses and active tiles
 //   click <name> [n]     clicks the active button of that object name (the n-th of that name, from 1), then 1 s passes
 //   slide <name> <0..1>  moves the slider of that object name to that value
@@ -326,6 +326,10 @@ namespace CosmoBattles.Host
 					if (a.isPlaying)
 						sb.AppendLine("sound: " + a.clip.name);
 			}
+			// The Options window's check boxes: the texture each shows.
+			if (OptionsWindows.Instance != null)
+				foreach (UITexture t in new[] { OptionsWindows.Instance.musicCheckbox, OptionsWindows.Instance.soundCheckbox, OptionsWindows.Instance.box })
+					sb.AppendLine("check box " + t.name + ": " + t.mainTexture.name);
 			// The pause or result window's pictures: its title, the stars and the objectives' marks that show.
 			MonoBehaviour w = ResultScreen.Instance != null ? (MonoBehaviour)ResultScreen.Instance : PauseScreen.Instance;
 			if (w != null && w.gameObject.activeInHierarchy)

@@ -1,4 +1,5 @@
 using UnityEngine;
+using melritec.unity;
 using melritec.unity.cosmo;
 using CosmoBattles.Host;
 using Xunit;
@@ -45,6 +46,40 @@ namespace CosmoBattles.Tests
 			Game.Boot();
 			Assert.Equal(0.3f, GameSettings.soundVolume, 3);
 			Assert.Equal((int)LocalizationManager.Languages.russian, LocalizationManager.CurrentLanguage);
+		}
+
+		// The phone vibrates when the box is turned on, and on a hit on the player's unit only while the box is on
+		// (a new Options window shows the box off: a second click turns it off).
+		[Fact]
+		public void VibrationBoxVibratesOnHitsOnlyWhileOn()
+		{
+			FreshStart();
+			foreach (int clicks in new[] { 1, 2 })
+			{
+				Player.LoadSceneNow("StartScene");
+				Player.Run(1f);
+				Run("click Settings");
+				int before = Handheld.vibrations;
+				for (int i = 0; i < clicks; i++)
+					Run("click Vibration");
+				Assert.Contains("check box Vibration: Vibration" + (clicks == 1 ? "On" : "Off"), Run("show"));
+				Assert.Equal(before + 1, Handheld.vibrations);
+				Run("click Close");
+				LoadBattle(2);
+				before = Handheld.vibrations;
+				int health = SquadHealth();
+				EndTurn();
+				Assert.True(SquadHealth() < health);
+				Assert.Equal(clicks == 1, Handheld.vibrations > before);
+			}
+		}
+
+		static int SquadHealth()
+		{
+			int sum = 0;
+			foreach (Unit u in SceneManager.Instance.factions[0].Units)
+				sum += u.CurHealth;
+			return sum;
 		}
 	}
 }
