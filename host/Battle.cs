@@ -177,6 +177,22 @@ namespace CosmoBattles.Host
 				ed.hitEffectPrefabs = hits;
 				ed.explosionEffects = blasts;
 
+				// The mission and the AI (on one object: Mission.TurnOffAI reaches the AIManager beside it). Mission starts
+				// before SceneManager, whose restore of a saved battle reads the mission's objective markers.
+				GameObject missionGo = B.Obj("Mission", root);
+				Mission mission = missionGo.AddComponent<Mission>();
+				missionGo.AddComponent<AIManager>();
+				mission.Id = n;
+				mission.missionName = info.sceneName;
+				mission.description = "mission" + n + "Desc";
+				mission.ResultScreenPrefab = result;
+				mission.basicBonusCost = 100;
+				mission.winMoney = new int[] { 100 * n, 150 * n, 200 * n }; // as SelectMission's reward says
+				mission.CutMoveRadius = 1;
+				mission.ToolTips = new[] { Tip("TipBackShoot"), Tip("TipAmmo"), Tip("TipRepair"), Tip("TipBonus"), Tip("TipTeleport"), Tip("TipButton"), Tip("TipFlag") };
+				GameObject points = B.Obj("Points", root);
+				Objectives(n, mission, enemyPoints, caravan, points);
+
 				// The two sides.
 				SceneManager sm = B.Add<SceneManager>("SceneManager", root);
 				sm.ParentOfStaticObjects = decor;
@@ -191,21 +207,6 @@ namespace CosmoBattles.Host
 					fm.AnimationSpeed = 2;
 					sm.factions[f] = fm;
 				}
-
-				// The mission and the AI (on one object: Mission.TurnOffAI reaches the AIManager beside it).
-				GameObject missionGo = B.Obj("Mission", root);
-				Mission mission = missionGo.AddComponent<Mission>();
-				missionGo.AddComponent<AIManager>();
-				mission.Id = n;
-				mission.missionName = info.sceneName;
-				mission.description = "mission" + n + "Desc";
-				mission.ResultScreenPrefab = result;
-				mission.basicBonusCost = 100;
-				mission.winMoney = new int[] { 100 * n, 150 * n, 200 * n }; // as SelectMission's reward says
-				mission.CutMoveRadius = 1;
-				mission.ToolTips = new[] { Tip("TipBackShoot"), Tip("TipAmmo"), Tip("TipRepair"), Tip("TipBonus"), Tip("TipTeleport"), Tip("TipButton"), Tip("TipFlag") };
-				GameObject points = B.Obj("Points", root);
-				Objectives(n, mission, enemyPoints, caravan, points);
 
 				// Buildings: the enemy power plant, the enemy energy station whose shield closes two cells, the player's outpost.
 				GameObject plant = Building("PowerPlant", root, BuildingCell, Faction.AI, 150);
@@ -273,6 +274,7 @@ namespace CosmoBattles.Host
 				FlagManager flag = flagGo.AddComponent<FlagManager>();
 				flag.PickedFlagPrefab = pickedFlag;
 				flag.YOffset = 1f;
+				flag.RespPointToActive = new RespawnPoint[0]; // the inspector's empty list
 				GameObject tesseract = B.Obj("Tesseract", flagGo);
 				B.Anim(tesseract, "TesseractMesh", "Tesseract_dissect", 1.5f);
 				tesseract.AddComponent<RandomAnimPlayer>().enabled = false;

@@ -79,8 +79,17 @@ namespace CosmoBattles.Tests
 			Assert.NotNull(scout.CaptureFlag);
 			Assert.Same(scout, FlagManager.Instance.UnitWhoPicked);
 			Assert.True(capture.effectMarkers[0].activeSelf);
-
 			EndTurn();
+
+			// Continue after a restart (mission 10 asks for the stars of the missions before it) keeps the flag
+			// carried and its point marked.
+			for (int m = 1; m < 10; m++)
+				GameSettings.Instance.SetMissionState("mission" + m, MissionState.ThreeStar);
+			RestartAndContinue();
+			capture = Mission.Instance.missionObjectives[0];
+			Assert.Equal(2, SceneManager.Instance.RoundId);
+			Assert.True(capture.effectMarkers[0].activeSelf);
+			Tap(Battle.FlagCell);
 			Tap(Battle.HomeCell);
 			Assert.Equal(MissionObjectiveStatus.Succeeded, capture.status);
 		}

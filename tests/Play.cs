@@ -52,6 +52,15 @@ namespace CosmoBattles.Tests
 			Xunit.Assert.True(InputManager.Instance.EnableMovingInput);
 		}
 
+		// The program started again on the same PlayerPrefs, then Continue on the main menu.
+		public static void RestartAndContinue()
+		{
+			PlayerPrefs.Reload();
+			Game.Boot();
+			Run("click Continue");
+			Player.Run(8f);
+		}
+
 		// Taps map cell p and lets what it starts play out for that long.
 		public static void Tap(Point p, float seconds = 4f)
 		{

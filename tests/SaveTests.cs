@@ -30,15 +30,6 @@ namespace CosmoBattles.Tests
 			return Regex.Replace(s.Substring(s.IndexOf("\nround ") + 1), "selected:.*\n| bonus \\w+", "");
 		}
 
-		// The program started again on the same PlayerPrefs, then Continue on the main menu.
-		static void RestartAndContinue()
-		{
-			PlayerPrefs.Reload();
-			Game.Boot();
-			Run("click Continue");
-			Player.Run(8f);
-		}
-
 		static Building Station()
 		{
 			return ((EnergyStation)UnityEngine.Object.FindObjectOfType(typeof(EnergyStation))).GetComponent<Building>();
@@ -48,14 +39,17 @@ namespace CosmoBattles.Tests
 		public void ContinueAfterARestartBringsBackRoundTwoAndALossDeletesTheSave()
 		{
 			StartBattle();
-			Tap(new Point(3, 2), 3f);
+			Tap(Battle.FlagCell, 3f);
 			EndTurn();
 			string before = Field();
 			Assert.StartsWith("round 2, your turn", before);
+			Assert.Matches("Airplane at \\(4,4\\).* with flag", before);
 
 			RestartAndContinue();
 			Assert.Equal("mission2", Application.loadedLevelName);
 			Assert.Equal(before, Field());
+			// The HUD holds both units' icons.
+			Assert.Equal(2, Regex.Matches(Run("show"), "UnitIcon\\(Clone\\)/HealthPercent").Count);
 
 			// The enemy's next turn finishes the squad: the lost battle's save is gone.
 			Run("click EndTurn");
