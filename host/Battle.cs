@@ -1,6 +1,7 @@
 // One plain battle layout for every missionN: a 10x8 hex map ("Ground" with its Tile cells and RespawnPoints),
 // SceneManager with its two FactionManagers, Mission, AI, input, cameras, HUD, and one of each map object
-// (buildings, an energy station, a bonus spawn, an active button, a teleport pair, a flag, a support unit).
+// (buildings, an energy station, a bonus spawn, an active button, a teleport pair, a flag, a support unit), and enemy
+// reinforcements in missions 3 (every other round) and 10 and 19 (once the flag is taken).
 // Built as a template once per mission and Player.Reset, then cloned, so every script wakes with its fields set.
 using System;
 using System.Collections.Generic;
@@ -25,7 +26,7 @@ namespace CosmoBattles.Host
 		public static readonly Point SupportCell = new Point(9, 3), BuildingCell = new Point(7, 6), StationCell = new Point(9, 0),
 			OutpostCell = new Point(0, 7), ButtonCell = new Point(3, 6), MineCell = new Point(6, 6), TeleportA = new Point(3, 1),
 			TeleportB = new Point(6, 1), FlagCell = new Point(4, 4), CaravanCell = new Point(3, 7), PointCell = new Point(8, 6),
-			HomeCell = new Point(2, 6), ConvoyCell = new Point(2, 0);
+			HomeCell = new Point(2, 6), ConvoyCell = new Point(2, 0), ReinforcementCell = new Point(9, 4);
 		static readonly Point[] hills = { new Point(5, 2), new Point(5, 3) };
 		static readonly Point[] holes = { new Point(4, 6) };
 		static readonly Point[] shielded = { new Point(8, 0), new Point(9, 1) };
@@ -134,6 +135,18 @@ namespace CosmoBattles.Host
 					rp.unitToSpawn = enemies[i];
 					rp.spawnCondition = SpawnCondition.Once;
 					enemyPoints.Add(rp);
+				}
+				// Reinforcements: in mission 3 every other round from the end of round 2; in the flag missions once the flag
+				// is taken (the flag switches the point on).
+				RespawnPoint reinforcement = null;
+				if (n == 3 || n == 10 || n == 19)
+				{
+					reinforcement = tiles[ReinforcementCell].gameObject.AddComponent<RespawnPoint>();
+					reinforcement.faction = Faction.AI;
+					reinforcement.unitToSpawn = enemies[0];
+					reinforcement.spawnCondition = n == 3 ? SpawnCondition.OneRound : SpawnCondition.Once;
+					reinforcement.startingFrom = n == 3 ? 2 : 0;
+					reinforcement.enabled = n == 3;
 				}
 				// Mission 8: the enemy caravan; 9 and 16: the player's own caravan, beside the squad.
 				RespawnPoint caravan = null;
@@ -274,7 +287,7 @@ namespace CosmoBattles.Host
 				FlagManager flag = flagGo.AddComponent<FlagManager>();
 				flag.PickedFlagPrefab = pickedFlag;
 				flag.YOffset = 1f;
-				flag.RespPointToActive = new RespawnPoint[0]; // the inspector's empty list
+				flag.RespPointToActive = n == 3 || reinforcement == null ? new RespawnPoint[0] : new[] { reinforcement };
 				GameObject tesseract = B.Obj("Tesseract", flagGo);
 				B.Anim(tesseract, "TesseractMesh", "Tesseract_dissect", 1.5f);
 				tesseract.AddComponent<RandomAnimPlayer>().enabled = false;

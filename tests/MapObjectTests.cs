@@ -79,7 +79,11 @@ namespace CosmoBattles.Tests
 			Assert.NotNull(scout.CaptureFlag);
 			Assert.Same(scout, FlagManager.Instance.UnitWhoPicked);
 			Assert.True(capture.effectMarkers[0].activeSelf);
+			int enemies = SceneManager.Instance.factions[1].Units.Count;
 			EndTurn();
+			// Taking the flag brought the enemy's reinforcement.
+			Assert.Equal(enemies + 1, SceneManager.Instance.factions[1].Units.Count);
+			Assert.Equal(Battle.ReinforcementCell, SceneManager.Instance.factions[1].Units[enemies].MapPosition);
 
 			// Continue after a restart (mission 10 asks for the stars of the missions before it) keeps the flag
 			// carried and its point marked.

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using melritec.unity;
 using melritec.unity.cosmo;
+using CosmoBattles.Host;
 using Xunit;
 using static CosmoBattles.Tests.Play;
 
@@ -59,6 +60,32 @@ namespace CosmoBattles.Tests
 			Assert.True(ours.CurHealth < health);
 			Assert.Equal(fighter.health, fighter.CurHealth);
 			Assert.Equal(new Point(5, 4), tank.MapPosition);
+		}
+
+		// Mission 3's reinforcements arrive every other round from the end of round 2; Continue keeps the countdown.
+		[Fact]
+		public void ReinforcementsArriveEveryOtherRoundAndContinueKeepsTheCountdown()
+		{
+			FreshStart();
+			GameSettings.Instance.SetMissionState("mission1", MissionState.OneStar);
+			GameSettings.Instance.SetMissionState("mission2", MissionState.OneStar);
+			MissionsInfo.CurMissionIndex = 2;
+			LoadBattle(3, UnitClassType.Airplane, UnitClassType.MeleeTank, UnitClassType.Fighter);
+			var enemies = SceneManager.Instance.factions[1].Units;
+			int count = enemies.Count;
+			EndTurn();
+			Assert.Equal(count, enemies.Count);
+			EndTurn();
+			Assert.Equal(3, SceneManager.Instance.RoundId);
+			Assert.Equal(count + 1, enemies.Count);
+			Assert.Equal(Battle.ReinforcementCell, enemies[count].MapPosition);
+
+			RestartAndContinue();
+			enemies = SceneManager.Instance.factions[1].Units;
+			Assert.Equal(count + 1, enemies.Count);
+			EndTurn();
+			Assert.Equal(4, SceneManager.Instance.RoundId);
+			Assert.Equal(count + 1, enemies.Count);
 		}
 	}
 }
