@@ -90,6 +90,29 @@ namespace CosmoBattles.Tests
 			Assert.Equal("mission2", Application.loadedLevelName);
 		}
 
+		// A tap on a bar icon selects the unit it shows, at its level: Remove gives back that unit's own type.
+		[Fact]
+		public void TappedBarIconSelectsItsUnitAndRemoveGivesItBack()
+		{
+			ChooseUnits c = Squad(900);
+			Run("click Add");
+			Run("click Upgrade");
+			Run("tap MeleeTank");
+			Run("tap Airplane");
+			Assert.True(c.upgrade.gameObject.activeSelf); // 600 left, as much as the next level costs
+			Run("tap MeleeTank");
+			Run("click Add");
+			// The upgraded Scout's icon, moved to the second slot, shows its new level.
+			Run("drag UnitIcon UnitIcon 2");
+			Assert.Equal("600", c.moneyForUpgrade.text);
+			Assert.True(c.upgrade.gameObject.activeSelf);
+			Run("tap MeleeTank");
+			Run("tap UnitIcon");
+			Assert.Equal(UnitClassType.Airplane, Vehicles3D.Instance.SelectedUnit.unitType);
+			Run("click Remove");
+			Assert.Equal(new[] { 1, 0 }, c.libraryUnitsCount.Take(2));
+		}
+
 		[Fact]
 		public void UpgradeIsChargedSavedAndOfferedWhileMoneyCovers()
 		{

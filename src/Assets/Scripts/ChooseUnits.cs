@@ -317,7 +317,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene {
             moneyForUpgrade.text = nextUnitUpgradeCost.ToString();
             money.text = GameSettings.Instance.Money.ToString();
             upgrade.gameObject.SetActive ((nextUnitUpgradeCost != 0 && 
-                                           nextUnitUpgradeCost < GameSettings.Instance.Money &&
+                                           nextUnitUpgradeCost <= GameSettings.Instance.Money &&
                                            unit.nextUpgradeCost > 0)  ? true : false);
         }
 
@@ -419,6 +419,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene {
     		for(var i = 0; i < selectedUnits.Count; i++) {
                 if (selectedUnits[i] != null && selectedUnits[i].unitType == Vehicles3D.Instance.SelectedUnit.unitType) {
                     selectedUnits[i] = Vehicles3D.Instance.SelectedUnit;
+                    emptyUnits[i].GetComponent<ChooseUnitCell>().unit = selectedUnits[i];
                 }
     		}
 

@@ -341,6 +341,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene
                         ChooseUnits.selectedInBarUnit = hit.collider.gameObject.GetComponent<ChooseUnitCell>().barIndex;
                         cellFirst = hit.collider.gameObject;
                         ChooseUnits.Instance.cells[ChooseUnits.selectedInBarUnit].collider.enabled = true;
+                        OnUnitClick(cellFirst.GetComponent<ChooseUnitCell>().unit, ChooseUnits.selectedInBarUnit);
                         StartCoroutine("Tap");
                     }
                     if (hit.collider.gameObject.GetComponent<PositionInArray>())
