@@ -1,7 +1,7 @@
 // One plain battle layout for every missionN: a 10x8 hex map ("Ground" with its Tile cells and RespawnPoints),
 // SceneManager with its two FactionManagers, Mission, AI, input, cameras, HUD, and one of each map object
 // (buildings, an energy station, a bonus spawn, an active button, a teleport pair, a flag, a support unit), and enemy
-// reinforcements in missions 3 (every other round) and 10 and 19 (once the flag is taken).
+// reinforcements in missions 3 (every other round) and 10 and 19 (once the flag is taken); in mission 4 a hostage.
 // Built as a template once per mission and Player.Reset, then cloned, so every script wakes with its fields set.
 using System;
 using System.Collections.Generic;
@@ -26,7 +26,8 @@ namespace CosmoBattles.Host
 		public static readonly Point SupportCell = new Point(9, 3), BuildingCell = new Point(7, 6), StationCell = new Point(9, 0),
 			OutpostCell = new Point(0, 7), ButtonCell = new Point(3, 6), MineCell = new Point(6, 6), TeleportA = new Point(3, 1),
 			TeleportB = new Point(6, 1), FlagCell = new Point(4, 4), CaravanCell = new Point(3, 7), PointCell = new Point(8, 6),
-			HomeCell = new Point(2, 6), ConvoyCell = new Point(2, 0), ReinforcementCell = new Point(9, 4);
+			HomeCell = new Point(2, 6), ConvoyCell = new Point(2, 0), ReinforcementCell = new Point(9, 4), HostageCell = new Point(5, 5),
+			PrisonCell = new Point(6, 5);
 		static readonly Point[] hills = { new Point(5, 2), new Point(5, 3) };
 		static readonly Point[] holes = { new Point(4, 6) };
 		static readonly Point[] shielded = { new Point(8, 0), new Point(9, 1) };
@@ -64,6 +65,7 @@ namespace CosmoBattles.Host
 			GameObject achive = lib.AchivePrefab, spawnAnim = BattlePrefabs.SpawnAnim();
 			GameObject enemySupport = BattlePrefabs.UnitPrefab(UnitClassType.Support, 0, Faction.AI);
 			GameObject transport = BattlePrefabs.UnitPrefab(UnitClassType.Transport, 0, n == 8 ? Faction.AI : Faction.User);
+			GameObject hostageUnit = BattlePrefabs.UnitPrefab(UnitClassType.Support, 0, Faction.User);
 			// The first mission (a patrol) meets the tank alone.
 			GameObject[] enemies = new GameObject[n == 1 ? 1 : enemyTypes.Length];
 			for (int i = 0; i < enemies.Length; i++)
@@ -135,6 +137,15 @@ namespace CosmoBattles.Host
 					rp.unitToSpawn = enemies[i];
 					rp.spawnCondition = SpawnCondition.Once;
 					enemyPoints.Add(rp);
+				}
+				// Mission 4: a hostage of the player's (spawned last, locked) held by the enemy prison beside it.
+				if (n == 4)
+				{
+					RespawnPoint hostage = tiles[HostageCell].gameObject.AddComponent<RespawnPoint>();
+					hostage.faction = Faction.User;
+					hostage.unitToSpawn = hostageUnit;
+					hostage.spawnCondition = SpawnCondition.Once;
+					hostage.lockUnit = true;
 				}
 				// Reinforcements: in mission 3 every other round from the end of round 2; in the flag missions once the flag
 				// is taken (the flag switches the point on).
@@ -210,6 +221,7 @@ namespace CosmoBattles.Host
 				SceneManager sm = B.Add<SceneManager>("SceneManager", root);
 				sm.ParentOfStaticObjects = decor;
 				sm.spawnDelay = 0.8f;
+				sm.hasHostage = n == 4;
 				sm.factions = new FactionManager[2];
 				for (int f = 0; f < 2; f++)
 				{
@@ -236,6 +248,8 @@ namespace CosmoBattles.Host
 					es.shield.Add(field);
 				}
 				Building("Outpost", root, OutpostCell, Faction.User, 150);
+				if (n == 4)
+					Building("Prison", root, PrisonCell, Faction.AI, 100).GetComponent<Building>().isHostage = true;
 
 				// The enemy's support unit, placed on the map (tag "Unit"), from the second mission on.
 				if (n > 1)

@@ -278,8 +278,9 @@ namespace CosmoBattles.Host
 
 		// ---- achievements ----
 
-		// The 20 achievements in Achivement's order (names "Achive" + index), their goals and bonus percents.
-		static readonly int[] achiveGoals = { 1, 50, 150, 10, 5, 10, 10, 1, 1, 5, 3, 10, 1, 5, 3, 1, 1, 10000, 10, 3 };
+		// The 20 achievements in Achivement's order (names "Achive" + index), their goals and bonus percents. Chief Engineer
+		// (8) counts upgrades: the six squad classes each raised to the top level.
+		static readonly int[] achiveGoals = { 1, 50, 150, 10, 5, 10, 10, 1, 6 * (Levels - 1), 5, 3, 10, 1, 5, 3, 1, 1, 10000, 10, 3 };
 
 		public static GameObject AchivePrefab()
 		{
@@ -300,8 +301,8 @@ namespace CosmoBattles.Host
 					a.currentAchiveValue.Add(0);
 					if (i < 3)
 						a.killedUnitAchivement.Add(t);
-					if (i == 7 || i == 8)
-						a.allUnitsUpgrade.Add(t);
+					if (i == 8)
+						a.allUnitsUpgrade.Add(t); // ChooseUnits counts upgrades while [0] is not open
 				}
 				return go;
 			});

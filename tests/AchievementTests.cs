@@ -3,6 +3,8 @@ using UnityEngine;
 using melritec.unity;
 using melritec.unity.cosmo;
 using melritec.unity.cosmo.achivements;
+using melritec.unity.NGUI.Use;
+using CosmoBattles.Host;
 using Xunit;
 using static CosmoBattles.Tests.Play;
 
@@ -82,6 +84,59 @@ namespace CosmoBattles.Tests
 			Assert.Contains("StatValue(Clone): 6%", Run("show"));
 			int kills = 4 * Mission.Instance.moneyForKilledEnemy;
 			Assert.Equal(kills + (int)(Mission.Instance.CalcMissionMoney() * 1.06f), GameSettings.Instance.Money);
+		}
+
+		// Mission 6 (behind the test version's cap) offers all six classes: each raised twice, to the top level.
+		[Fact]
+		public void UpgradingEveryUnitToTheTopOpensChiefEngineer()
+		{
+			FreshStart("money=5400", "GUITutorialState=1");
+			for (int m = 1; m <= 5; m++)
+				GameSettings.Instance.SetMissionState("mission" + m, MissionState.OneStar);
+			MissionsInfo.CurMissionIndex = 5;
+			Player.LoadSceneNow("ChooseUnitsScene");
+			Player.Run(1f);
+			List<string> seen = new List<string>();
+			foreach (string type in new[] { "Airplane", "MeleeTank", "RangeTank", "Fighter", "Arta", "Support" })
+			{
+				Run("tap " + type);
+				Run("click Upgrade");
+				Run("click Upgrade");
+				seen.AddRange(Banners(1f));
+			}
+			Assert.Equal(0, GameSettings.Instance.Money);
+			Assert.Equal(new[] { "Engineer", "Chief Engineer" }, seen);
+			Player.LoadSceneNow("Achivement");
+			Player.Run(1f);
+			Assert.DoesNotContain("Achivement9/Progress", Run("show"));
+		}
+
+		// Mission 4's hostage: locked, grey and out of reach until its prison goes down, also after Continue.
+		[Fact]
+		public void FreeingTheHostageMakesItPlayableAndOpensLiberator()
+		{
+			FreshStart();
+			for (int m = 1; m <= 3; m++)
+				GameSettings.Instance.SetMissionState("mission" + m, MissionState.OneStar);
+			MissionsInfo.CurMissionIndex = 3;
+			LoadBattle(4, UnitClassType.MeleeTank, UnitClassType.RangeTank, UnitClassType.Fighter);
+			EndTurn();
+			RestartAndContinue();
+			Unit hostage = SceneManager.Instance.factions[0].Units[3];
+			UnitView icon = UIController.Instance.GetLastIcon();
+			Assert.Equal(Battle.HostageCell, hostage.MapPosition);
+			Assert.True(hostage.LockUnit);
+			Assert.Equal(Color.gray, icon.BG.GetComponent<UITexture>().color);
+			Run("tap 5 5");
+			Assert.NotSame(hostage, InputManager.Instance.GetSelectedUnit());
+
+			Building prison = GameObject.Find("Prison").GetComponent<Building>();
+			prison.TakeDamage(1000, 0f);
+			Assert.Equal(new[] { "Liberator" }, Banners(6f));
+			Assert.False(hostage.LockUnit);
+			Assert.True(icon.collider.enabled);
+			Run("tap 5 5");
+			Assert.Same(hostage, InputManager.Instance.GetSelectedUnit());
 		}
 
 		[Fact]

@@ -39,6 +39,17 @@ namespace melritec.unity.cosmo
 				healthBar = null;
 			}
 
+			// The prison of a hostage: the player's locked unit is free, its icon back in the HUD
+			if (isHostage)
+				foreach (Unit u in SceneManager.Instance.factions[(int)Faction.User].Units)
+					if (u.LockUnit)
+					{
+						u.LockUnit = false;
+						SceneManager.Instance.lockUnit = 0;
+						UIController.Instance.UnitIsLocked(UIController.Instance.GetLastIcon(), u);
+						if (achivements.Achivement.Instance != null) achivements.Achivement.Instance.hostageMake = 1;
+					}
+
 			EnergyStation station = GetComponent<EnergyStation>();
 			if (station != null)
 			{
