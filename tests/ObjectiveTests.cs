@@ -117,5 +117,30 @@ namespace CosmoBattles.Tests
 			Assert.Equal("SelectMission", Application.loadedLevelName);
 			Assert.Equal(2, MissionsInfo.CurMissionIndex);
 		}
+
+		[Fact]
+		public void AFirstWinPaysItsBonusThoughTheNextMissionNeedsMoreStars()
+		{
+			// Missions 1-12 won with 22 stars; mission 13 won on Easy makes 23, and mission 14 needs 24.
+			MissionState[] won = Enumerable.Repeat(MissionState.TwoStar, 10).Concat(new[] { MissionState.OneStar, MissionState.OneStar }).ToArray();
+			FreshStart();
+			for (int m = 0; m < won.Length; m++)
+				GameSettings.Instance.SetMissionState("mission" + (m + 1), won[m]);
+			Run("click Play");
+			MissionsInfo.CurMissionIndex = 12;
+			LoadBattle(13, UnitClassType.Fighter, UnitClassType.MeleeTank, UnitClassType.Airplane, UnitClassType.RangeTank, UnitClassType.Arta);
+			SceneManager.Instance.factions[1].Units.ToArray().ToList().ForEach(u => u.TakeDamage(1000));
+			Player.Run(1f);
+			int money = GameSettings.Instance.Money;
+			Assert.False(Mission.Instance.CheckMissionStatus());
+			for (int i = 0; i < 30 && (ResultScreen.Instance == null || !ResultScreen.Instance.gameObject.activeInHierarchy); i++)
+				Player.Run(1f);
+			Player.Run(4f);
+			string screen = Run("show");
+			Assert.Contains("Title - You Win", screen);
+			float bonus = PlayerPrefs.GetFloat("achivementBonus");
+			Assert.Equal(money + (int)((Mission.Instance.winMoney[0] + Mission.Instance.winMoneyBonus) * (1 + bonus / 100f)), GameSettings.Instance.Money);
+			Assert.DoesNotMatch("buttons:.* Next", screen);
+		}
 	}
 }

@@ -34,6 +34,9 @@ namespace melritec.unity.cosmo
 
         public bool achiveScreen = false;
 
+        [NonSerialized]
+        public bool firstWin; // the mission won was not won before (the first-win bonus)
+
         public int CutMoveRadius;
 
         public ToolTip[] ToolTips;
@@ -114,6 +117,7 @@ namespace melritec.unity.cosmo
                         MissionState curState = MissionsInfo.GetCurMissionWinState();
                         GameSettings.Instance.SetMissionState(MissionsInfo.CurMission.sceneName, curState > prevState ? curState : prevState);
 
+                        firstWin = MissionsInfo.LastWinMissionIndex < MissionsInfo.CurMissionIndex;
                         MissionsInfo.LastWinMissionIndex = MissionsInfo.CurMissionIndex;
                         MissionInfo nextMission = MissionsInfo.missionsInfo[MissionsInfo.CurMissionIndex];
                         MissionState nextState = GameSettings.Instance.GetMissionState(nextMission.sceneName);
@@ -138,6 +142,8 @@ namespace melritec.unity.cosmo
                             else
                                 achiveScreen = true;
                         }
+                        else
+                            ShowResultScreen();
 
                         return false;
                     }
@@ -204,7 +210,7 @@ namespace melritec.unity.cosmo
                 currentCoins = winMoney[((int)MissionsInfo.CurMissionDifficulty)];
             else
                 currentCoins = 350;
-            if (MissionsInfo.LastWinMissionIndex < MissionsInfo.CurMissionIndex)
+            if (firstWin)
                 currentCoins = currentCoins + winMoneyBonus;
 
             return currentCoins;

@@ -80,7 +80,7 @@ namespace melritec.unity.cosmo
 			}
 
 			curMission = -1;
-			int index = MissionsInfo.CurMissionIndex;
+			int index = Mission.Instance.Id - 1;
 			for (int i = 0; i < 3; i++) {
 				activeStarList [i].gameObject.SetActive (false);
 			}
@@ -110,7 +110,7 @@ namespace melritec.unity.cosmo
 			MissionInfo info;
 
 			if (Mission.Instance.Status == MissionStatus.Win) {
-				info = MissionsInfo.missionsInfo[index++];
+				info = MissionsInfo.missionsInfo[Math.Min(++index, MissionsInfo.missionsInfo.Length - 1)];
 				
 				if (info.requireStars > GameSettings.Instance.Stars) {
 					next.gameObject.SetActive (false); 
@@ -185,7 +185,7 @@ namespace melritec.unity.cosmo
 			int valPrev = GameSettings.Instance.Money;
 			int valFirstComp = Mission.Instance.moneyForKilledEnemy * StatisticsManager.FactionData [0].UnitsKilled ;
 			int valEnemyK = 0;
-			if (MissionsInfo.LastWinMissionIndex < MissionsInfo.CurMissionIndex) {
+			if (Mission.Instance.firstWin) {
 				valEnemyK = Mission.Instance.winMoneyBonus;
 			}
 			float valAchiv = UnityEngine.PlayerPrefs.GetFloat ("achivementBonus");
