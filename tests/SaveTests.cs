@@ -61,6 +61,22 @@ namespace CosmoBattles.Tests
 		}
 
 		[Fact]
+		public void ContinueWithTheFlagCarriedAwayRestoresNoTileButTheButtons()
+		{
+			StartBattle();
+			Tap(Battle.FlagCell, 3f);
+			EndTurn();
+			Tap(new Point(5, 5), 3f);
+			GameSettings.Instance.SaveCurrentGameState();
+			// The flag is a used tile but no button: no button record is saved for it.
+			Assert.Equal(0, PlayerPrefs.GetInt("svATc"));
+
+			RestartAndContinue();
+			Assert.Matches("Airplane at \\(5,5\\).* with flag", Field());
+			Assert.Empty(GameSettings.Instance.SavedActiveTile);
+		}
+
+		[Fact]
 		public void DestroyedBuildingStaysDownAndPickedBonusStaysOnItsUnit()
 		{
 			StartBattle();

@@ -444,7 +444,7 @@ namespace melritec.unity.cosmo {
 
                     Mission.Instance.RemoveActiveTile(FlagManager.Instance);
 
-                    MapManager.Instance.SetMiscBusy(pOld, MiscType.None);
+                    MapManager.Instance.SetMiscBusy(MapManager.Instance.GetCellIndexByPosition(FlagManager.Instance.transform.position), MiscType.None);
 
                     FlagManager.Instance.transform.position = pNew;
                     FlagManager.Instance.InitPosition();
@@ -703,11 +703,12 @@ namespace melritec.unity.cosmo {
         private IEnumerator waitAndSpawn(float time, Faction faction)
         {
             bool spawUnits = false;
+            int nextRound = roundID + 1; // roundID moves on while this waits between spawns
 
             for (int i = 0; i < respPoints.Count; i++)
             {
                 var respPoint = respPoints[i];
-                if (respPoint.unitToSpawn != null && respPoint.faction == faction && respPoints[i].enabled && respPoint.UpdateRespawn(roundID + 1))
+                if (respPoint.unitToSpawn != null && respPoint.faction == faction && respPoints[i].enabled && respPoint.UpdateRespawn(nextRound))
                 {
                     AddSpawnedUnit(respPoint);
 

@@ -384,6 +384,7 @@ namespace melritec.unity.cosmo {
 					);
 				}
 			}
+			Array.Resize(ref svActiveTile, iATile); // only the buttons have records
 				
 			if (FlagManager.Instance != null) {
 				if (FlagManager.Instance.UnitWhoPicked != null) {
