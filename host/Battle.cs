@@ -290,6 +290,7 @@ namespace CosmoBattles.Host
 				B.Mesh("MineMesh", button.exlMine);
 				button.explosion = explosion;
 				button.damageRange = 40;
+				button.damageCenter = 80;
 
 				// The teleport pair.
 				TeleportationManager ta = Teleport("TeleportA", root, TeleportA), tb = Teleport("TeleportB", root, TeleportB);

@@ -166,7 +166,7 @@ namespace CosmoBattles.Host
 				case "tap":
 				case "press":
 					Vector3? p = w.Length == 3 && int.TryParse(w[1], out i) && int.TryParse(w[2], out j) ? Cell(i, j) : (w.Length == 2 ? At(w[1]) : null);
-					if (p == null)
+					if (p == null || (w[0] == "press" && InputManager.Instance == null))
 						output.WriteLine("nothing to " + line);
 					else
 						Gesture(p.Value, p.Value, w[0] == "press" ? InputManager.Instance.timeToSelectEnemy + 0.2f : 0f, 0f);

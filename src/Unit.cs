@@ -542,11 +542,11 @@ namespace melritec.unity.cosmo
                         ParticleSystem _ps = null;
                         for (int j = 0; j < newSooted.transform.childCount; j++)
                         {
-                            _ps = newSooted.transform.GetChild(j).GetComponent<ParticleSystem>();
-                            if (_ps == null)
+                            if (newSooted.transform.GetChild(j).GetComponent<ParticleSystem>() == null)
                             {
                                 newSooted.transform.GetChild(j).renderer.enabled = false;
                             }
+                            else _ps = newSooted.transform.GetChild(j).GetComponent<ParticleSystem>();
                         }
                         Destroy(newSooted, _ps.duration + _ps.startLifetime);
                     };
@@ -691,8 +691,8 @@ namespace melritec.unity.cosmo
             // count achivement
             if (factionId == Faction.AI)
             {
-                Achivement.Instance.killedUnits = 1;
-                if (shootingUnit != null)
+                if (Achivement.Instance != null) Achivement.Instance.killedUnits = 1;
+                if (shootingUnit != null && Achivement.Instance != null)
                 {
                     if (shootingUnit.unitType == UnitClassType.Fighter)
                     {
@@ -1052,7 +1052,7 @@ namespace melritec.unity.cosmo
                     {
                         if (faction.FactionId != factionId)
                         {
-                            if (faction.Units.Count == 1 && faction.Units[0].isCaptain)
+                            if (!faction.Units.Exists(u => !u.isCaptain && !u.IsDead))
                             {
                                 break;
                             }
@@ -1061,7 +1061,7 @@ namespace melritec.unity.cosmo
                             {
                                 numRandom = Random.Range(0, faction.Units.Count);
                             }
-                            while (faction.Units[numRandom].isCaptain);
+                            while (faction.Units[numRandom].isCaptain || faction.Units[numRandom].IsDead);
 
                             if (factionId == Faction.HUMAN)
                             {

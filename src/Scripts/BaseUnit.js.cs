@@ -179,11 +179,11 @@ namespace melritec.unity
         {
             float time = 0;
 
-            Model.sharedMaterial.SetFloat("_AdditiveCooficient", 1);
+            Model.material.SetFloat("_AdditiveCooficient", 1);
 
             while (time < 2.0f)
             {
-                Model.sharedMaterial.SetFloat("_AdditiveCooficient", 1f - time / 2);
+                Model.material.SetFloat("_AdditiveCooficient", 1f - time / 2);
                 time += Time.deltaTime;
                 yield return new WaitForSeconds(Time.deltaTime);
             }

@@ -116,6 +116,11 @@ namespace melritec.unity
 				return;
 			}
 			if (obj.objType == ObjectType.Building) {
+				// every cell of the building must be free before any is taken
+				if (System.Array.Exists(((BaseBuilding) obj).MapPoints, p => p != Point.Unspecified && m_objects[p.X, p.Y] != null)) {
+					Log.error ("MapManager.AddObject: error, trying to place some Building object to cells already containing other object");
+					return;
+				}
 				foreach (Point p in ((BaseBuilding) obj).MapPoints) {
 					if (p == Point.Unspecified) {
 						continue;

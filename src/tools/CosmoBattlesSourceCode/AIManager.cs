@@ -15,6 +15,7 @@ namespace melritec.unity.cosmo {
 		private List<List<Unit>> _movers;
 		private List<List<Unit>> _caravanMovers;
 		private List<Point> _targets;
+		private List<Point> _caravanTargets;
 		private List<Unit> _allMovers;
 		private List<BaseBuilding> _bldToKill;
 		private List<BaseBuilding> _bldToSave;
@@ -58,6 +59,7 @@ namespace melritec.unity.cosmo {
 			_caravanMovers = null;
 			_allMovers = null;
 			_targets = null;
+			_caravanTargets = null;
 			_toKill = null;
 			_toSave = null;
 			_bldToKill = null;
@@ -71,7 +73,7 @@ namespace melritec.unity.cosmo {
 						if (o.units == null)
 							break;
 						if (_toKill == null)
-							_toKill = o.units;
+							_toKill = new List<Unit>(o.units);
 						else
 							AddRangeNoDuplicate(_toKill, o.units);
 						break;
@@ -81,7 +83,7 @@ namespace melritec.unity.cosmo {
 						if (o.units == null)
 							break;
 						if (_toSave == null)
-							_toSave = o.units;
+							_toSave = new List<Unit>(o.units);
 						else
 							AddRangeNoDuplicate(_toSave, o.units);
 						break;
@@ -89,7 +91,7 @@ namespace melritec.unity.cosmo {
 						if (o.units == null)
 							break;
 						if (_toKill == null)
-							_toKill = o.units;
+							_toKill = new List<Unit>(o.units);
 						else
 							AddRangeNoDuplicate(_toKill, o.units);
 						break;
@@ -108,13 +110,13 @@ namespace melritec.unity.cosmo {
 						else
 							_targets.Add(Point.Unspecified);
 						if (_toSave == null)
-							_toSave = o.units;
+							_toSave = new List<Unit>(o.units);
 						break;
 					case MissionObjectiveTypes.DestroyBuilding:
 						if (o.buildings == null)
 							break;
 						if (_bldToSave == null)
-							_bldToSave = o.buildings;
+							_bldToSave = new List<BaseBuilding>(o.buildings);
 						else
 							AddRangeNoDuplicate(_bldToSave, o.buildings);
 						break;
@@ -122,7 +124,7 @@ namespace melritec.unity.cosmo {
 					case MissionObjectiveTypes.SaveAtLeastOneBuilding:
 						if (o.buildings != null) {
 							if (_bldToKill == null)
-								_bldToKill = o.buildings;
+								_bldToKill = new List<BaseBuilding>(o.buildings);
 							else
 								AddRangeNoDuplicate(_bldToKill, o.buildings);
 						} else {
@@ -137,13 +139,13 @@ namespace melritec.unity.cosmo {
 							break;
 						if (_caravanMovers == null) {
 							_caravanMovers = new List<List<Unit>>();
-							_targets = new List<Point>();
+							_caravanTargets = new List<Point>();
 						}
 						_caravanMovers.Add(_faction.Units);
 						if (o.points.Length > 0)
-							_targets.Add(MapManager.Instance.GetCellIndexByPosition(o.points[0].transform.position));
+							_caravanTargets.Add(MapManager.Instance.GetCellIndexByPosition(o.points[0].transform.position));
 						else
-							_targets.Add(Point.Unspecified);
+							_caravanTargets.Add(Point.Unspecified);
 						break;
 				}
 			}
@@ -225,9 +227,9 @@ namespace melritec.unity.cosmo {
 							Point dest = Point.Unspecified;
 							for (int i = 0; i < _caravanMovers.Count; i++) {
 								if (_caravanMovers[i].Contains(u) && u.unitType == UnitClassType.Transport) {
-									if (MapManager.Instance.CellsDistance(_targets[i], u.MapPosition) > 2)
+									if (MapManager.Instance.CellsDistance(_caravanTargets[i], u.MapPosition) > 2)
 										break;
-									dest = _targets[i];
+									dest = _caravanTargets[i];
 									break;
 								}
 							}
@@ -383,6 +385,8 @@ namespace melritec.unity.cosmo {
 		}
 
 		private static BaseBuilding GetShootTarget (Unit u, IEnumerable<BaseBuilding> enemyBlds) {
+			if (u.CurAmmo == 0)
+				return null;
 			BaseBuilding target = null;
 			foreach (BaseBuilding bld in enemyBlds) {
 				if (bld != null && !bld.IsDead) {

@@ -39,7 +39,7 @@ namespace melritec.unity.cosmo
 		{
 			if ( unit.FactionId == FactionId )
 			{
-				if ( unit.CurHealth < unit.health || unit.CurAmmo < unit.ammo )
+				if ( (unit.CurHealth < unit.health && !healedUnits.Contains(unit)) || (unit.CurAmmo < unit.ammo && !ammoRestoredUnits.Contains(unit)) )
 				{
 					if (unit.CurHealth < unit.health && !healedUnits.Contains(unit))
 					{

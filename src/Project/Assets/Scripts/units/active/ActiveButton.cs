@@ -111,7 +111,7 @@ namespace melritec.unity.cosmo
 						BaseUnit.flyTime = 0;
 						for (int i = 0; i < tile.Count; i++) {
 								BaseObject o = MapManager.Instance.GetObjectByCellIndex (tile [i].MapPosition);
-								if (o!=null)
+								if (o!=null && i == index) // each tile's own coroutine hits what stands on it
 										DamageUnit (o, 500);
 						}
 						yield return new WaitForSeconds (0.1f);
@@ -206,7 +206,7 @@ namespace melritec.unity.cosmo
 						}			
 						o = MapManager.Instance.GetObjectByCellIndex (curPos);
 						if (o!=null)
-								DamageUnit (o, damageRange);
+								DamageUnit (o, damageCenter);
 			
 						Unit un = InputManager.Instance.GetSelectedUnit() as Unit;
 						if (un != null)

@@ -111,6 +111,8 @@ namespace melritec.unity
 			int disp = (int)(d*0.1f);
 			d += UnityEngine.Random.Range(-disp, disp);
 			yield return new WaitForSeconds(flyTime);
+			// An earlier hit may have brought it down while this one flew
+			if (IsDead) { BaseUnit.block = false; yield break; }
 			
 			ShowPopUpText("-" + Mathf.Min(d, curHealth), Color.red);
 			
