@@ -34,6 +34,9 @@ namespace CosmoBattles.Tests
 			Run("click Missions");
 			Assert.Equal("SelectMission", Application.loadedLevelName);
 			Assert.True(Music.Instance.isPlay());
+			// The menu music fades in up to the music volume setting, and no further.
+			Player.Run(12f);
+			Assert.Equal(GameSettings.soundVolume, Music.Instance.GetComponent<AudioSource>().volume, 4);
 			foreach (Type t in new[] { typeof(GameSettings), typeof(LevelLoader), typeof(Music), typeof(Versions), typeof(PrefabsLibrary) })
 				AssertOne(t);
 		}

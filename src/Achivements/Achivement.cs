@@ -208,7 +208,7 @@ namespace melritec.unity.cosmo.achivements
 		{
 			get
 			{
-				return m_caravan;
+				return 0;
 			}
 			set
 			{

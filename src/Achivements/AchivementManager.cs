@@ -48,11 +48,11 @@ namespace melritec.unity.cosmo.achivements
 			else if(Achivement.Instance.achivStack.Count == 1)
 			{
 				Achivement.Instance.achivStack.Clear();
-				if(Mission.Instance.achiveScreen )
+				if(Mission.Instance != null && Mission.Instance.achiveScreen )
 				{
 					Mission.Instance.ShowResultScreen();
 				}
-				SceneManager.Instance.SpawnedUnitTime = 0;
+				if(SceneManager.Instance != null) SceneManager.Instance.SpawnedUnitTime = 0;
 				if(OnEndAnimationShow != null)
 				{
 					OnEndAnimationShow();

@@ -21,10 +21,10 @@ public class Music : BaseMusic
     {
         float fTimeCounter = 0;
 
-        while (m_CurMusic.volume <= GameSettings.soundVolume)
+        while (m_CurMusic.volume < GameSettings.soundVolume)
         {
             fTimeCounter += Time.deltaTime;
-            m_CurMusic.volume = fTimeCounter / 10f;
+            m_CurMusic.volume = Mathf.Min(fTimeCounter / 10f, GameSettings.soundVolume);
             yield return new WaitForSeconds(Time.deltaTime);
         }
     }

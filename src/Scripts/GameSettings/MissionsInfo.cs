@@ -179,9 +179,9 @@ public static class MissionsInfo
     public static void RestoreMission(string missionSceneName, melritec.unity.cosmo.MissionDifficulty difficulty)
     {
         CurMissionIndex = FindMissionInfoIndex(missionSceneName);
-        if (CurMissionIndex == -1)
+        if (CurMission.sceneName != missionSceneName)
         {
-            Log.error("MissionsInfo.RestoreMission CurMissionIndex == -1 for '{0}'", missionSceneName);
+            Log.error("MissionsInfo.RestoreMission CurMissionIndex not set for '{0}'", missionSceneName);
         }
 
         CurMissionDifficulty = difficulty;

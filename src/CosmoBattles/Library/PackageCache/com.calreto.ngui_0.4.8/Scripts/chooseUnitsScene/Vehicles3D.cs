@@ -178,6 +178,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene
 
         public void OnUnitClick(Unit unit, int barIndex)
         {
+            if (unit == null) unit = selectedUnit;
             SelectUnit(unit.unitType);
             sourceClick.volume = GameSettings.effectVolume;
             sourceClick.Play();
@@ -198,7 +199,6 @@ namespace melritec.unity.cosmo.chooseUnitsScene
                 }
             }
 
-            if (unit == null) unit = selectedUnit;
             if (unitVehiclesPrefabs.IndexOf(unit.gameObject) != selectedUnitName)
             {
                 selectedUnitName = unitVehiclesPrefabs.IndexOf(unit.gameObject);
@@ -259,6 +259,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene
 
             selectedUnit = unit;
             ChooseUnits.Instance.CheckUnitUpgrade(unit);
+            if (selectedUnit == null) return;
             unitDescription.text = LocalizationManager.GetText(selectedUnit.unitType.ToString());
 
             foreach (GameObject gradeText in unitGradeTextures) { gradeText.SetActive(false); }
