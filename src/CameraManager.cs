@@ -8,6 +8,8 @@ public class CameraManager : BaseCameraManager
 {
     public UITexture backBig;// is here properties of backs
     public UITexture backSmall;
+    private Material backBigMaterial;   // the backs' own materials, made once
+    private Material backSmallMaterial;
     
     public override void OnCameraMove(Vector3 clickPos, float newAbsSpeed)
     {
@@ -46,7 +48,7 @@ public class CameraManager : BaseCameraManager
             if (backBig != null)
             {
                 Vector2 currentUV = new Vector2(translation.x * 0.001f, translation.z * 0.012f);
-                backBig.material = new Material(backBig.material);
+                if (backBig.material != backBigMaterial) backBig.material = backBigMaterial = new Material(backBig.material);
                 backBig.material.mainTextureOffset = new Vector2(
                     backBig.material.mainTextureOffset.x + currentUV.x * 0.08f,
                     backBig.material.mainTextureOffset.y - currentUV.y * 0.018f);
@@ -54,7 +56,7 @@ public class CameraManager : BaseCameraManager
             if (backSmall != null)
             {
                 Vector2 currentUV = new Vector2(translation.x * 0.01f, translation.z * 0.012f);
-                backSmall.material = new Material(backSmall.material);
+                if (backSmall.material != backSmallMaterial) backSmall.material = backSmallMaterial = new Material(backSmall.material);
                 backSmall.material.mainTextureOffset = new Vector2(
                     backSmall.material.mainTextureOffset.x + currentUV.x * 0.08f,
                     backSmall.material.mainTextureOffset.y + currentUV.y * 0.05f);

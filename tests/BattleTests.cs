@@ -57,6 +57,21 @@ namespace CosmoBattles.Tests
 		}
 
 		[Fact]
+		public void DraggingTheMapPansTheCameraAndItsBackdrops()
+		{
+			StartBattle();
+			CameraManager cameraManager = Camera.main.GetComponent<CameraManager>();
+			Vector3 at = Camera.main.transform.position;
+			Run("drag Tile_2_2 Tile_6_5");
+			Assert.NotEqual(at.x, Camera.main.transform.position.x);
+			Material big = cameraManager.backBig.material;
+			Assert.NotEqual(0f, big.mainTextureOffset.x);
+			// The backdrops scroll on the one material of their own that the first pan made.
+			Run("drag Tile_6_5 Tile_2_2");
+			Assert.Same(big, cameraManager.backBig.material);
+		}
+
+		[Fact]
 		public void EndTurnLetsTheEnemyActAndStartsRoundTwo()
 		{
 			Unit fighter = StartBattle();

@@ -53,11 +53,29 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
+
+		// This filter's own copy of its shared mesh, made on first use (as Renderer.material).
+		public Mesh mesh
+		{
+			get
+			{
+				if (sharedMesh != null && sharedMesh.owner != this)
+				{
+					Mesh m = new Mesh();
+					m.name = sharedMesh.name + " Instance";
+					m.uv = (Vector2[])sharedMesh.uv.Clone();
+					m.owner = this;
+					sharedMesh = m;
+				}
+				return sharedMesh;
+			}
+		}
 	}
 
 	public class Mesh : Object
 	{
 		public Vector2[] uv = new Vector2[0];
+		internal MeshFilter owner;
 	}
 
 	public class Shader : Object

@@ -14,8 +14,8 @@ namespace melritec.unity
         private int hitTestResult = -1;
         private object param;
 
-        private static Color enableColor = Color.gray;
-        private static Color disableColor = new Color(0.25f, 0.25f, 0.25f, 1);
+        private Color enableColor = Color.gray;
+        private Color disableColor = new Color(0.25f, 0.25f, 0.25f, 1);
 
         void Awake()
         {
@@ -83,7 +83,7 @@ namespace melritec.unity
             {
                 if (value && buttonState == ButtonState.disabled)
                     setButtonState(ButtonState.normal);
-                else if (!value && buttonState == ButtonState.normal)
+                else if (!value && buttonState != ButtonState.disabled)
                     setButtonState(ButtonState.disabled);
             }
         }

@@ -36,6 +36,7 @@ namespace melritec.unity.cosmo
 		{
 			Animation [] objs = FindObjectsOfType(
 				typeof(Animation)) as Animation[];
+			if (objs.Length == 0) return;
 
 			bool enable = objs[0].enabled;
 
@@ -55,6 +56,8 @@ namespace melritec.unity.cosmo
 				UnitObjs.AddRange (FindObjectsOfType (
 				typeof(Building)) as Building[]);
 			}
+			UnitObjs.RemoveAll(o => o == null); // destroyed since
+			if (UnitObjs.Count == 0) return;
 
 			bool enable = UnitObjs[0].gameObject.activeSelf;
 

@@ -33,7 +33,7 @@ namespace melritec.unity
             {
             }
         } 
-		private static bool pisDebug;
+		private bool pisDebug;
 		Rect[] rects;
 		RectOffset[] offsets;	
 		int numSprites;
@@ -124,7 +124,7 @@ namespace melritec.unity
 			MeshFilter mf = GetComponent<MeshFilter> ();
 			if (mf != null) 
 			{					
-				m_Mesh = mf.sharedMesh;				
+				m_Mesh = mf.mesh; // this sprite's own copy: its uv change no other user of the mesh				
 			} 
 			else 
 			{				

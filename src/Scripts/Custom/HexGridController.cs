@@ -10,6 +10,7 @@ namespace melritec.unity
 	{
 		Point[][] m_grids = new Point[(int)HexType.Max][];
 		GameObject[][] m_markers = new GameObject[(int)HexType.Max][];
+		Material m_material;
 
 		public void ClearSelectionHexGrid()
 		{
@@ -70,8 +71,9 @@ namespace melritec.unity
 				GameObject hexagon = new GameObject("hexagon");
 				hexagon.transform.parent = marker.transform;
 				hexagon.transform.localPosition = Vector3.zero;
-				// A plain material of its own (Tutorial fades a copy of it)
-				hexagon.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Diffuse"));
+				// One plain material for every marker (Tutorial fades a copy of its own)
+				if (m_material == null) m_material = new Material(Shader.Find("Diffuse"));
+				hexagon.AddComponent<MeshRenderer>().sharedMaterial = m_material;
 				m_markers[type][i] = marker;
 			}
 		}

@@ -148,21 +148,30 @@ public class Tutorial : MonoBehaviour
                     }
                     else if (ShootAnimation != null && objInCell != null)
                     {
-                        GameObject ShootAnimationInst = null;
-                        if (textWindow != null)
+                        if (m_TutorialUnit == null && TutorialEvents[m_EventIndex].DestroyArrowOnShootEnd)
                         {
-                            textWindow.OnClose += delegate()
-                            {
-                                if (TutorialEvents[m_EventIndex].HalfTransparentOtherCell)
-                                { HalfTransparentGrid(); }
-
-                                ShootAnimationInst = InstantiateEventAnimation(ShootAnimation, 2.5f);
-                                if (!TutorialEvents[m_EventIndex].DestroyArrowOnShootEnd)
-                                {
-                                    ShootAnimationInst.transform.parent = objInCell.transform;
-                                }
-                            };
+                            Debug.LogError("Unit don't create as this time. Try up delayShowingText value");
+                            m_EventIndex = 100; //выйти из циклов проверки
+                            yield break;
                         }
+
+                        GameObject ShootAnimationInst = null;
+                        TutorialTextWindow.CloseHandler d = delegate()
+                        {
+                            if (TutorialEvents[m_EventIndex].HalfTransparentOtherCell)
+                            { HalfTransparentGrid(); }
+
+                            ShootAnimationInst = InstantiateEventAnimation(ShootAnimation, 2.5f);
+                            if (!TutorialEvents[m_EventIndex].DestroyArrowOnShootEnd)
+                            {
+                                ShootAnimationInst.transform.parent = objInCell.transform;
+                            }
+                        };
+
+                        if (textWindow != null)
+                            textWindow.OnClose += d;
+                        else
+                            d();
 
                         objInCell.onDeath += delegate() {
                             if (!TutorialEvents[m_EventIndex].DestroyArrowOnShootEnd && ShootAnimationInst != null)
@@ -206,7 +215,7 @@ public class Tutorial : MonoBehaviour
                 }
 
 
-                if (textWindow == null && !GUITutorialsIsEmpty())
+                if (textWindow == null && !GUITutorialsIsEmpty() && DestinationPoint == new Point(0, 0))
                 {
                     BeginExecuteGUITutorials(); // для событий не связанных с вычислениями ходов и стрельбы
                 }

@@ -42,6 +42,7 @@ using melritec.unity.NGUI.Use;
             if(InputManager.Instance == null && PlayerPrefs.GetInt("GUITutorialState") != 0)
             {
                 Destroy(this);
+                return;
             }    
             
             Instance = this;

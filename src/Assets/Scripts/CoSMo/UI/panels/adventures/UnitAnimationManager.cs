@@ -59,8 +59,9 @@ namespace melritec.unity.cosmo
 			
 			if (unitType == UnitClassType.Scout) 
 			{
-				ScoutEngine(unit.airplane.TimeMove, unit.airplane.SpeedMove, unit.airplane.SizeMove, 0, 2);
-				ScoutEngine(unit.airplane.TimeSmallMove, unit.airplane.SpeedSmallMove, unit.airplane.SizeSmallMove, 2, 4);
+				int count = unit.airplane.engines.Length == 5 ? 3 : 2; // main engines first, as Airplane.Start
+				ScoutEngine(unit.airplane.TimeMove, unit.airplane.SpeedMove, unit.airplane.SizeMove, 0, count);
+				ScoutEngine(unit.airplane.TimeSmallMove, unit.airplane.SpeedSmallMove, unit.airplane.SizeSmallMove, count, count + 2);
 			}
 			
 			if (GetSoundMoveType() >= 0) Effects.Instance.PlaySound(Effects.Instance.MoveUnit, GetSoundMoveType()); // no move sound for -1
@@ -81,8 +82,9 @@ namespace melritec.unity.cosmo
 		{
 			if (unitType == UnitClassType.Scout) 
 			{
-				ScoutEngine(unit.airplane.TimeStop, unit.airplane.SpeedStop, unit.airplane.SizeStop, 0, 2);
-				ScoutEngine(unit.airplane.TimeSmallStop, unit.airplane.SpeedSmallStop, unit.airplane.SizeSmallStop, 2, 4);
+				int count = unit.airplane.engines.Length == 5 ? 3 : 2;
+				ScoutEngine(unit.airplane.TimeStop, unit.airplane.SpeedStop, unit.airplane.SizeStop, 0, count);
+				ScoutEngine(unit.airplane.TimeSmallStop, unit.airplane.SpeedSmallStop, unit.airplane.SizeSmallStop, count, count + 2);
 			}
 			
 			animation.CrossFade("passive_idle", defaultBlendTime, PlayMode.StopAll);
@@ -103,6 +105,7 @@ namespace melritec.unity.cosmo
 			{
 				StartCoroutine(ShootEffect());
 			}
+			else ResetActiveIdle(); // ShootEffect resets it when it ends
 		}
 		
 		public override void Hit()

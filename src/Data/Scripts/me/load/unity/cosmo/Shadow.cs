@@ -24,7 +24,7 @@ namespace melritec.unity.cosmo
       for (int index = 0; index < this.Units.Count; ++index)
       {
         if ((UnityEngine.Object) this.Units[index] == (UnityEngine.Object) null || this.Units[index].IsDead)
-          this.Units.RemoveAt(index);
+          this.Units.RemoveAt(index--);
         else
         {
           if (this.Units[index].ObstacleKind == ObstacleType.UnitFly)

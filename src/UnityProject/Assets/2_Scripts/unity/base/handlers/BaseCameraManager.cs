@@ -147,7 +147,11 @@ namespace melritec.unity
 					translate = normDir*cameraMoveSpeed*Time.deltaTime;
 				}
 				
-				Move(true);
+				// a target set by SetTarget is travelled to; a drag follows the mouse
+				if (targetObject != null)
+					transform.position += translate;
+				else
+					Move(true);
 				if (Input.GetMouseButtonUp(0)) {
 					StopMoving();
 					inertTime = 2.0f;
