@@ -124,7 +124,7 @@ namespace melritec.unity
 			MeshFilter mf = GetComponent<MeshFilter> ();
 			if (mf != null) 
 			{					
-				m_Mesh = mf.mesh; // this sprite's own copy: its uv change no other user of the mesh				
+				m_Mesh = mf.mesh; // this sprite's own copy, so its uv changes reach no other user of the mesh				
 			} 
 			else 
 			{				
