@@ -62,4 +62,52 @@ namespace melritec.unity
 
         Max = 2
     }
+
+	public enum ButtonState
+	{
+		normal = 0,
+		pushed = 1,
+		disabled = 2
+	}
+	
+	public enum Faction
+	{
+		User = 0,
+		AI = 1,
+		Self = User, HUMAN = User, Human = User, Player = User, Computer_1 = AI, // names used by callers
+		Max = 2
+	}
+
+	public enum ObjectType
+	{
+		Unknown = 0,
+		Unit,
+		Building,		
+	};
+	
+	public enum ObstacleType : byte
+	{
+		None = 0,
+		UnitGround,
+		UnitFly,
+		Hole = 101,
+		Hill
+	};
+	
+	public enum UnitMoveType : byte
+	{
+		None = 0,
+		Ground,
+		Fly,
+		GroundButIgnoreUnits = 101,
+		FlyButIgnoreUnits 
+	};
+	
+	public enum UnitShootType : byte
+	{
+		None = 0,
+		Ground,
+		Fly,
+		Artillery
+	};
 }
