@@ -13,7 +13,7 @@ public class Resize : MonoBehaviour
 	void Start ()
 	{
 		
-		float windowaspect = (float)cam.aspect / (float)targetaspect;
+		float windowaspect = cam.aspect / targetaspect;
 	
 		if (windowaspect < 1.0f) {
 			

@@ -23,7 +23,7 @@ namespace melritec.unity.cosmo
         return;
       for (int index = 0; index < this.Units.Count; ++index)
       {
-        if ((UnityEngine.Object) this.Units[index] == (UnityEngine.Object) null || this.Units[index].IsDead)
+        if (this.Units[index] == null || this.Units[index].IsDead)
           this.Units.RemoveAt(index--);
         else
         {

@@ -12,13 +12,13 @@ namespace melritec.unity.cosmo
 
     private void Start()
     {
-      if ((UnityEngine.Object) this.panel != (UnityEngine.Object) null)
+      if (this.panel != null)
       {
         UIRoot2 component = this.panel.GetComponent<UIRoot2>();
         if (Screen.width < 1024)
         {
           component.manualHeight = 690;
-          if ((UnityEngine.Object) this.cameraM != (UnityEngine.Object) null)
+          if (this.cameraM != null)
             this.cameraM.transform.localPosition = new Vector3(-41031f, -6427f, -59440f);
         }
       }

@@ -28,7 +28,7 @@ namespace melritec.unity.cosmo
           this.m_CurrentFrame = 0;
         Vector2 offset = new Vector2((float) this.m_CurrentFrame / (float) this.FrameSizeY - (float) (this.m_CurrentFrame / this.FrameSizeY), (float) (this.m_CurrentFrame / this.FrameSizeY) / (float) this.FrameSizeX);
         this.renderer.sharedMaterial.SetTextureOffset("_MainTex", offset);
-        yield return (object) new WaitForSeconds(1f / (float) this.FramesPerSecond);
+        yield return new WaitForSeconds(1f / (float) this.FramesPerSecond);
       }
     }
   }

@@ -40,7 +40,7 @@ public class ToolTipWindow : MonoBehaviour {
 
 		UITexture tex1 = ButtonClose.GetComponent<UITexture>();
 		tex1.material = new Material(tex1.material);
-		tex1.mainTexture = (Texture)LocalizationManager.GetTexture("Button - Close_I");
+		tex1.mainTexture = LocalizationManager.GetTexture("Button - Close_I");
 		
 		Picture.material = new Material(Picture.material);
 	}
