@@ -41,8 +41,7 @@ namespace melritec.unity
         {
             if (Log.checkLogFile())
                 return;
-            string dir = Application.persistentDataPath + "/log.txt";
-            Log.setLogFile(dir);
+            Log.setLogFile(Application.persistentDataPath + "/log.txt");
             Log.message("Log started...");
         }
 

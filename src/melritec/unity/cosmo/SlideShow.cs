@@ -14,8 +14,7 @@ namespace melritec.unity.cosmo
 
     private void Start()
     {
-      Vector2 vector2 = new Vector2(1f / (float) this.FrameSizeY, 1f / (float) this.FrameSizeX);
-      this.renderer.sharedMaterial.SetTextureScale("_MainTex", vector2);
+      this.renderer.sharedMaterial.SetTextureScale("_MainTex", new Vector2(1f / (float) this.FrameSizeY, 1f / (float) this.FrameSizeX));
       this.StartCoroutine(this.updateTiling());
     }
 
