@@ -54,7 +54,7 @@ public class Tutorial : MonoBehaviour
     public Point DestinationPoint
     {
         get {
-            return m_EventIndex < TutorialEvents.Length ? new Point((int)TutorialEvents[m_EventIndex].ArrowMapPos.x, (int)TutorialEvents[m_EventIndex].ArrowMapPos.y) : new Point(-1, -1);
+            return m_EventIndex < TutorialEvents.Length ? new Point((int)TutorialEvents[m_EventIndex].ArrowMapPos.x, (int)TutorialEvents[m_EventIndex].ArrowMapPos.y) : Point.Unspecified;
         }
         private set { }
     }
