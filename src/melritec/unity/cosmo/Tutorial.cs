@@ -110,7 +110,7 @@ public class Tutorial : MonoBehaviour
                     {
                         GameObject MoveAnimationInst = null;
 
-                        TutorialTextWindow.CloseHandler d = delegate()
+                        TutorialTextWindow.CloseHandler showArrow = delegate()
                         {
                             if (TutorialEvents[m_EventIndex].HalfTransparentOtherCell)
                             { HalfTransparentGrid(); }
@@ -121,9 +121,9 @@ public class Tutorial : MonoBehaviour
                         };
 
                         if (textWindow != null)
-                            textWindow.OnClose += d;
+                            textWindow.OnClose += showArrow;
                         else 
-                            d();
+                            showArrow();
 
 
                         if( m_TutorialUnit == null )
@@ -156,7 +156,7 @@ public class Tutorial : MonoBehaviour
                         }
 
                         GameObject ShootAnimationInst = null;
-                        TutorialTextWindow.CloseHandler d = delegate()
+                        TutorialTextWindow.CloseHandler showArrow = delegate()
                         {
                             if (TutorialEvents[m_EventIndex].HalfTransparentOtherCell)
                             { HalfTransparentGrid(); }
@@ -169,9 +169,9 @@ public class Tutorial : MonoBehaviour
                         };
 
                         if (textWindow != null)
-                            textWindow.OnClose += d;
+                            textWindow.OnClose += showArrow;
                         else
-                            d();
+                            showArrow();
 
                         objInCell.onDeath += delegate() {
                             if (!TutorialEvents[m_EventIndex].DestroyArrowOnShootEnd && ShootAnimationInst != null)
