@@ -1,6 +1,4 @@
 using UnityEngine;
-using melritec.unity.cosmo.Abil;
-using melritec.unity.cosmo.wiki;
 namespace melritec.unity.cosmo
 {
     public class MainScript : MonoBehaviour
