@@ -88,7 +88,7 @@ namespace melritec.unity.cosmo
             // регистрируем здание в менеджере карты
             MapManager.Instance.AddObject( building, mapPosition );
             // добавляем здание в список зданий, контролируемых менеджером
-            factionBuildings.Add( ( BaseBuilding )building );
+            factionBuildings.Add( building );
         }
 
         /// <summary>

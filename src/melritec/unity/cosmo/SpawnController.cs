@@ -25,7 +25,7 @@ namespace melritec.unity.cosmo
         if (this.callBackRef != null)
         {
           InputManager.Instance.bEnd.GetComponent<UIButtonClick>().OnMouseUpClick -= this.callBackRef;
-          this.callBackRef = (UIButtonClick.MouseUpClickHeadler) null;
+          this.callBackRef = null;
         }
         BonusManager.Instance.ControllerSpawn(this);
       }

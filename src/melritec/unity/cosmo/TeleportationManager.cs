@@ -25,8 +25,8 @@ namespace melritec.unity.cosmo
 
     public IEnumerator CheckUnitOnTeleport(float t)
     {
-      yield return (object) new WaitForSeconds(t);
-      if ((bool) ((UnityEngine.Object) MapManager.Instance.GetObjectByCellIndex(this.MapPosition)))
+      yield return new WaitForSeconds(t);
+      if ((bool) MapManager.Instance.GetObjectByCellIndex(this.MapPosition))
         this.TurnTeleports(false);
     }
 
@@ -37,7 +37,7 @@ namespace melritec.unity.cosmo
 
     public void Teleportation(BaseUnit unit)
     {
-      if ((UnityEngine.Object) unit.CaptureFlag != (UnityEngine.Object) null)
+      if (unit.CaptureFlag != null)
         return;
       if (!this.secondTel.isObjectInCell)
       {
@@ -54,23 +54,23 @@ namespace melritec.unity.cosmo
 
     private IEnumerator waitSphere(float time, BaseUnit unit, Point point)
     {
-      yield return (object) new WaitForSeconds(time);
+      yield return new WaitForSeconds(time);
       this.MoveCamera(this.secondTeleport.transform.position);
       InputManager.Instance.UnSelectUnit(unit);
       unit.transform.position = MapManager.Instance.GetPositionByCellIndex(point, unit.MoveType == UnitMoveType.Fly);
       unit.UpdateHealthBarPos();
-      yield return (object) new WaitForSeconds(time * 1.4f);
+      yield return new WaitForSeconds(time * 1.4f);
       this.teleportSides.gameObject.SetActive(true);
       this.teleportationSphere.gameObject.SetActive(false);
       this.teleportationSphere.startDelay = 0.0f;
       this.secondTel.teleportationSphere.gameObject.SetActive(false);
       this.secondTel.teleportationSphere.startDelay = 0.0f;
-      yield return (object) new WaitForSeconds(1f);
-      MapManager.Instance.MoveObject((BaseObject) unit, point);
+      yield return new WaitForSeconds(1f);
+      MapManager.Instance.MoveObject(unit, point);
       InputManager.Instance.SelectUnit(unit, true);
       BaseCameraManager.isMoving = false;
       InputManager.Instance.EnableMovingInput = true;
-      if ((UnityEngine.Object) Achivement.Instance != (UnityEngine.Object) null)
+      if (Achivement.Instance != null)
         Achivement.Instance.teleport = 1;
     }
   }
