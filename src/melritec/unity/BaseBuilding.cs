@@ -155,8 +155,7 @@ namespace melritec.unity
 
 			Vector3 targetPos = Vector3.zero;
 			if ( Model != null ) {
-				Bounds b = Model.renderer.bounds;
-				targetPos = b.center;
+				targetPos = Model.renderer.bounds.center;
 			} else if ( Model_ != null ) {
 				targetPos = Model_.renderer.bounds.center;
 			}

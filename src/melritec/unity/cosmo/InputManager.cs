@@ -63,8 +63,7 @@ namespace melritec.unity.cosmo
             {
                 bPause.AddCallback(new UIButtonClick.MouseUpClickHeadler(OnPause));
 
-                UIButtonClick bEndUIButtonClick = bEnd.GetComponent<UIButtonClick>();
-                bEndUIButtonClick.AddCallback(new UIButtonClick.MouseUpClickHeadler(OnEnd));
+                bEnd.GetComponent<UIButtonClick>().AddCallback(new UIButtonClick.MouseUpClickHeadler(OnEnd));
             }
 			
             allowEndTurnUser = false;
@@ -231,8 +230,7 @@ namespace melritec.unity.cosmo
                 return null;
             }
 
-            BaseObject hit = MapManager.Instance.GetObjectByCellIndex(lastMouseClickPoint);
-            return hit;
+            return MapManager.Instance.GetObjectByCellIndex(lastMouseClickPoint);
         }
 
         protected override void processMouseClick(Vector3 mousePos)

@@ -274,8 +274,7 @@ namespace melritec.unity.cosmo {
                     {
                         if (current.unitType == UnitClassType.Support)
                         {
-                            HealUnit component = current.gameObject.GetComponent<HealUnit>();
-                            component.restoreNearestUnits();
+                            current.gameObject.GetComponent<HealUnit>().restoreNearestUnits();
                         }
                     }
                 }
