@@ -57,7 +57,7 @@ namespace melritec.unity.cosmo
 
 				public void ActivateTile ()
 				{
-						if (tileType != 0 && tileType != ActiveTileType.changeTile)
+						if (tileType != ActiveTileType.explosion && tileType != ActiveTileType.changeTile)
 								Mission.Instance.DeleteSameTypeActiveButtons (tileType);
 						animation.Play ();
 						if (tileType == ActiveTileType.robotAnimation) {
