@@ -17,7 +17,7 @@ namespace melritec.unity.cosmo
 						playAnimation = 4,
 						turnOnLight = 5,
 						changeTile = 6,
-						explMine = explosion, // name used by callers
+						explMine = explosion,
 				}
 			
 				public GameObject positionObject = null;
