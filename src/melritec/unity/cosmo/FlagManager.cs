@@ -62,9 +62,9 @@ namespace melritec.unity.cosmo
 
             AttachFlag( unit );
             
-            int I = ChangeActiveReachPoints(true);
-            if(I > 0)
-                this.StartCoroutine( MoveCameraToUnit( ((Unit)unit).gameObject, I + 1 ) );
+            int pointCount = ChangeActiveReachPoints(true);
+            if(pointCount > 0)
+                this.StartCoroutine( MoveCameraToUnit( ((Unit)unit).gameObject, pointCount + 1 ) );
         }
         #endregion
         
@@ -179,14 +179,14 @@ namespace melritec.unity.cosmo
         public int ChangeActiveReachPoints(bool state)
         {
             int count = 0;
-            foreach (var var in Mission.Instance.missionObjectives)
+            foreach (var objective in Mission.Instance.missionObjectives)
             {
-                if (var.missionObjectiveType == MissionObjectiveTypes.CaptureCube ||
-                    var.missionObjectiveType == MissionObjectiveTypes.CaptureFlag)
+                if (objective.missionObjectiveType == MissionObjectiveTypes.CaptureCube ||
+                    objective.missionObjectiveType == MissionObjectiveTypes.CaptureFlag)
                 {
-                    if (var.status == MissionObjectiveStatus.InProgress)
+                    if (objective.status == MissionObjectiveStatus.InProgress)
                     {
-                        foreach (var point in var.effectMarkers)
+                        foreach (var point in objective.effectMarkers)
                         {
                             if (state)
                             {
