@@ -179,10 +179,10 @@ namespace melritec.unity.cosmo
 						StartCoroutine (waitAnimationTime (3f, false));
 				}
 		
-				IEnumerator playRobotAnimations (float count)
+				IEnumerator playRobotAnimations (float delay)
 				{
 						for (int i = 0; i < robotAnimations.Count; i++) {
-								yield return new WaitForSeconds (count);
+								yield return new WaitForSeconds (delay);
 								if (!robotAnimations [i].gameObject.activeSelf)
 										robotAnimations [i].gameObject.SetActive (true);
 								robotAnimations [i].animation.Play (); 
