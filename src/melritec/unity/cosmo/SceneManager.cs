@@ -282,10 +282,10 @@ namespace melritec.unity.cosmo {
                 #endregion
 
                 //Building Restore - if destroyed on map, this will not load further
-	            foreach (GameObject current3 in GameObject.FindGameObjectsWithTag("Building"))
+	            foreach (GameObject buildingObject in GameObject.FindGameObjectsWithTag("Building"))
 	            {
-	                Point startIndex = MapManager.Instance.GetCellIndexByPosition(current3.transform.position);
-                    Building building = current3.GetComponent<Building>();
+	                Point startIndex = MapManager.Instance.GetCellIndexByPosition(buildingObject.transform.position);
+                    Building building = buildingObject.GetComponent<Building>();
 
                     factions[(int)building.factionId].SetupBuilding(building, startIndex);
                     bool isSaved = false;
@@ -734,9 +734,9 @@ namespace melritec.unity.cosmo {
                 {
                     current.ShowHealthBar(state);
                 }
-                foreach (Building current2 in factionManager.Buildings)
+                foreach (Building building in factionManager.Buildings)
                 {
-                    current2.ShowHealthBar(state);
+                    building.ShowHealthBar(state);
                 }
             }
         }
@@ -753,9 +753,9 @@ namespace melritec.unity.cosmo {
 			
             foreach (FactionManager current in Instance.factions)
             {
-                foreach (Unit current2 in current.Units)
+                foreach (Unit unit in current.Units)
                 {
-                    current2.RestoreRoundSettings();
+                    unit.RestoreRoundSettings();
                 }
             }
 			
