@@ -74,7 +74,6 @@ namespace melritec.unity
 	{
 		User = 0,
 		AI = 1,
-		Self = User, HUMAN = User, Human = User, Player = User, Computer_1 = AI, // names used by callers
 		Max = 2
 	}
 

@@ -73,7 +73,7 @@ namespace melritec.unity.cosmo
 
         public void SetText(Faction faction)
         {
-            if (faction == Faction.Player) {
+            if (faction == Faction.User) {
                 LeftBG.spriteName = "background_left";
                 RightBG.spriteName = "background_right";
                 Turn.spriteName = "your_turn_" + ((LocalizationManager.Languages)LocalizationManager.CurrentLanguage).ToString();

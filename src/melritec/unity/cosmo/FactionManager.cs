@@ -58,7 +58,7 @@ namespace melritec.unity.cosmo
 
             factionUnits.Add( unit );
 
-            if( this.FactionId == Faction.Player && factionUnits.Count == 1 ) {
+            if( this.FactionId == Faction.User && factionUnits.Count == 1 ) {
                 unit.isCaptain = true;
                 InputManager.unitCaptan = unit;
                 for (int i = 0; i < unit.transform.childCount; i++) {

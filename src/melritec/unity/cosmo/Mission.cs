@@ -281,7 +281,7 @@ namespace melritec.unity.cosmo
         {
             get
             {
-                for (int i = (int)Faction.Computer_1; i < (int)Faction.Max; i++)
+                for (int i = (int)Faction.AI; i < (int)Faction.Max; i++)
                 {
                     if (SceneManager.Instance.factions[i].AliveUnitsCount > 0) return false;
                 }
@@ -293,7 +293,7 @@ namespace melritec.unity.cosmo
         {
             get
             {
-                for (int i = (int)Faction.Computer_1; i < (int)Faction.Max; i++)
+                for (int i = (int)Faction.AI; i < (int)Faction.Max; i++)
                 {
                     if (SceneManager.Instance.factions[i].AliveBuildingsCount > 0) return false;
                 }
@@ -305,7 +305,7 @@ namespace melritec.unity.cosmo
         {
             get
             {
-                for (int i = (int)Faction.Computer_1; i < (int)Faction.Max; i++)
+                for (int i = (int)Faction.AI; i < (int)Faction.Max; i++)
                 {
                     if (SceneManager.Instance.factions[i].IsAnybodyGotAmmo) return true;
                 }

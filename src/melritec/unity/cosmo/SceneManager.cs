@@ -83,7 +83,7 @@ namespace melritec.unity.cosmo {
 
                 int k = -1;
 	            foreach(RespawnPoint rp in respPoints) {
-	                if(rp.faction == Faction.Self) {
+	                if(rp.faction == Faction.User) {
 	                    if(rp.unitToSpawn == null) {
                             if(selfUnitsType == null) {
 	                            rp.unitToSpawn =
@@ -451,7 +451,7 @@ namespace melritec.unity.cosmo {
                     MapManager.Instance.SetMiscBusy(pOld, MiscType.Flag);
 
                     Unit u = MapManager.Instance.GetObjectByCellIndex(pOld) as Unit;
-                    if(u!=null && u.factionId == Faction.Self) {
+                    if(u!=null && u.factionId == Faction.User) {
                         FlagManager.Instance.DoAction(u);
 
                         Mission.Instance.RemoveActiveTile(FlagManager.Instance);
@@ -768,7 +768,7 @@ namespace melritec.unity.cosmo {
 		// Saves game after every self round
         public IEnumerator StartNextRound(Faction faction)
         {
-			if (faction == Faction.Self)
+			if (faction == Faction.User)
 			{
 				Unit flagUnit = CheckCaptureFlag(faction);
 				if (flagUnit != null)
@@ -809,7 +809,7 @@ namespace melritec.unity.cosmo {
 		private Unit CheckCaptureFlag(Faction faction) {
 			foreach (Unit un in factions[(int)faction].Units)
 			{
-                if(faction == Faction.Self && un.gameObject.activeSelf && un.CaptureFlag != null) {
+                if(faction == Faction.User && un.gameObject.activeSelf && un.CaptureFlag != null) {
 					return un;
                 }
 			}

@@ -77,7 +77,7 @@ namespace melritec.unity.cosmo
       float time = Time.time;
       StatisticsManager.FactionStatistics factionStatistics = StatisticsManager.FactionData[(int) faction];
       factionStatistics.TimeElapsed += time - StatisticsManager._timeTurnStarted;
-      if (faction == Faction.Human)
+      if (faction == Faction.User)
         ++StatisticsManager.UserTurnsMade;
       StatisticsManager._timeTurnStarted = 0.0f;
     }

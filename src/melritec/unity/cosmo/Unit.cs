@@ -676,7 +676,7 @@ namespace melritec.unity.cosmo
             {
                 DestroyTarget();
             }
-            else if (factionId == Faction.HUMAN)
+            else if (factionId == Faction.User)
             {
                 OptionsWindows.TryVibrate();
             }
@@ -716,7 +716,7 @@ namespace melritec.unity.cosmo
                 }
             }
 
-            if (factionId == Faction.HUMAN)
+            if (factionId == Faction.User)
             {
                 OptionsWindows.TryVibrate();
             }
@@ -932,7 +932,7 @@ namespace melritec.unity.cosmo
                             // play bonus picked animation
                             BonusManager.BonusObjects[bonusNum].PickupAnim();
 
-                            if (factionId == Faction.HUMAN)
+                            if (factionId == Faction.User)
                             {
                                 Effects.Instance.PlayGameEffect(Effects.Instance.bonusPickUp);
 
@@ -1063,7 +1063,7 @@ namespace melritec.unity.cosmo
                             }
                             while (faction.Units[numRandom].isCaptain || faction.Units[numRandom].IsDead);
 
-                            if (factionId == Faction.HUMAN)
+                            if (factionId == Faction.User)
                             {
                                 StartCoroutine(MoveCameraToUnitEndDestroy(faction.Units[numRandom]));
                             }
@@ -1087,7 +1087,7 @@ namespace melritec.unity.cosmo
                     {
                         curHealth = curHealth - (curHealth / 2);
                         updateHealth();
-                        if (factionId == Faction.HUMAN)
+                        if (factionId == Faction.User)
                         {
                             OptionsWindows.TryVibrate();
                         }
@@ -1164,7 +1164,7 @@ namespace melritec.unity.cosmo
                                 if (unit.CurAmmo != 0)
                                 {
                                     unit.curAmmo--;
-                                    if (faction.FactionId == Faction.HUMAN)
+                                    if (faction.FactionId == Faction.User)
                                     {
                                         UIController.Instance.UpdateAmmo(unit);
                                     }
@@ -1409,7 +1409,7 @@ namespace melritec.unity.cosmo
             {
                 if (MapManager.Instance.GetCellIndexByPosition(movePath[movePathStep]) == BonusManager.BonusObjects[i].MapPosition)
                 {
-                    if (factionId == Faction.HUMAN)
+                    if (factionId == Faction.User)
                     {
                         OptionsWindows.TryVibrate();
                     }
