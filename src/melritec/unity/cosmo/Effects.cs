@@ -11,19 +11,6 @@ using melritec.unity.NGUI.Common;
 
 namespace melritec.unity.cosmo
 {
-	/// <summary>
-	/// Class Constants.
-	/// </summary>
-	public static class Constants
-	{
-		public static Vector3 sEndOfWorldPos = new Vector3(0, 100, 0);
-		public static Vector3 sUpDirection = new Vector3(0.8f, 0, -0.6f);
-		public static Vector3 sDownDirection = new Vector3(-0.7f, 0, 0.7f);
-	}
-}
-
-namespace melritec.unity.cosmo
-{
     /// <summary>
     /// класс синглтон для хранения и типов звуков
     /// </summary>
