@@ -57,7 +57,7 @@ namespace melritec.unity.cosmo
     {
         Locked = -1, // never stored: a mission state that nothing has
         NotCompleted = 0, 		
-        NotOpen = NotCompleted, // name used by callers
+        NotOpen = NotCompleted,
         OneStar,
         TwoStar,
 		ThreeStar
@@ -68,7 +68,7 @@ namespace melritec.unity.cosmo
         MissionSucceded = 0,
         MissionInProgress,
         MissionFailed,
-        Win = MissionSucceded, // name used by callers
+        Win = MissionSucceded,
     }
 
     /// <summary>
@@ -111,7 +111,7 @@ namespace melritec.unity.cosmo
         Transport,
 
         Max,
-        Scout = Airplane, // name used by callers
+        Scout = Airplane,
     }
 
     public enum UnitInfoParams
@@ -124,6 +124,6 @@ namespace melritec.unity.cosmo
         RestoreHP,
 
         Max,		
-        Count = Max, // name used by callers
+        Count = Max,
     }
 }
