@@ -329,7 +329,7 @@ namespace melritec.unity.cosmo
                     // If unit is BackShooting lower damage, otherwise restore it
                     if (shoot_trg.wasShootFirst)
                     {
-                        inflictedDmg = (int)damage;
+                        inflictedDmg = damage;
                         shoot_trg.wasShootFirst = false;
                     }
                     else
@@ -1129,8 +1129,7 @@ namespace melritec.unity.cosmo
                         {
                             foreach (Unit unit in faction.Units)
                             {
-                                Unit u = unit;
-                                u.AddBonusOnlyOnNextRound(new int[] { 0, 0, 0, 1, 0, 0 });
+                                unit.AddBonusOnlyOnNextRound(new int[] { 0, 0, 0, 1, 0, 0 });
                             }
                             break;
                         }
