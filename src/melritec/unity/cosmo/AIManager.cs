@@ -479,8 +479,7 @@ namespace melritec.unity.cosmo {
 			Point[] aroundTarget = MapManager.Instance.GetCellNeighborsIndexes(uTarget.MapPosition, 1);
 			int minDistPath = int.MaxValue;
 			UnitMoveType uMoveType = u.MoveType;
-			UnitMoveType uMovableType = u.MoveType;
-			switch (uMovableType) {
+			switch (u.MoveType) {
 				case UnitMoveType.Ground:
 					uMoveType = UnitMoveType.GroundButIgnoreUnits;
 					break;
@@ -532,8 +531,7 @@ namespace melritec.unity.cosmo {
 				return null;
 			Vector3[] actPath = null;
 			UnitMoveType uMovType = u.MoveType;
-			UnitMoveType uMoveType = u.MoveType;
-			switch (uMoveType) {
+			switch (u.MoveType) {
 				case UnitMoveType.Ground:
 					uMovType = UnitMoveType.GroundButIgnoreUnits;
 					break;
@@ -590,8 +588,7 @@ namespace melritec.unity.cosmo {
 			}
 			Point[] pAroundTarget = null;
 			UnitMoveType uMoveType = u.MoveType;
-			UnitMoveType uMovableType = u.MoveType;
-			switch (uMovableType) {
+			switch (u.MoveType) {
 				case UnitMoveType.Ground:
 					uMoveType = UnitMoveType.GroundButIgnoreUnits;
 					break;
