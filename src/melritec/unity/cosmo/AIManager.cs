@@ -19,7 +19,7 @@ namespace melritec.unity.cosmo {
 		private List<Unit> _allMovers;
 		private List<BaseBuilding> _bldToKill;
 		private List<BaseBuilding> _bldToSave;
-		private static MissionDifficulty _dfclt;
+		private static MissionDifficulty _difficulty;
 
 		private void Awake () {
 			Instance = this;
@@ -41,7 +41,7 @@ namespace melritec.unity.cosmo {
 		}
 
 		private IEnumerator processUnits (TurnEndDelegate mth) {
-			_dfclt = MissionsInfo.CurMissionDifficulty;
+			_difficulty = MissionsInfo.CurMissionDifficulty;
 			List<BaseObject> l;
 			l = MapManager.Instance.GetObjectsByType(ObjectType.Unit);
 			List<Unit> enemyUnits = new List<Unit>();
@@ -323,7 +323,7 @@ namespace melritec.unity.cosmo {
 				if (_allMovers != null && _allMovers.Contains(u))
 					continue;
 				BaseObject target = null;
-				if (_dfclt >= MissionDifficulty.Normal)
+				if (_difficulty >= MissionDifficulty.Normal)
 					target = GetHealTarget(u, _faction.Units);
 				Vector3[] path = null;
 				if (target == null)
@@ -337,7 +337,7 @@ namespace melritec.unity.cosmo {
 						yield return new WaitForSeconds(0.5f);
 				}
 			}
-			if (supports.Count > 0 && _dfclt >= MissionDifficulty.Easy) {
+			if (supports.Count > 0 && _difficulty >= MissionDifficulty.Easy) {
 				foreach (Unit u in _faction.Units) {
 					if (u != null && u.unitType != UnitClassType.Support && u.unitType != UnitClassType.Arta && !u.IsDead && u.CurMoveRadius > 0 && u.CurHealth + u.CurHealth < u.health) {
 						Vector3[] path = GetPathToNearest(u, supports);
@@ -377,7 +377,7 @@ namespace melritec.unity.cosmo {
 					&& MapManager.Instance.CheckLOS(u.MapPosition, enemy.MapPosition, u.ShootType)){
 					if (target == null || enemy.CurHealth < target.CurHealth) {
 						target = enemy;
-						if (_dfclt <= 0) break;
+						if (_difficulty <= 0) break;
 					}
 				}
 			}
@@ -395,7 +395,7 @@ namespace melritec.unity.cosmo {
 							&& MapManager.Instance.CheckLOS(u.MapPosition, pos, u.ShootType)){
 							if (target == null || bld.CurHealth < target.CurHealth) {
 								target = bld;
-								if (_dfclt > 0) break;
+								if (_difficulty > 0) break;
 								return target;
 							}
 						}
