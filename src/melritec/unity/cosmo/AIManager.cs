@@ -377,7 +377,7 @@ namespace melritec.unity.cosmo {
 					&& MapManager.Instance.CheckLOS(u.MapPosition, enemy.MapPosition, u.ShootType)){
 					if (target == null || enemy.CurHealth < target.CurHealth) {
 						target = enemy;
-						if (_difficulty <= 0) break;
+						if (_difficulty <= MissionDifficulty.Easy) break;
 					}
 				}
 			}
@@ -395,7 +395,7 @@ namespace melritec.unity.cosmo {
 							&& MapManager.Instance.CheckLOS(u.MapPosition, pos, u.ShootType)){
 							if (target == null || bld.CurHealth < target.CurHealth) {
 								target = bld;
-								if (_difficulty > 0) break;
+								if (_difficulty > MissionDifficulty.Easy) break;
 								return target;
 							}
 						}
