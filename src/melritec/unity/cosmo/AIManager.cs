@@ -273,17 +273,17 @@ namespace melritec.unity.cosmo {
 						}
 					}
 					if (target != null) {
-						Unit friend = target as Unit;
+						Unit backShooter = target as Unit;
 						bool shotBack = false;
 						bool backShootFirst = false;
 						
-						if (friend != null && friend.CurAmmo > 0 && friend.CanBackShoot(u)) {
+						if (backShooter != null && backShooter.CurAmmo > 0 && backShooter.CanBackShoot(u)) {
 							shotBack = true;
-							if (friend.BackShootFirst && !u.BackShootFirst) {
+							if (backShooter.BackShootFirst && !u.BackShootFirst) {
 								Unit s = u;
-								u = friend;
+								u = backShooter;
 								target = s;
-								friend = s;
+								backShooter = s;
 								u.wasShootFirst = true;
 								backShootFirst = true;
 							}
@@ -291,13 +291,13 @@ namespace melritec.unity.cosmo {
 						u.Shoot(target, null, true);
 						while (u.IsShooting)
 							yield return new WaitForSeconds(0.2f);
-						if (shotBack && !friend.IsDead) {
-							while (friend.IsShooting)
+						if (shotBack && !backShooter.IsDead) {
+							while (backShooter.IsShooting)
 								yield return new WaitForSeconds(0.2f);
 						}
 						if (backShootFirst) {
 							Unit x = target as Unit;
-							friend = u;
+							backShooter = u;
 							u = x;
 						}
 						if (u.IsDead) {
