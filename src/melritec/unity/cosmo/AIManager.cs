@@ -42,16 +42,16 @@ namespace melritec.unity.cosmo {
 
 		private IEnumerator processUnits (TurnEndDelegate mth) {
 			_difficulty = MissionsInfo.CurMissionDifficulty;
-			List<BaseObject> l;
-			l = MapManager.Instance.GetObjectsByType(ObjectType.Unit);
+			List<BaseObject> objects;
+			objects = MapManager.Instance.GetObjectsByType(ObjectType.Unit);
 			List<Unit> enemyUnits = new List<Unit>();
-			foreach (BaseObject o in l) {
+			foreach (BaseObject o in objects) {
 				if (((Unit)o).FactionId != _faction.FactionId && !((Unit)o).LockUnit)
 					enemyUnits.Add((Unit)o);
 			}
-			l = MapManager.Instance.GetObjectsByType(ObjectType.Building);
+			objects = MapManager.Instance.GetObjectsByType(ObjectType.Building);
 			List<BaseBuilding> enemyBuildings = new List<BaseBuilding>();
-			foreach (BaseObject o in l) {
+			foreach (BaseObject o in objects) {
 				if (o.factionId != _faction.FactionId)
 					enemyBuildings.Add((BaseBuilding)o);
 			}
