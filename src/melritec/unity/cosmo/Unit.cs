@@ -661,12 +661,12 @@ namespace melritec.unity.cosmo
             }
         }
 
-        protected override IEnumerator WaitFlyTime(int d)
+        protected override IEnumerator WaitFlyTime(int dmg)
         {
             yield return new WaitForSeconds(flyTime);
-            ShowPopUpText("-" + Mathf.Min(d, CurHealth), Color.red);
+            ShowPopUpText("-" + Mathf.Min(dmg, CurHealth), Color.red);
 
-            curHealth -= d;
+            curHealth -= dmg;
             ShowHitEffect();
 
             // animate - hit
@@ -1440,19 +1440,19 @@ namespace melritec.unity.cosmo
             {
                 for (int j = 0; j < StaticObjects.transform.GetChild(i).childCount; j++)
                 {
-                    Transform transform1 = null;
-                    Transform transform2 = StaticObjects.transform.GetChild(i).GetChild(j);
-                    transform1 = (transform2.renderer != null) ? transform2 : null;
-                    for (int k = 0; k < transform2.childCount; k++)
+                    Transform buildingMesh = null;
+                    Transform building = StaticObjects.transform.GetChild(i).GetChild(j);
+                    buildingMesh = (building.renderer != null) ? building : null;
+                    for (int k = 0; k < building.childCount; k++)
                     {
-                        if (transform2.GetChild(k).renderer != null) transform1 = transform2.GetChild(k);
+                        if (building.GetChild(k).renderer != null) buildingMesh = building.GetChild(k);
                     }
-                    if (transform1 != null)
+                    if (buildingMesh != null)
                     {
-                        if (Vector3.Distance(transform.position, transform1.transform.position) > distance)
+                        if (Vector3.Distance(transform.position, buildingMesh.transform.position) > distance)
                             continue;
 
-                        Transform _trans = isBuildingOnWay(transform1, ray, distance);
+                        Transform _trans = isBuildingOnWay(buildingMesh, ray, distance);
                         if (_trans != null)
                         {
                             Debug.Log(_trans.name);
@@ -1618,8 +1618,8 @@ namespace melritec.unity.cosmo
 
         protected override void OnMoveEnd()
         {
-            Point[] utp = MapManager.Instance.GetCellNeighborsIndexes(MapPosition, 1);
-            foreach (Point pt in utp)
+            Point[] neighbors = MapManager.Instance.GetCellNeighborsIndexes(MapPosition, 1);
+            foreach (Point pt in neighbors)
             {
                 BaseObject obj = MapManager.Instance.GetObjectByCellIndex(pt);
                 HealUnit u = obj as HealUnit;
