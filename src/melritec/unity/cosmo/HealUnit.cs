@@ -8,7 +8,7 @@ namespace melritec.unity.cosmo
 {
 	public class HealUnit : Unit
 	{
-		private UnitAnimationManager aniMgr1;
+		private UnitAnimationManager aniMgr;
         public static int SupportDemage;
          
 		public int addHP = 10;
@@ -47,8 +47,8 @@ namespace melritec.unity.cosmo
                         unit.ShowPopUpText("+" + Mathf.Min(unit.health - unit.CurHealth, addHP), new Color(0, 230, 0, 1f));
 						unit.AddHP(addHP);
 						healedUnits.Add(unit);
-						aniMgr1 = base.GetComponent<UnitAnimationManager>();
-						aniMgr1.Shoot();
+						aniMgr = base.GetComponent<UnitAnimationManager>();
+						aniMgr.Shoot();
 					}
 
 					if (unit.CurAmmo < unit.ammo && !ammoRestoredUnits.Contains(unit))
@@ -56,8 +56,8 @@ namespace melritec.unity.cosmo
                         StatisticsManager.AmmoRestored(this, unit, unit.ammo - unit.CurAmmo);
 						unit.RestoreAmmo();
 						ammoRestoredUnits.Add(unit);
-						aniMgr1 = base.GetComponent<UnitAnimationManager>();
-						aniMgr1.Shoot();
+						aniMgr = base.GetComponent<UnitAnimationManager>();
+						aniMgr.Shoot();
 					}
 					StartCoroutine(sphereDestroy(sphereTime));
 				}
