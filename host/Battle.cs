@@ -61,8 +61,7 @@ namespace CosmoBattles.Host
 		{
 			MissionInfo info = MissionsInfo.missionsInfo[n - 1];
 			GameObject settings = Menus.GameSettingsGO(), library = BattlePrefabs.PrefabsLibrary();
-			PrefabsLibrary lib = library.GetComponent<PrefabsLibrary>();
-			GameObject achive = lib.AchivePrefab, spawnAnim = BattlePrefabs.SpawnAnim();
+			GameObject achive = library.GetComponent<PrefabsLibrary>().AchivePrefab, spawnAnim = BattlePrefabs.SpawnAnim();
 			GameObject enemySupport = BattlePrefabs.UnitPrefab(UnitClassType.Support, 0, Faction.AI);
 			GameObject transport = BattlePrefabs.UnitPrefab(UnitClassType.Transport, 0, n == 8 ? Faction.AI : Faction.User);
 			GameObject hostageUnit = BattlePrefabs.UnitPrefab(UnitClassType.Support, 0, Faction.User);

@@ -269,8 +269,7 @@ namespace CosmoBattles.Host
 			GameObject infoLine = UnitInfoLine();
 			GameObject test = B.Cached("TestAchivement", () => B.Obj("TestAchivement"));
 			GameObject icon = Place("UnitIcon", true).gameObject;
-			PrefabsLibrary lib = Library;
-			int levels = Math.Max(1, lib.scoutPrefabs.Length);
+			int levels = Math.Max(1, Library.scoutPrefabs.Length);
 			GameObject tip = ToolTipWindow();
 			return B.Prefab(() =>
 			{
