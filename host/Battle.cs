@@ -333,10 +333,10 @@ namespace CosmoBattles.Host
 					tut.HideOtherObjectGUIScreenPrefab = hider;
 					// Select (text), move to the arrow, shoot the tank under the arrow, open the captain's info from its
 					// icon cell, the captain text once that window is closed, End Turn (the step that turns its collider back on).
-					TutorialEvent info = TutorialText("", "", 0.5f), end = TutorialText("", "", 0.5f);
-					info.GUIEvents = new[] { GUIStep("TutInfoTitle", "TutInfo", null, false) };
-					info.GUIEvents[0].CapitanCell = B.Texture("CaptainCell", root.transform.Find("UI Root/GUICamera/HUD/Squad").gameObject);
-					info.GUIEvents[0].CapitanCell.transform.localPosition = new Vector3(-4, 2, 0);
+					TutorialEvent infoStep = TutorialText("", "", 0.5f), end = TutorialText("", "", 0.5f);
+					infoStep.GUIEvents = new[] { GUIStep("TutInfoTitle", "TutInfo", null, false) };
+					infoStep.GUIEvents[0].CapitanCell = B.Texture("CaptainCell", root.transform.Find("UI Root/GUICamera/HUD/Squad").gameObject);
+					infoStep.GUIEvents[0].CapitanCell.transform.localPosition = new Vector3(-4, 2, 0);
 					end.GUIEvents = new[] { GUIStep("TutEndTurnTitle", "TutEndTurn", im.bEnd, true) };
 					end.GUIEvents[0].ContinueAfterEndTurn = true;
 					tut.TutorialEvents = new[]
@@ -344,7 +344,7 @@ namespace CosmoBattles.Host
 						TutorialText("TutSelectTitle", "TutSelect", 7f),
 						TutorialArrow("TutMoveTitle", "TutMove", new Point(4, 3)),
 						TutorialArrow("TutShootTitle", "TutShoot", EnemyCells[0]),
-						info,
+						infoStep,
 						TutorialText("TutCaptainTitle", "TutCaptain", 0.5f),
 						end,
 					};
