@@ -7,7 +7,7 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal bool self = true, template, keep;
+		internal bool selfActive = true, template, keep;
 		readonly Transform tr;
 		public string tag = "Untagged";
 
@@ -25,14 +25,14 @@ namespace UnityEngine
 
 		public Transform transform { get { return tr; } }
 		public GameObject gameObject { get { return this; } }
-		public bool activeSelf { get { return self; } }
+		public bool activeSelf { get { return selfActive; } }
 
 		public bool activeInHierarchy
 		{
 			get
 			{
 				for (Transform t = tr; t != null; t = t.parent)
-					if (!t.gameObject.self)
+					if (!t.gameObject.selfActive)
 						return false;
 				return true;
 			}
@@ -44,16 +44,16 @@ namespace UnityEngine
 		// Unity 3's property: reads activeSelf, writes SetActive.
 		public bool active
 		{
-			get { return self; }
+			get { return selfActive; }
 			set { SetActive(value); }
 		}
 
 		public void SetActive(bool value)
 		{
-			if (value == self)
+			if (value == selfActive)
 				return;
 			bool was = InScene;
-			self = value;
+			selfActive = value;
 			Player.ActivityChanged(this, was);
 		}
 
@@ -134,7 +134,7 @@ namespace UnityEngine
 					list.Add(t);
 			if (!selfOnly)
 				foreach (Transform child in go.tr.children)
-					if (inactive || child.gameObject.self)
+					if (inactive || child.gameObject.selfActive)
 						Collect(child.gameObject, list, inactive, false);
 		}
 

@@ -135,7 +135,7 @@ namespace UnityEngine
 		static GameObject CloneTree(GameObject source, Dictionary<object, object> map, List<Component> pairs)
 		{
 			var clone = new GameObject(source.name);
-			clone.self = source.self;
+			clone.selfActive = source.selfActive;
 			clone.tag = source.tag;
 			map[source] = clone;
 			Transform from = source.transform, to = clone.transform;

@@ -276,7 +276,7 @@ namespace UnityEngine
 				if (c is Behaviour b && go.InScene)
 					Wake(b);
 			foreach (Transform child in go.transform.children.ToArray())
-				if (child.gameObject.self && child.gameObject.InScene)
+				if (child.gameObject.selfActive && child.gameObject.InScene)
 					Wake(child.gameObject);
 		}
 
@@ -308,7 +308,7 @@ namespace UnityEngine
 					}
 				}
 			foreach (Transform child in go.transform.children.ToArray())
-				if (child.gameObject.self)
+				if (child.gameObject.selfActive)
 					Sleep(child.gameObject);
 		}
 
