@@ -35,7 +35,6 @@ namespace UnityEngine
 
 		public static void OpenURL(string url)
 		{
-			Player.openedUrl = url;
 			Console.WriteLine("[would open URL] " + url);
 		}
 	}

@@ -43,11 +43,6 @@ namespace UnityEngine
 		{
 			go.SendMessage(methodName, value, options);
 		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			go.BroadcastMessage(methodName, value, options);
-		}
 	}
 
 	public class Behaviour : Component
@@ -105,11 +100,6 @@ namespace UnityEngine
 					c.done = true;
 		}
 
-		public void StopAllCoroutines()
-		{
-			epoch++;
-		}
-
 		public void Invoke(string methodName, float time)
 		{
 			Player.invokes.Add(new Player.Invocation { owner = this, method = methodName, due = Time.time + time });
@@ -125,11 +115,6 @@ namespace UnityEngine
 			foreach (Player.Invocation i in Player.invokes)
 				if (i.owner == this && (methodName == null || i.method == methodName))
 					i.done = true;
-		}
-
-		public bool IsInvoking(string methodName = null)
-		{
-			return Player.invokes.Exists(i => !i.done && i.owner == this && (methodName == null || i.method == methodName));
 		}
 	}
 

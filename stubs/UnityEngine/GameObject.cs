@@ -163,12 +163,6 @@ namespace UnityEngine
 			SendMessage(methodName, null, options);
 		}
 
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (Transform t in GetComponentsInChildren<Transform>())
-				t.gameObject.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-
 		public static GameObject Find(string name)
 		{
 			bool rooted = name.StartsWith("/");
@@ -191,11 +185,6 @@ namespace UnityEngine
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return Player.objects.FindAll(go => go.tag == tag && go.InScene).ToArray();
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return Player.objects.Find(go => go.tag == tag && go.InScene);
 		}
 	}
 }

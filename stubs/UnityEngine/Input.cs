@@ -60,18 +60,12 @@ namespace UnityEngine
 			keys.Add(k);
 		}
 
-		public static void SetAxis(string name, float value)
-		{
-			axes[name] = value;
-		}
-
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static bool GetMouseButton(int button) { return button == 0 && held; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
 		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 		public static int touchCount { get { return current.Length; } }
-		public static Touch GetTouch(int index) { return current[index]; }
 		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return keys.Contains(key); }
 		public static bool GetKeyDown(string name) { return Enum.TryParse(name, true, out KeyCode k) && keys.Contains(k); }

@@ -9,7 +9,6 @@ namespace UnityEngine
 	public static class Player
 	{
 		public static bool quit;
-		public static string openedUrl;
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Behaviour> behaviours = new List<Behaviour>();
@@ -157,7 +156,6 @@ namespace UnityEngine
 			later.Clear();
 			pending = null;
 			quit = false;
-			openedUrl = null;
 			prefabDepth = frame = 0;
 			Application.loadedLevel = -1;
 			Application.loadedLevelName = "";

@@ -149,16 +149,6 @@ namespace UnityEngine
 			set { SetTextureOffset("_MainTex", value); }
 		}
 
-		public Vector2 mainTextureScale
-		{
-			get
-			{
-				Vector2 v;
-				return m_Scales.TryGetValue("_MainTex", out v) ? v : new Vector2(1, 1);
-			}
-			set { SetTextureScale("_MainTex", value); }
-		}
-
 		// Properties that were set, and the colour and main texture every shader here has.
 		public bool HasProperty(string propertyName)
 		{

@@ -9,8 +9,6 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; } = fixedStep;
 		public static float timeScale { get; set; } = 1f;
 		public static float time { get { return (float)now; } }
-		public static float fixedDeltaTime { get { return fixedStep; } }
-		public static float realtimeSinceStartup { get { return (float)real; } }
 
 		internal static void Advance()
 		{
