@@ -36,10 +36,10 @@ namespace melritec.unity.cosmo
     private void Awake()
     {
       StartScene.Instance = this;
-      if ((UnityEngine.Object) SelectMission_Demo.Instance != (UnityEngine.Object) null)
-        UnityEngine.Object.Destroy((UnityEngine.Object) SelectMission_Demo.Instance.parent);
-      if ((UnityEngine.Object) AchivementWindow.Instance != (UnityEngine.Object) null)
-        UnityEngine.Object.Destroy((UnityEngine.Object) AchivementWindow.Instance.parent);
+      if (SelectMission_Demo.Instance != null)
+        UnityEngine.Object.Destroy(SelectMission_Demo.Instance.parent);
+      if (AchivementWindow.Instance != null)
+        UnityEngine.Object.Destroy(AchivementWindow.Instance.parent);
       Utils.InitLog();
       Screen.sleepTimeout = -1;
       Utils.createSingleton("GameSettingsGO", this.settingsPrefab);
@@ -54,7 +54,7 @@ namespace melritec.unity.cosmo
     {
       if (Application.platform != RuntimePlatform.Android || !Input.GetKeyUp(KeyCode.Escape))
         return;
-      if ((UnityEngine.Object) OptionsWindows.Instance == (UnityEngine.Object) null)
+      if (OptionsWindows.Instance == null)
         this.GoExit();
       else
         OptionsWindows.Instance.OnClose();
@@ -156,10 +156,10 @@ namespace melritec.unity.cosmo
 
     public void GoSettings()
     {
-      float num1 = (float) 3875;
+      float num1 = 3875f;
       if (Screen.width <= 480)
-        num1 = (float) 3785;
-      Vector3 vector3 = new Vector3(num1, (float) -665.13690185546875, (float) 2484.867431640625);
+        num1 = 3785f;
+      Vector3 vector3 = new Vector3(num1, -665.1369f, 2484.8674f);
       GameObject instance = UnityEngine.Object.Instantiate((UnityEngine.Object) this.settings, vector3, Quaternion.identity) as GameObject;
       instance.transform.parent = this.parent.transform;
       instance.transform.localPosition = vector3;
@@ -173,12 +173,12 @@ namespace melritec.unity.cosmo
     private void DeleteUpgrades()
     {
       for (int index = 0; index < 9; ++index)
-        PlayerPrefs.DeleteKey("unit_ul_" + (object) index);
+        PlayerPrefs.DeleteKey("unit_ul_" + index);
       PlayerPrefs.DeleteKey("TutorialState");
       PlayerPrefs.DeleteKey("GUITutorialState");
-      for (int index = 0; PlayerPrefs.HasKey("GUITutorialVisit" + (object) index); ++index)
-        PlayerPrefs.DeleteKey("GUITutorialVisit" + (object) index);
-      UnityEngine.Object.Destroy((UnityEngine.Object) GameObject.Find("GameSettingsGO"));
+      for (int index = 0; PlayerPrefs.HasKey("GUITutorialVisit" + index); ++index)
+        PlayerPrefs.DeleteKey("GUITutorialVisit" + index);
+      UnityEngine.Object.Destroy(GameObject.Find("GameSettingsGO"));
       Utils.ObjectInstance.Remove(this.settingsPrefab);
       Utils.createSingleton("GameSettingsGO", this.settingsPrefab);
     }
@@ -187,11 +187,11 @@ namespace melritec.unity.cosmo
     {
       for (int index = 1; index <= 20; ++index)
       {
-        PlayerPrefs.DeleteKey("m" + (object) index + "_name");
-        PlayerPrefs.DeleteKey("m" + (object) index + "_state");
+        PlayerPrefs.DeleteKey("m" + index + "_name");
+        PlayerPrefs.DeleteKey("m" + index + "_state");
       }
       PlayerPrefs.DeleteKey("missions_count");
-      UnityEngine.Object.Destroy((UnityEngine.Object) GameObject.Find("GameSettingsGO"));
+      UnityEngine.Object.Destroy(GameObject.Find("GameSettingsGO"));
       Utils.ObjectInstance.Remove(this.settingsPrefab);
       Utils.createSingleton("GameSettingsGO", this.settingsPrefab);
     }
@@ -204,7 +204,7 @@ namespace melritec.unity.cosmo
     private void GiveStars()
     {
       for (int index = 1; index <= 20; ++index)
-        GameSettings.Instance.SetMissionState("mission" + (object) index, MissionState.ThreeStar);
+        GameSettings.Instance.SetMissionState("mission" + index, MissionState.ThreeStar);
     }
   }
 }
