@@ -156,13 +156,13 @@ namespace melritec.unity.cosmo
 
     public void GoSettings()
     {
-      float num1 = 3875f;
+      float x = 3875f;
       if (Screen.width <= 480)
-        num1 = 3785f;
-      Vector3 vector3 = new Vector3(num1, -665.1369f, 2484.8674f);
-      GameObject instance = UnityEngine.Object.Instantiate((UnityEngine.Object) this.settings, vector3, Quaternion.identity) as GameObject;
+        x = 3785f;
+      Vector3 position = new Vector3(x, -665.1369f, 2484.8674f);
+      GameObject instance = UnityEngine.Object.Instantiate((UnityEngine.Object) this.settings, position, Quaternion.identity) as GameObject;
       instance.transform.parent = this.parent.transform;
-      instance.transform.localPosition = vector3;
+      instance.transform.localPosition = position;
     }
 
     public void Buy()
