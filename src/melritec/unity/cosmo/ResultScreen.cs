@@ -122,25 +122,25 @@ namespace melritec.unity.cosmo
 				next.gameObject.SetActive (false);
 			}
 			
-			int obj = 0;
+			int row = 0;
 			int objectiveIndex = 0;
 
 			for (int j = 0; j < Mission.Instance.missionObjectives.Length; j++) {
 				MissionObjective objective = Mission.Instance.missionObjectives[j];
 				
 				UnityEngine.Vector3 pos = new UnityEngine.Vector3 (0, 0, 0);
-				UILabel obj1 = Instantiate (tLabel, pos, UnityEngine.Quaternion.Euler (0, 0, 0)) as UILabel;
-				obj1.transform.parent = gameObject.transform;
+				UILabel label = Instantiate (tLabel, pos, UnityEngine.Quaternion.Euler (0, 0, 0)) as UILabel;
+				label.transform.parent = gameObject.transform;
 				
 				if (UnityEngine.Screen.width <= 480) {
 					
-					obj1.transform.localScale = new UnityEngine.Vector3 (85 , 85 , 1);
-					obj1.transform.localPosition = new UnityEngine.Vector3 (leftXOb, leftY - obj1.transform.localScale.y - 80 * obj, -250);
+					label.transform.localScale = new UnityEngine.Vector3 (85 , 85 , 1);
+					label.transform.localPosition = new UnityEngine.Vector3 (leftXOb, leftY - label.transform.localScale.y - 80 * row, -250);
 				} else {
-					obj1.transform.localScale = new UnityEngine.Vector3 (75 , 75 , 1);
-					obj1.transform.localPosition = new UnityEngine.Vector3 (leftXOb, leftY - obj1.transform.localScale.y - 70 * obj, -250);
+					label.transform.localScale = new UnityEngine.Vector3 (75 , 75 , 1);
+					label.transform.localPosition = new UnityEngine.Vector3 (leftXOb, leftY - label.transform.localScale.y - 70 * row, -250);
 				}
-				obj1.transform.localRotation = UnityEngine.Quaternion.Euler (0, 0, 0);
+				label.transform.localRotation = UnityEngine.Quaternion.Euler (0, 0, 0);
 				string nam = LocalizationManager.GetText (objective.missionObjectiveType.ToString () + "Objective");
 				
 				if (objective.missionObjectiveType == MissionObjectiveTypes.Survive) {
@@ -149,30 +149,30 @@ namespace melritec.unity.cosmo
 				           objective.missionObjectiveType == MissionObjectiveTypes.DontLetReachPoint) {
 					nam += string.Format (" {0}", (char)('A' + (objectiveIndex++)));
 				}
-				obj1.text = nam;
+				label.text = nam;
 				
-				UnityEngine.GameObject obj2 = null;
+				UnityEngine.GameObject icon = null;
 				if (objective.status == MissionObjectiveStatus.Succeeded) {
-					obj2 = UnityEngine.Object.Instantiate (complete, pos, UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
-					obj1.color = new UnityEngine.Color (0.21f, 0.88f, 0.67f, 1.0f);
+					icon = UnityEngine.Object.Instantiate (complete, pos, UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
+					label.color = new UnityEngine.Color (0.21f, 0.88f, 0.67f, 1.0f);
 				} else {
-					obj2 = UnityEngine.Object.Instantiate (notComplete, pos, UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
-					obj1.color = new UnityEngine.Color (1.0f, 0.011f, 0.011f, 1.0f);
+					icon = UnityEngine.Object.Instantiate (notComplete, pos, UnityEngine.Quaternion.identity) as UnityEngine.GameObject;
+					label.color = new UnityEngine.Color (1.0f, 0.011f, 0.011f, 1.0f);
 				}
 
-				if (obj2 != null) {
-					obj2.transform.parent = gameObject.transform;
+				if (icon != null) {
+					icon.transform.parent = gameObject.transform;
 					if (UnityEngine.Screen.width <= 480) {
-						obj2.transform.localScale = new UnityEngine.Vector3 (100 , 68 , 1);
-						obj2.transform.localPosition = new UnityEngine.Vector3 (rightXOb, leftY - obj1.transform.localScale.y - 80 * obj, -250);
+						icon.transform.localScale = new UnityEngine.Vector3 (100 , 68 , 1);
+						icon.transform.localPosition = new UnityEngine.Vector3 (rightXOb, leftY - label.transform.localScale.y - 80 * row, -250);
 					} else {
-						obj2.transform.localScale = new UnityEngine.Vector3 (90 , 58 , 1);
-						obj2.transform.localPosition = new UnityEngine.Vector3 (rightXOb, leftY - obj1.transform.localScale.y - 70 * obj, -250);
+						icon.transform.localScale = new UnityEngine.Vector3 (90 , 58 , 1);
+						icon.transform.localPosition = new UnityEngine.Vector3 (rightXOb, leftY - label.transform.localScale.y - 70 * row, -250);
 					}
 
-					obj2.transform.localRotation = UnityEngine.Quaternion.Euler (0, 0, 0);
+					icon.transform.localRotation = UnityEngine.Quaternion.Euler (0, 0, 0);
 				}
-				obj++;
+				row++;
 			}
 
 			addStisticLine (0, "UserTurnsMade", StatisticsManager.UserTurnsMade.ToString ());
@@ -243,25 +243,25 @@ namespace melritec.unity.cosmo
 		private UILabel addStisticLine(int pLineIndex, string pNameKey, string pValue)
 		{
 			UnityEngine.Vector3 pos = UnityEngine.Vector3.zero;
-			UILabel obj1 = Instantiate(stat, pos, UnityEngine.Quaternion.Euler(0,0,0)) as UILabel;
-			obj1.transform.parent = gameObject.transform;
+			UILabel nameLabel = Instantiate(stat, pos, UnityEngine.Quaternion.Euler(0,0,0)) as UILabel;
+			nameLabel.transform.parent = gameObject.transform;
 
-			obj1.transform.localScale = new UnityEngine.Vector3 (70 , 70, 1);
-			obj1.transform.localPosition = new UnityEngine.Vector3  (leftX, rightY - obj1.transform.localScale.y - 60 * pLineIndex+50, -250);
+			nameLabel.transform.localScale = new UnityEngine.Vector3 (70 , 70, 1);
+			nameLabel.transform.localPosition = new UnityEngine.Vector3  (leftX, rightY - nameLabel.transform.localScale.y - 60 * pLineIndex+50, -250);
 			
-			obj1.transform.localRotation = UnityEngine.Quaternion.Euler(0,0,0);
-			obj1.text = LocalizationManager.GetText (pNameKey);
+			nameLabel.transform.localRotation = UnityEngine.Quaternion.Euler(0,0,0);
+			nameLabel.text = LocalizationManager.GetText (pNameKey);
 
-			UILabel obj2 = Instantiate(statV, pos, UnityEngine.Quaternion.Euler(0,0,0)) as UILabel;
-			obj2.transform.parent = gameObject.transform;
+			UILabel valueLabel = Instantiate(statV, pos, UnityEngine.Quaternion.Euler(0,0,0)) as UILabel;
+			valueLabel.transform.parent = gameObject.transform;
 
-			obj2.transform.localScale = new UnityEngine.Vector3 (70 , 70, 1);
-			obj2.transform.localPosition = new UnityEngine.Vector3  (rightX, rightY - obj1.transform.localScale.y - 60 * pLineIndex+50, -250);
+			valueLabel.transform.localScale = new UnityEngine.Vector3 (70 , 70, 1);
+			valueLabel.transform.localPosition = new UnityEngine.Vector3  (rightX, rightY - nameLabel.transform.localScale.y - 60 * pLineIndex+50, -250);
 
-			obj2.transform.localRotation = UnityEngine.Quaternion.Euler(0,0,0);
-			obj2.text = pValue;
+			valueLabel.transform.localRotation = UnityEngine.Quaternion.Euler(0,0,0);
+			valueLabel.text = pValue;
 
-			return obj2;
+			return valueLabel;
 		}
 		
 		private IEnumerator volumeSound(float time) 
