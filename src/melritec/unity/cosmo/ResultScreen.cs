@@ -183,16 +183,16 @@ namespace melritec.unity.cosmo
 			addStisticLine (5, "BuildingsLost", StatisticsManager.FactionData [0].BuildingsLost.ToString ());
 
 			int valPrev = GameSettings.Instance.Money;
-			int valFirstComp = Mission.Instance.moneyForKilledEnemy * StatisticsManager.FactionData [0].UnitsKilled ;
-			int valEnemyK = 0;
+			int valEnemyK = Mission.Instance.moneyForKilledEnemy * StatisticsManager.FactionData [0].UnitsKilled ;
+			int valFirstComp = 0;
 			if (Mission.Instance.firstWin) {
-				valEnemyK = Mission.Instance.winMoneyBonus;
+				valFirstComp = Mission.Instance.winMoneyBonus;
 			}
 			float valAchiv = UnityEngine.PlayerPrefs.GetFloat ("achivementBonus");
 
 			addStisticLine (6, "achivementBonus", valAchiv.ToString()+"%");
-			firstComplete = addStisticLine (7, "firstCompleteBonus", valEnemyK.ToString ());
-			enemyKilled = addStisticLine (8, "enemyKilledBonus", valFirstComp.ToString ());
+			firstComplete = addStisticLine (7, "firstCompleteBonus", valFirstComp.ToString ());
+			enemyKilled = addStisticLine (8, "enemyKilledBonus", valEnemyK.ToString ());
 			valObj = addStisticLine (9, "GM", moneyGained.ToString ());
 			valTextObj = addStisticLine (10, "Money", valPrev.ToString ());
 
@@ -206,9 +206,9 @@ namespace melritec.unity.cosmo
 
 			iTween.ValueTo(gameObject, iTween.Hash ("from", moneyGained, "to", 0, 
 			                                        "time", 2,"delay", 0.5f,"onUpdate","UpdateGainedMoney"));
-			iTween.ValueTo(gameObject, iTween.Hash ("from", valEnemyK, "to", 0, 
-			                                        "time", 2,"delay", 0.5f,"onUpdate","UpdateFC"));
 			iTween.ValueTo(gameObject, iTween.Hash ("from", valFirstComp, "to", 0, 
+			                                        "time", 2,"delay", 0.5f,"onUpdate","UpdateFC"));
+			iTween.ValueTo(gameObject, iTween.Hash ("from", valEnemyK, "to", 0, 
 			                                        "time", 2,"delay",0.5f, "onUpdate","UpdateEK"));
 		}
 
