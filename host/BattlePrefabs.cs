@@ -421,8 +421,8 @@ namespace CosmoBattles.Host
 					r.activeStarList.Add(B.Texture("Star" + i, go).gameObject);
 					r.nActiveStarList.Add(B.Texture("NoStar" + i, go).gameObject);
 				}
-				r.clip1 = B.Clip("Win", 3f);
-				r.clip2 = B.Clip("Lose", 3f);
+				r.winClip = B.Clip("Win", 3f);
+				r.loseClip = B.Clip("Lose", 3f);
 				r.versionToolTip = B.Obj("VersionToolTip", go);
 				r.versionToolTip.SetActive(false);
 				return go;

@@ -26,8 +26,8 @@ namespace melritec.unity.cosmo
 		public static float GUIscaleCoeff = 1f;
 		public List<UnityEngine.GameObject> activeStarList = new List<UnityEngine.GameObject>();
 		public List<UnityEngine.GameObject> nActiveStarList = new List<UnityEngine.GameObject>();
-		public UnityEngine.AudioClip clip1;
-		public UnityEngine.AudioClip clip2;
+		public UnityEngine.AudioClip winClip;
+		public UnityEngine.AudioClip loseClip;
 		public UnityEngine.GameObject versionToolTip;
 
 		private float leftX = -2950.691f ;
@@ -97,11 +97,11 @@ namespace melritec.unity.cosmo
 			LocalizationManager.GetSprite (result, Mission.Instance.Status == MissionStatus.Win ? "Title - You Win_g_" : "Title - You Loose_g_");
 
 			if (Mission.Instance.Status == MissionStatus.Win) {
-				audio.clip = clip1;
+				audio.clip = winClip;
             }
 			else
 			{
-				audio.clip = clip2;
+				audio.clip = loseClip;
 			}
 			audio.volume = GameSettings.effectVolume;
 			StartCoroutine(volumeSound(audio.clip.length));
