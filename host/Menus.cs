@@ -284,7 +284,7 @@ namespace CosmoBattles.Host
 				c.emptyPlaceCaptain = captainSlot;
 				c.closedPlace = closedSlot;
 				c.unitIconP = icon;
-				c.a = test;
+				c.testAchivement = test;
 				c.parent = B.Obj("Units", root);
 
 				c.menu = B.Obj("Menu", root);

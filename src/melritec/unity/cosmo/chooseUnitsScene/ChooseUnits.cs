@@ -59,7 +59,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene {
         public GameObject               parent;
 
     	public Camera					cam;
-    	public GameObject				a;
+    	public GameObject				testAchivement;
     	
         public static float             GUIscaleCoeff = 1.0f;
         private int                     maxUnitsCount = 5;
@@ -370,7 +370,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene {
             }
 
             if (Input.GetKeyDown ("s")) {
-    			GameObject instance 			= Instantiate (a) as GameObject;
+    			GameObject instance 			= Instantiate (testAchivement) as GameObject;
     			instance.transform.parent 	= cam.transform;
     			instance.transform.localPosition  = new Vector3(550, 1510, 350);
     		}
