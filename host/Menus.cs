@@ -171,7 +171,7 @@ namespace CosmoBattles.Host
 				s.parent = B.Obj("UI Root", root);
 				s.UIRootParent = s.parent.AddComponent<UIRoot2>();
 				s.Back = B.Button("Back", s.parent);
-				s.ccc = B.Label("ScreenInfo", s.parent);
+				s.screenInfo = B.Label("ScreenInfo", s.parent);
 				s.infoWindow = B.Obj("InfoWindow", s.parent);
 				s.sidePositions.Add(B.Obj("SideRight", s.parent));
 				s.sidePositions.Add(B.Obj("SideLeft", s.parent));

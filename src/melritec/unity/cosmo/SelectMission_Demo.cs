@@ -71,7 +71,7 @@ namespace melritec.unity.cosmo
 		
 		public Vector2 origSize = new Vector2(1024, 600);
 		
-		public UILabel ccc;
+		public UILabel screenInfo;
 		
 		private Vector3 startMousePos = Vector3.zero;
 		
@@ -166,7 +166,7 @@ namespace melritec.unity.cosmo
 
 			mainMenu.GetComponent<UIRoot2>().minimumHeight = v;
 			
-			ccc.text = Screen.width +" "+ Screen.height +" "+ infoWindow.transform.localScale +" "+ mapCamera.fullSize;
+			screenInfo.text = Screen.width +" "+ Screen.height +" "+ infoWindow.transform.localScale +" "+ mapCamera.fullSize;
 			
 			UIButtonClick.difficultyLevel = 0;
 			UITexture nextTex = Next.GetComponent<UITexture>();
