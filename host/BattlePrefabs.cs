@@ -322,7 +322,7 @@ namespace CosmoBattles.Host
 				m.name_ = B.Label("AchiveName", panel);
 				m.achivementValue = B.Label("AchiveDescription", panel);
 				m.Reach = B.Label("Reached", panel);
-				m.c = Shader.Find("Unlit/Transparent Colored");
+				m.textShader = Shader.Find("Unlit/Transparent Colored");
 				an.leftSide = B.Obj("LeftSide", panel);
 				an.blackIcon = B.Texture("BlackIcon", an.leftSide);
 				return go;

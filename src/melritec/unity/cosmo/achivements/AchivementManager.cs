@@ -14,7 +14,7 @@ namespace melritec.unity.cosmo.achivements
 		public UILabel name_;
 		public UILabel achivementValue;
 		public UILabel Reach;
-		public Shader c;
+		public Shader textShader;
 		
 		void Start()
 		{
@@ -29,12 +29,12 @@ namespace melritec.unity.cosmo.achivements
 				SceneManager.Instance.SpawnedUnitTime += 4.5f;
 			}
 			name_.material = new Material(name_.material);
-			name_.material.shader = c;
+			name_.material.shader = textShader;
 			achivementValue.material = new Material(achivementValue.material);
-			achivementValue.material.shader = c;
+			achivementValue.material.shader = textShader;
 			Reach.text =  LocalizationManager.GetText("AchiveReached");
 			Reach.material = new Material(Reach.material);
-			Reach.material.shader = c;
+			Reach.material.shader = textShader;
 		}
 		
 		public void OnClose()
