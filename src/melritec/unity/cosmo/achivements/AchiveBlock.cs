@@ -32,7 +32,7 @@ namespace melritec.unity.cosmo.achivements
 			progressBarBG.alpha = a;
 		}
 		
-		public void a(int vFrom, int vTo, float speed)
+		public void Fade(int vFrom, int vTo, float speed)
 		{
 			iTween.ValueTo(gameObject, iTween.Hash("from",vFrom, "to",vTo, "time",speed,
 			 "onUpdate", "ChangeValues"));
