@@ -274,7 +274,7 @@ namespace melritec.unity.cosmo.achivements
 		public List<AchivementType> allUnitsUpgrade = new List<AchivementType>();
 		public Stack<AchivementType> achivStack = new Stack<AchivementType>();
 		public List<AchivementType> allAchivements = new List<AchivementType>();
-		public List<bool> vc = new List<bool>();
+		public List<bool> opened = new List<bool>();
 		public List<int> currentAchiveValue = new List<int>();
 		
 		void Awake()
@@ -362,7 +362,7 @@ namespace melritec.unity.cosmo.achivements
 				{
 					killedUnitAchivement[i].openAchiv = false;
 				}
-				vc.Add(killedUnitAchivement[i].openAchiv);
+				opened.Add(killedUnitAchivement[i].openAchiv);
 				currentAchiveValue[i] = m_killedUnitsCount;
 			}
 			
@@ -375,7 +375,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[3].openAchiv = false;
 			}
-			vc.Add(allAchivements[3].openAchiv);
+			opened.Add(allAchivements[3].openAchiv);
 			currentAchiveValue[3] = m_killedUnitsWithFighter;
 			
 			m_killedUnitsWithBackShoot = PlayerPrefs.GetInt("m_killedUnitsWithBackShoot");
@@ -387,7 +387,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[4].openAchiv = false;
 			}
-			vc.Add(allAchivements[4].openAchiv);
+			opened.Add(allAchivements[4].openAchiv);
 			currentAchiveValue[4] = m_killedUnitsWithBackShoot;
 			
 			m_killedUnitsWithArt = PlayerPrefs.GetInt("m_killedUnitsWithArt");
@@ -399,7 +399,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[5].openAchiv = false;
 			}
-			vc.Add(allAchivements[5].openAchiv);
+			opened.Add(allAchivements[5].openAchiv);
 			currentAchiveValue[5] = m_killedUnitsWithArt;
 			
 			m_killedUnitsWithCaptain = PlayerPrefs.GetInt("m_killedUnitsWithCaptain");
@@ -411,7 +411,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[6].openAchiv = false;
 			}
-			vc.Add(allAchivements[6].openAchiv);
+			opened.Add(allAchivements[6].openAchiv);
 			currentAchiveValue[6] = m_killedUnitsWithCaptain;
 			
 			m_firstUpgradeCount = PlayerPrefs.GetInt("m_firstUpgradeCount");
@@ -423,7 +423,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[7].openAchiv = false;
 			}
-			vc.Add(allAchivements[7].openAchiv);
+			opened.Add(allAchivements[7].openAchiv);
 			currentAchiveValue[7] = m_firstUpgradeCount;
 			
 			m_allUnitsUpgradeCount = PlayerPrefs.GetInt("m_allUnitsUpgradeCount");
@@ -435,7 +435,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[8].openAchiv = false;
 			}
-			vc.Add(allAchivements[8].openAchiv);
+			opened.Add(allAchivements[8].openAchiv);
 			currentAchiveValue[8] = m_allUnitsUpgradeCount;
 			
 			m_missionsComplete = PlayerPrefs.GetInt("m_missionsComplete");
@@ -447,7 +447,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[9].openAchiv = false;
 			}
-			vc.Add(allAchivements[9].openAchiv);
+			opened.Add(allAchivements[9].openAchiv);
 			currentAchiveValue[9] = m_missionsComplete;
 			
 			m_missionsCompleteWithoutLost = PlayerPrefs.GetInt("m_missionsCompleteWithoutLost");
@@ -459,7 +459,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[10].openAchiv = false;
 			}
-			vc.Add(allAchivements[10].openAchiv);
+			opened.Add(allAchivements[10].openAchiv);
 			currentAchiveValue[10] = m_missionsCompleteWithoutLost;
 			
 			m_collector = PlayerPrefs.GetInt("m_collector");
@@ -471,7 +471,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[11].openAchiv = false;
 			}
-			vc.Add(allAchivements[11].openAchiv);
+			opened.Add(allAchivements[11].openAchiv);
 			currentAchiveValue[11] = m_collector;
 			
 			m_buy = PlayerPrefs.GetInt("m_buy");
@@ -483,7 +483,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[12].openAchiv = false;
 			}
-			vc.Add(allAchivements[12].openAchiv);
+			opened.Add(allAchivements[12].openAchiv);
 			currentAchiveValue[12] = m_buy;
 			
 			m_teleportation = PlayerPrefs.GetInt("m_teleportation");
@@ -495,7 +495,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[13].openAchiv = false;
 			}
-			vc.Add(allAchivements[13].openAchiv);
+			opened.Add(allAchivements[13].openAchiv);
 			currentAchiveValue[13] = m_teleportation;
 			
 			m_bomb = PlayerPrefs.GetInt("m_bomb");
@@ -507,7 +507,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[14].openAchiv = false;
 			}
-			vc.Add(allAchivements[14].openAchiv);
+			opened.Add(allAchivements[14].openAchiv);
 			currentAchiveValue[14] = m_bomb;
 			
 			m_hostage = PlayerPrefs.GetInt("m_hostage");
@@ -519,7 +519,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[15].openAchiv = false;
 			}
-			vc.Add(allAchivements[15].openAchiv);
+			opened.Add(allAchivements[15].openAchiv);
 			currentAchiveValue[15] = m_hostage;
 			
 			m_caravan = PlayerPrefs.GetInt("m_caravan");
@@ -531,7 +531,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[16].openAchiv = false;
 			}
-			vc.Add(allAchivements[16].openAchiv);
+			opened.Add(allAchivements[16].openAchiv);
 			currentAchiveValue[16] = m_caravan;
 			
 			m_g = PlayerPrefs.GetInt("m_g");
@@ -543,7 +543,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[17].openAchiv = false;
 			}
-			vc.Add(allAchivements[17].openAchiv);
+			opened.Add(allAchivements[17].openAchiv);
 			currentAchiveValue[17] = m_g;
 			
 			m_building = PlayerPrefs.GetInt("m_building");
@@ -555,7 +555,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[18].openAchiv = false;
 			}
-			vc.Add(allAchivements[18].openAchiv);
+			opened.Add(allAchivements[18].openAchiv);
 			currentAchiveValue[18] = m_building;
 			
 			m_save = PlayerPrefs.GetInt("m_save");
@@ -567,7 +567,7 @@ namespace melritec.unity.cosmo.achivements
 			{
 				allAchivements[19].openAchiv = false;
 			}
-			vc.Add(allAchivements[19].openAchiv);
+			opened.Add(allAchivements[19].openAchiv);
 			currentAchiveValue[19] = m_save;
 		}
 		

@@ -41,7 +41,7 @@ namespace melritec.unity.cosmo.achivements
 						LocalizationManager.GetSprite (title,"Title - Achievements_");
 
 						Back.AddCallback (OnBack);
-						Achivement.Instance.vc.Clear ();
+						Achivement.Instance.opened.Clear ();
 						Achivement.Instance.CheckAchivements ();
 						AllAchivementsShow ();
 				}
@@ -70,7 +70,7 @@ namespace melritec.unity.cosmo.achivements
 								AchivementsList [i].open.material = new Material (AchivementsList [i].achiveName.material);
 								AchivementsList [i].open.material.shader = ColShader;
 								AchivementsList [i].progressPercent.color = new Color(0.19f,0.51f,0.85f,1f);
-								if (Achivement.Instance.vc [i] == false) {
+								if (Achivement.Instance.opened [i] == false) {
 										AchivementsList [i].openIcon.gameObject.SetActive (false);
 										AchivementsList [i].open.color = new Color (0.5f, 0.5f, 0.5f, 1f);
 										AchivementsList [i].mainIcon.alpha = 0.3f;
