@@ -125,7 +125,7 @@ namespace melritec.unity.cosmo
                         if (achivements.Achivement.Instance != null)
                         {
 
-                            achivements.Achivement.Instance.player = CalcMissionMoney();
+                            achivements.Achivement.Instance.earnedMoney = CalcMissionMoney();
                             if (MissionsInfo.CurMissionDifficulty == MissionDifficulty.Hard) achivements.Achivement.Instance.completeMissions = 1;
 
                             if (nextState != MissionState.Locked)

@@ -712,7 +712,7 @@ namespace melritec.unity.cosmo
                 UIInfoBar.Instance.RefreshMoney();
                 if (Achivement.Instance != null)
                 {
-                    Achivement.Instance.player = Mission.Instance.moneyForKilledEnemy;
+                    Achivement.Instance.earnedMoney = Mission.Instance.moneyForKilledEnemy;
                 }
             }
 

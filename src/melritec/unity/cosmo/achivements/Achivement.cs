@@ -217,7 +217,7 @@ namespace melritec.unity.cosmo.achivements
 		}
 		
 		private int m_g;
-		public int player
+		public int earnedMoney
 		{
 			get
 			{
