@@ -28,8 +28,8 @@ namespace melritec.unity.cosmo.achivements
 						achivStack.Push(allAchivements[i]);
 						if(achivStack.Count == 1)
 						{
-                            AchivementType a = achivStack.Peek();
-							StartCoroutine(ShowScreen(a.achivementName, a.reachValue.ToString(), a.texture));
+                            AchivementType next = achivStack.Peek();
+							StartCoroutine(ShowScreen(next.achivementName, next.reachValue.ToString(), next.texture));
 						}
 						Show(allAchivements[i].reachValue + " units "  + allAchivements[i].gameObject.name);
 					}
@@ -236,8 +236,8 @@ namespace melritec.unity.cosmo.achivements
 						achivStack.Push(allAchivements[17]);
 						if(achivStack.Count == 1)
 						{
-							AchivementType a = achivStack.Peek();
-							StartCoroutine(ShowScreen(a.achivementName, a.reachValue.ToString(), a.texture));
+							AchivementType next = achivStack.Peek();
+							StartCoroutine(ShowScreen(next.achivementName, next.reachValue.ToString(), next.texture));
 						}
 						Show(allAchivements[17].reachValue + " bonus "  + allAchivements[17].gameObject.name);
 					}
@@ -299,8 +299,8 @@ namespace melritec.unity.cosmo.achivements
 				achivStack.Push(achivement);
 				if(achivStack.Count == 1)
 				{
-					AchivementType a = achivStack.Peek();
-					StartCoroutine(ShowScreen(a.achivementName, a.reachValue.ToString(), a.texture));
+					AchivementType next = achivStack.Peek();
+					StartCoroutine(ShowScreen(next.achivementName, next.reachValue.ToString(), next.texture));
 				}
 				Show(achivement.reachValue + " missions " + achivement.gameObject.name);
 			}

@@ -42,8 +42,8 @@ namespace melritec.unity.cosmo.achivements
 			if(Achivement.Instance.achivStack.Count > 1)
 			{
 				Debug.Log(Achivement.Instance.achivStack.Count);
-				AchivementType a = Achivement.Instance.achivStack.Pop();
-				Achivement.Instance.StartCoroutine(Achivement.Instance.ShowScreen(a.achivementName, a.reachValue.ToString(), a.texture));
+				AchivementType next = Achivement.Instance.achivStack.Pop();
+				Achivement.Instance.StartCoroutine(Achivement.Instance.ShowScreen(next.achivementName, next.reachValue.ToString(), next.texture));
 			}
 			else if(Achivement.Instance.achivStack.Count == 1)
 			{
