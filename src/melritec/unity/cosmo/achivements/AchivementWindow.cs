@@ -105,20 +105,20 @@ namespace melritec.unity.cosmo.achivements
 						generalBonus [1].text = PlayerPrefs.GetFloat ("achivementBonus").ToString () + "%";
 						generalBonus [2].text = LocalizationManager.GetText("AllReward1");
 						//dynamic open achive counter
-						BoxCollider b1 = null;
+						BoxCollider box = null;
 						for (int i = 0; i < openedAchive.Count; i++) {
-								b1 = openedAchive [i].gameObject.GetComponent <BoxCollider> ();
-								b1.size = new Vector3 (openedAchive [i].relativeSize.x, b1.size.y, b1.size.z);
+								box = openedAchive [i].gameObject.GetComponent <BoxCollider> ();
+								box.size = new Vector3 (openedAchive [i].relativeSize.x, box.size.y, box.size.z);
 								if (i < openedAchive.Count - 1) {
-										openedAchive [i + 1].transform.position = new Vector3 (b1.bounds.max.x + m_dT, openedAchive [i + 1].transform.position.y, openedAchive [i + 1].transform.position.z);
+										openedAchive [i + 1].transform.position = new Vector3 (box.bounds.max.x + m_dT, openedAchive [i + 1].transform.position.y, openedAchive [i + 1].transform.position.z);
 								}
 						}
 						//dynamic open general bonus
 						for (int i = 0; i < generalBonus.Count-1; i++) {
-								b1 = generalBonus [i].gameObject.GetComponent <BoxCollider> ();
-								b1.size = new Vector3 (generalBonus [i].relativeSize.x, b1.size.y, b1.size.z);
+								box = generalBonus [i].gameObject.GetComponent <BoxCollider> ();
+								box.size = new Vector3 (generalBonus [i].relativeSize.x, box.size.y, box.size.z);
 								if (i < generalBonus.Count - 1) {
-										generalBonus [i + 1].transform.position = new Vector3 (b1.bounds.max.x + m_dT, generalBonus [i + 1].transform.position.y, generalBonus [i + 1].transform.position.z);
+										generalBonus [i + 1].transform.position = new Vector3 (box.bounds.max.x + m_dT, generalBonus [i + 1].transform.position.y, generalBonus [i + 1].transform.position.z);
 								}
 						}
 				}
