@@ -299,43 +299,43 @@ namespace melritec.unity.cosmo {
 				svUnits[i] = new UnitSaved[SceneManager.Instance.factions[i].Units.Count];
                 svPickedBonus[i] = new GameSettings.PickedBonusSaved[SceneManager.Instance.factions[i].Units.Count][];
 				int j = -1; 
-				foreach (Unit service in SceneManager.Instance.factions[i].Units) {
+				foreach (Unit unit in SceneManager.Instance.factions[i].Units) {
 					svUnits[i][++j] = new UnitSaved(
-						(int)service.unitType,
-						service.level,
-						service.CurHealth,
-						service.CurAmmo,
-						service.unitStaticNum,
-						service.isDefender,
+						(int)unit.unitType,
+						unit.level,
+						unit.CurHealth,
+						unit.CurAmmo,
+						unit.unitStaticNum,
+						unit.isDefender,
 
                      
-						service.MapPosition,
-						service.MoveDirection
+						unit.MapPosition,
+						unit.MoveDirection
                     );
-                    if (service.isBonusPicked.Count > 0) {
-                        svPickedBonus[i][j] = new PickedBonusSaved[service.isBonusPicked.Count];
-                        for (int k = 0; k < service.isBonusPicked.Count; k++) {
-                            svPickedBonus[i][j][k] = new PickedBonusSaved(service.isBonusPicked[k].Param, service.isBonusPicked[k].isActive ? 1 : 0, service.isBonusPicked[k].OnEndShoot ? 1 : 0);
+                    if (unit.isBonusPicked.Count > 0) {
+                        svPickedBonus[i][j] = new PickedBonusSaved[unit.isBonusPicked.Count];
+                        for (int k = 0; k < unit.isBonusPicked.Count; k++) {
+                            svPickedBonus[i][j][k] = new PickedBonusSaved(unit.isBonusPicked[k].Param, unit.isBonusPicked[k].isActive ? 1 : 0, unit.isBonusPicked[k].OnEndShoot ? 1 : 0);
                         }
                     }
                 }
 				svBuildings[i] = new BuildingSaved[SceneManager.Instance.factions[i].Buildings.Count];
 				j = -1;
-				foreach (Building service in SceneManager.Instance.factions[i].Buildings) {
+				foreach (Building building in SceneManager.Instance.factions[i].Buildings) {
 					svBuildings[i][++j] = new BuildingSaved(
-						service.CurHealth,
-						service.MapPosition
+						building.CurHealth,
+						building.MapPosition
 					);
 				}
 			}
 
 			svRespawns = new RespawnSaved[SceneManager.Instance.RespawnPoints.Count];
 			int k1 = -1;
-			foreach (RespawnPoint service in SceneManager.Instance.RespawnPoints) {
+			foreach (RespawnPoint respawnPoint in SceneManager.Instance.RespawnPoints) {
 				svRespawns[++k1] = new RespawnSaved(
-					(int) service.spawnCondition,
-					service.NextSpawn,
-					service.MapPoint
+					(int) respawnPoint.spawnCondition,
+					respawnPoint.NextSpawn,
+					respawnPoint.MapPoint
 				);
 			}
 
@@ -375,12 +375,12 @@ namespace melritec.unity.cosmo {
 					
 			}
 			int iATile = 0;
-			foreach (BaseActiveTile service in Mission.Instance.UsedActiveTiles) {
-				ActiveButton obj = service as ActiveButton;
-				if (obj != null) {
+			foreach (BaseActiveTile tile in Mission.Instance.UsedActiveTiles) {
+				ActiveButton button = tile as ActiveButton;
+				if (button != null) {
 					svActiveTile[iATile++] = new ActiveTileSaved(
-						obj.MapPosition,
-						obj.tileType
+						button.MapPosition,
+						button.tileType
 					);
 				}
 			}
