@@ -57,17 +57,17 @@ namespace melritec.unity.cosmo {
 			int count = PlayerPrefs.GetInt("missions_count", 0);
 			missions = new Dictionary<string, MissionState>(Math.Max(5, count));
 			missionNames = new List<string>(Math.Max(5, count));
-			string s = "{";
+			string states = "{";
 			for (int i = 1; i <= count; ++i) {
 				string name = PlayerPrefs.GetString("m" + i + "_name");
 				MissionState state = (MissionState)PlayerPrefs.GetInt("m" + i + "_state", 0);
 				missionNames.Add(name);
 				if (name != string.Empty)
 					missions[name] = state;
-				s += "{" + name + ":" + state + "},";
+				states += "{" + name + ":" + state + "},";
 				stars += (int)state;
 			}
-			s += "}";
+			states += "}";
 			
 			//BATTLE SAVES
 			savedGameState = PlayerPrefs.HasKey("isGameSaved");
@@ -133,7 +133,7 @@ namespace melritec.unity.cosmo {
 			
 			svFlag = new FlagSaved(PlayerPrefs.GetString("svFL", "0, 0"));
 			
-			Log.message("GameSettings.Awake: money={0}, stars={1}, units upgrade levels={2}, missions states={3}, savedGameState={4}", money, stars, levels, s, savedGameState);
+			Log.message("GameSettings.Awake: money={0}, stars={1}, units upgrade levels={2}, missions states={3}, savedGameState={4}", money, stars, levels, states, savedGameState);
 		}
 
 		public bool IsGameToRestore {
