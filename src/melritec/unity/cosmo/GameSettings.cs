@@ -533,8 +533,7 @@ namespace melritec.unity.cosmo {
 		}
 
 		public void LoadTutorialState() {
-			  var state = PlayerPrefs.GetInt("TutorialState")!=0 ? false : true;
-			  Tutorial.inProgress = state;
+			  Tutorial.inProgress = PlayerPrefs.GetInt("TutorialState")!=0 ? false : true;
 		}
 
         public void SaveGUITutorialState() {
@@ -542,8 +541,7 @@ namespace melritec.unity.cosmo {
         }
 
         public void LoadGUITutorialState() {
-            var state = PlayerPrefs.GetInt("GUITutorialState") != 0 ? false : true;
-            TutorialGUI.inProgress = state;
+            TutorialGUI.inProgress = PlayerPrefs.GetInt("GUITutorialState") != 0 ? false : true;
             if (TutorialGUI.Instance != null) {
                 for (int i = 0; i < TutorialGUI.Instance.TutorialEvents.Length; i++) { 
                     TutorialGUI.Instance.TutorialEvents[i].WasVisit = (PlayerPrefs.GetInt("GUITutorialVisit" + i, 0) == 1 ? true : false);
@@ -559,8 +557,7 @@ namespace melritec.unity.cosmo {
         PlayerPrefs.SetInt("TT"+level, 1);
         }
         public bool IsVisitToolTip(int level) { 
-           int res = PlayerPrefs.GetInt("TT"+level,-1);
-           if (res == -1)
+           if (PlayerPrefs.GetInt("TT"+level,-1) == -1)
                return false;
            else return true;
         }
