@@ -30,7 +30,7 @@ namespace melritec.unity.cosmo
 
     public static string CodeToString()
     {
-      return string.Format("{0}{1}{2}", (object) StatisticsManager.UserTurnsMade, (object) StatisticsManager.s_separator, (object) StatisticsManager.TotalTime);
+      return string.Format("{0}{1}{2}", StatisticsManager.UserTurnsMade, StatisticsManager.s_separator, StatisticsManager.TotalTime);
     }
 
     private static void ResetData()
@@ -84,12 +84,12 @@ namespace melritec.unity.cosmo
 
     public static void MissionEnd()
     {
-      if ((double) StatisticsManager._timeTurnStarted > 1.40129846432482E-45)
+      if (StatisticsManager._timeTurnStarted > 1.40129846432482E-45)
         StatisticsManager.EndTurn(StatisticsManager._turnOwner);
-      Log.message("StatisticsManager.MissionEnd Statistics: TotalTime={0}; UserTurnsMade={1}", (object) StatisticsManager.TotalTime, (object) StatisticsManager.UserTurnsMade);
+      Log.message("StatisticsManager.MissionEnd Statistics: TotalTime={0}; UserTurnsMade={1}", StatisticsManager.TotalTime, StatisticsManager.UserTurnsMade);
       int index1 = -1;
       foreach (StatisticsManager.FactionStatistics factionStatistics in StatisticsManager.FactionData)
-        Log.message("Statistics faction '{0}': {1}", (object) (Faction) (++index1), (object) factionStatistics.ToString());
+        Log.message("Statistics faction '{0}': {1}", (Faction) (++index1), factionStatistics.ToString());
     }
 
     public static void DamageGiven(BaseUnit attacker, BaseUnit target, int amount)
@@ -191,12 +191,12 @@ namespace melritec.unity.cosmo
 
       public override string ToString()
       {
-        return string.Format("TimeElapsed={0}; DamageGiven (Units={1}; Buildings={2}; Total={3}); DamageReceived (Units={4}; Buildings={5}; Total={6}); HealthHealed={7}; AmmoRestored={8}; AmmoShot={9}; UnitsKilled={10}; UnitsLost={11}; BuildingsKilled={12}; BuildingsLost={13}", (object) this.TimeElapsed, (object) this.DamageGivenUnits, (object) this.DamageGivenBuildings, (object) this.DamageGivenTotal, (object) this.DamageReceivedUnits, (object) this.DamageReceivedBuildings, (object) this.DamageReceivedTotal, (object) this.HealthHealed, (object) this.AmmoRestored, (object) this.AmmoShot, (object) this.UnitsKilled, (object) this.UnitsLost, (object) this.BuildingsKilled, (object) this.BuildingsLost);
+        return string.Format("TimeElapsed={0}; DamageGiven (Units={1}; Buildings={2}; Total={3}); DamageReceived (Units={4}; Buildings={5}; Total={6}); HealthHealed={7}; AmmoRestored={8}; AmmoShot={9}; UnitsKilled={10}; UnitsLost={11}; BuildingsKilled={12}; BuildingsLost={13}", this.TimeElapsed, this.DamageGivenUnits, this.DamageGivenBuildings, this.DamageGivenTotal, this.DamageReceivedUnits, this.DamageReceivedBuildings, this.DamageReceivedTotal, this.HealthHealed, this.AmmoRestored, this.AmmoShot, this.UnitsKilled, this.UnitsLost, this.BuildingsKilled, this.BuildingsLost);
       }
 
       public string CodeToString()
       {
-        return string.Format("{0:0.###}{1}{2}{3}{4}{5}{6}{7}{8}{9}{10}{11}{12}{13}{14}{15}{16}{17}{18}{19}{20}{21}{22}", (object) this.TimeElapsed, (object) StatisticsManager.FactionStatistics.s_separator, (object) this.DamageGivenUnits, (object) StatisticsManager.FactionStatistics.s_separator, (object) this.DamageGivenBuildings, (object) StatisticsManager.FactionStatistics.s_separator, (object) this.DamageReceivedUnits, (object) StatisticsManager.FactionStatistics.s_separator, (object) this.DamageReceivedBuildings, (object) StatisticsManager.FactionStatistics.s_separator, (object) this.HealthHealed, (object) StatisticsManager.FactionStatistics.s_separator, (object) this.AmmoRestored, (object) StatisticsManager.FactionStatistics.s_separator, (object) this.AmmoShot, (object) StatisticsManager.FactionStatistics.s_separator, (object) this.UnitsKilled, (object) StatisticsManager.FactionStatistics.s_separator, (object) this.UnitsLost, (object) StatisticsManager.FactionStatistics.s_separator, (object) this.BuildingsKilled, (object) StatisticsManager.FactionStatistics.s_separator, (object) this.BuildingsLost);
+        return string.Format("{0:0.###}{1}{2}{3}{4}{5}{6}{7}{8}{9}{10}{11}{12}{13}{14}{15}{16}{17}{18}{19}{20}{21}{22}", this.TimeElapsed, StatisticsManager.FactionStatistics.s_separator, this.DamageGivenUnits, StatisticsManager.FactionStatistics.s_separator, this.DamageGivenBuildings, StatisticsManager.FactionStatistics.s_separator, this.DamageReceivedUnits, StatisticsManager.FactionStatistics.s_separator, this.DamageReceivedBuildings, StatisticsManager.FactionStatistics.s_separator, this.HealthHealed, StatisticsManager.FactionStatistics.s_separator, this.AmmoRestored, StatisticsManager.FactionStatistics.s_separator, this.AmmoShot, StatisticsManager.FactionStatistics.s_separator, this.UnitsKilled, StatisticsManager.FactionStatistics.s_separator, this.UnitsLost, StatisticsManager.FactionStatistics.s_separator, this.BuildingsKilled, StatisticsManager.FactionStatistics.s_separator, this.BuildingsLost);
       }
 
       public void RestoreSaved(string pData)
