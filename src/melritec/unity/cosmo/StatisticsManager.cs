@@ -84,7 +84,7 @@ namespace melritec.unity.cosmo
 
     public static void MissionEnd()
     {
-      if (StatisticsManager._timeTurnStarted > 1.40129846432482E-45)
+      if (StatisticsManager._timeTurnStarted > float.Epsilon)
         StatisticsManager.EndTurn(StatisticsManager._turnOwner);
       Log.message("StatisticsManager.MissionEnd Statistics: TotalTime={0}; UserTurnsMade={1}", StatisticsManager.TotalTime, StatisticsManager.UserTurnsMade);
       int index1 = -1;
