@@ -52,8 +52,7 @@ namespace melritec.unity.cosmo
       foreach (StatisticsManager.FactionStatistics factionStatistics in StatisticsManager.FactionData)
       {
         ++index1;
-        string savedStatisticsFaction = GameSettings.Instance.SavedStatisticsFactions[index1];
-        factionStatistics.RestoreSaved(savedStatisticsFaction);
+        factionStatistics.RestoreSaved(GameSettings.Instance.SavedStatisticsFactions[index1]);
       }
     }
 
@@ -74,9 +73,7 @@ namespace melritec.unity.cosmo
 
     public static void EndTurn(Faction faction)
     {
-      float time = Time.time;
-      StatisticsManager.FactionStatistics factionStatistics = StatisticsManager.FactionData[(int) faction];
-      factionStatistics.TimeElapsed += time - StatisticsManager._timeTurnStarted;
+      StatisticsManager.FactionData[(int) faction].TimeElapsed += Time.time - StatisticsManager._timeTurnStarted;
       if (faction == Faction.User)
         ++StatisticsManager.UserTurnsMade;
       StatisticsManager._timeTurnStarted = 0.0f;
