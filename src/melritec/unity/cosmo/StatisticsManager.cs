@@ -48,11 +48,11 @@ namespace melritec.unity.cosmo
       StatisticsManager.UserTurnsMade = int.Parse(strArray[0]);
       StatisticsManager._previousSessionTime = float.Parse(strArray[1]);
       StatisticsManager._timeMissionStarted = 0.0f;
-      int index1 = -1;
+      int factionIndex = -1;
       foreach (StatisticsManager.FactionStatistics factionStatistics in StatisticsManager.FactionData)
       {
-        ++index1;
-        factionStatistics.RestoreSaved(GameSettings.Instance.SavedStatisticsFactions[index1]);
+        ++factionIndex;
+        factionStatistics.RestoreSaved(GameSettings.Instance.SavedStatisticsFactions[factionIndex]);
       }
     }
 
@@ -84,9 +84,9 @@ namespace melritec.unity.cosmo
       if (StatisticsManager._timeTurnStarted > float.Epsilon)
         StatisticsManager.EndTurn(StatisticsManager._turnOwner);
       Log.message("StatisticsManager.MissionEnd Statistics: TotalTime={0}; UserTurnsMade={1}", StatisticsManager.TotalTime, StatisticsManager.UserTurnsMade);
-      int index1 = -1;
+      int factionIndex = -1;
       foreach (StatisticsManager.FactionStatistics factionStatistics in StatisticsManager.FactionData)
-        Log.message("Statistics faction '{0}': {1}", (Faction) (++index1), factionStatistics.ToString());
+        Log.message("Statistics faction '{0}': {1}", (Faction) (++factionIndex), factionStatistics.ToString());
     }
 
     public static void DamageGiven(BaseUnit attacker, BaseUnit target, int amount)
