@@ -109,7 +109,7 @@ namespace melritec.unity.cosmo {
 
 				if (current.missionObjectiveType == MissionObjectiveTypes.Survive) {
 						
-						if ((int) ((Mission.Instance.roundsLimit - (SceneManager.Instance.RoundId - 1)) / 10) != 1) {
+						if (((Mission.Instance.roundsLimit - (SceneManager.Instance.RoundId - 1)) / 10) != 1) {
 
 							int mod = (Mission.Instance.roundsLimit - (SceneManager.Instance.RoundId - 1)) % 10;
 						
