@@ -273,7 +273,7 @@ public class OptionsWindows : MonoBehaviour
 		audio.volume = GameSettings.effectVolume;
 		audio.Play();
 		
-		if ((Texture)box.mainTexture == (Texture)boxOff)
+		if (box.mainTexture == boxOff)
 		{
 			box.mainTexture = boxOn;
 			EnableVibro = true;
