@@ -92,9 +92,9 @@ public class OptionsWindows : MonoBehaviour
         	musicbutton.AddCallback (TurnVibrate);
 		}
         
-        foreach (melritec.unity.NGUI.Use.UIButtonClick stat in LanguageClick )
+        foreach (melritec.unity.NGUI.Use.UIButtonClick languageButton in LanguageClick )
 		{
-			stat.AddCallback (Change);
+			languageButton.AddCallback (Change);
 		}
 		
         melritec.unity.NGUI.Use.UITexture tex1 = close.GetComponent<melritec.unity.NGUI.Use.UITexture>();
