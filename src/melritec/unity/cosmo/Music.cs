@@ -248,22 +248,22 @@ public class OptionsWindows : MonoBehaviour
 		melritec.unity.NGUI.Interaction.UIButtonSound.volumeAll = GameSettings.effectVolume;
 	}
 	
-	private void ActiveSound(melritec.unity.NGUI.Use.UITexture mainObject, melritec.unity.NGUI.Interaction.UISlider slider, Texture main1, Texture main2, Texture main3, bool turnOn, melritec.unity.NGUI.Use.UITexture leftTexture, Texture textureLeft)
+	private void ActiveSound(melritec.unity.NGUI.Use.UITexture mainObject, melritec.unity.NGUI.Interaction.UISlider slider, Texture checkboxTexture, Texture foregroundTexture, Texture thumbTexture, bool turnOn, melritec.unity.NGUI.Use.UITexture leftTexture, Texture textureLeft)
 	{
 		slider.enabled = turnOn;
 		slider.GetComponent<BoxCollider>().enabled = turnOn;
 		slider.thumb.GetComponent<BoxCollider>().enabled = turnOn;
 		 
 		mainObject.material = new Material(mainObject.material);
-				mainObject.mainTexture = main1;
+				mainObject.mainTexture = checkboxTexture;
 				
 		melritec.unity.NGUI.Use.UITexture tex = slider.foreground.GetComponent<melritec.unity.NGUI.Use.UITexture>();
 				tex.material = new Material(tex.material);
-				tex.mainTexture = main2;
+				tex.mainTexture = foregroundTexture;
 				
 		tex = slider.thumb.GetComponent<melritec.unity.NGUI.Use.UITexture>();
 					tex.material = new Material(tex.material);
-					tex.mainTexture = main3;
+					tex.mainTexture = thumbTexture;
 		leftTexture.material = new Material(leftTexture.material);
 		leftTexture.mainTexture = textureLeft;
 	}
