@@ -141,12 +141,9 @@ namespace melritec.unity.cosmo.chooseUnitsScene {
             t_addB.material = new Material (t_addB.material);
             t_addB.mainTexture = LocalizationManager.GetTexture ("Button - ADD");
 
-            UIButtonClick addBBC = addB.GetComponent<UIButtonClick>();
-            addBBC.AddCallback(OnAdd);
-            UIButtonClick removeBBC = removeB.GetComponent<UIButtonClick>();
-            removeBBC.AddCallback(OnRemove);
-            UIButtonClick upgradeBBC = upgrade.GetComponent<UIButtonClick>();
-            upgradeBBC.AddCallback(OnUpgrade);
+            addB.GetComponent<UIButtonClick>().AddCallback(OnAdd);
+            removeB.GetComponent<UIButtonClick>().AddCallback(OnRemove);
+            upgrade.GetComponent<UIButtonClick>().AddCallback(OnUpgrade);
             play.AddCallback(OnPlay);
             back.AddCallback(OnBack);
 
@@ -186,8 +183,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene {
                 UILabel curText = unitsCountText[i];
                 curText.text = libraryUnitsCount[i].ToString();
 
-                GameObject curGO = vehicles3D.unitVehiclesPrefabs[i];
-                Blinking blinkScript = curGO.transform.GetComponentInChildren<Blinking>();
+                Blinking blinkScript = vehicles3D.unitVehiclesPrefabs[i].transform.GetComponentInChildren<Blinking>();
 
                 if (curText.text == "0") {
                     curText.gameObject.SetActive(false);
