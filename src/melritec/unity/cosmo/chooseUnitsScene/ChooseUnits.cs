@@ -72,7 +72,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene {
     	private float 					aspectRatio;
         private int                     selectedBarUnit;
 
-    	UITexture gt;
+    	UITexture cell;
         private UITexture texture;
     	int touchC = 0;
 
@@ -159,17 +159,17 @@ namespace melritec.unity.cosmo.chooseUnitsScene {
 
             for(int i = 0; i < unitsCount; i++) {
                 if (i == 0) {
-                    gt = Instantiate (emptyPlaceCaptain) as UITexture;
+                    cell = Instantiate (emptyPlaceCaptain) as UITexture;
                 } else {
-                    gt = Instantiate (emptyPlace) as UITexture;
+                    cell = Instantiate (emptyPlace) as UITexture;
     			}
 
-                gt.transform.parent 		= menu.gameObject.transform;
-    			gt.transform.localScale 	= scale;
-    			gt.transform.localPosition 	= new Vector3(firstPlace.x + deltaPlace * i, firstPlace.y, firstPlace.z);
+                cell.transform.parent 		= menu.gameObject.transform;
+    			cell.transform.localScale 	= scale;
+    			cell.transform.localPosition 	= new Vector3(firstPlace.x + deltaPlace * i, firstPlace.y, firstPlace.z);
 
-                emptyUnitsPos.Add(gt.transform.localPosition);
-                cells.Add(gt.gameObject);
+                emptyUnitsPos.Add(cell.transform.localPosition);
+                cells.Add(cell.gameObject);
             }
 
     		for(int i = unitsCount; i < maxUnitsCount; i++) {
