@@ -43,16 +43,12 @@ namespace melritec.unity.cosmo.chooseUnitsScene
 
             Unit sc1 = newUnit.GetComponent<Unit>();
 
-            MeshRenderer[] temp;
-            temp = sc1.GetComponentsInChildren<MeshRenderer>();
-            foreach (MeshRenderer mr in temp)
+            foreach (MeshRenderer mr in sc1.GetComponentsInChildren<MeshRenderer>())
             {
                 mr.material.color = c;
             }
 
-            SkinnedMeshRenderer[] temp2;
-            temp2 = sc1.GetComponentsInChildren<SkinnedMeshRenderer>();
-            foreach (SkinnedMeshRenderer smr in temp2)
+            foreach (SkinnedMeshRenderer smr in sc1.GetComponentsInChildren<SkinnedMeshRenderer>())
             {
                 smr.material.color = c;
             }
