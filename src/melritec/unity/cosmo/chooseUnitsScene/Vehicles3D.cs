@@ -41,29 +41,29 @@ namespace melritec.unity.cosmo.chooseUnitsScene
             newUnit.transform.position = unitVehiclesPos[(int)pType];
             newUnit.transform.Rotate(unitVehiclesRot[(int)pType]);
 
-            Unit sc1 = newUnit.GetComponent<Unit>();
+            Unit unit = newUnit.GetComponent<Unit>();
 
-            foreach (MeshRenderer mr in sc1.GetComponentsInChildren<MeshRenderer>())
+            foreach (MeshRenderer mr in unit.GetComponentsInChildren<MeshRenderer>())
             {
                 mr.material.color = c;
             }
 
-            foreach (SkinnedMeshRenderer smr in sc1.GetComponentsInChildren<SkinnedMeshRenderer>())
+            foreach (SkinnedMeshRenderer smr in unit.GetComponentsInChildren<SkinnedMeshRenderer>())
             {
                 smr.material.color = c;
             }
 
-            sc1.enabled = false;
-            sc1.GetComponent<UnitAnimationManager>().enabled = false;
+            unit.enabled = false;
+            unit.GetComponent<UnitAnimationManager>().enabled = false;
 
-            if (sc1.unitType == UnitClassType.Arta) sc1.gameObject.transform.localScale = new Vector3(1.2f, 1.2f, 1.2f);
-            if (sc1.unitType == UnitClassType.MeleeTank) sc1.gameObject.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
-            if (sc1.unitType == UnitClassType.Fighter) sc1.gameObject.transform.localScale = new Vector3(1.4f, 1.4f, 1.4f);
-            if (sc1.unitType == UnitClassType.Airplane) sc1.gameObject.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
+            if (unit.unitType == UnitClassType.Arta) unit.gameObject.transform.localScale = new Vector3(1.2f, 1.2f, 1.2f);
+            if (unit.unitType == UnitClassType.MeleeTank) unit.gameObject.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+            if (unit.unitType == UnitClassType.Fighter) unit.gameObject.transform.localScale = new Vector3(1.4f, 1.4f, 1.4f);
+            if (unit.unitType == UnitClassType.Airplane) unit.gameObject.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
 
-            sc1.gameObject.transform.parent = ChooseUnits.Instance.parent.transform;
+            unit.gameObject.transform.parent = ChooseUnits.Instance.parent.transform;
 
-            return sc1;
+            return unit;
         }
 
         public static Vehicles3D Instance;
