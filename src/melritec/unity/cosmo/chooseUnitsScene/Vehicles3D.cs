@@ -27,8 +27,8 @@ namespace melritec.unity.cosmo.chooseUnitsScene
             SelectUnit();
             panel = chooseUnits.GetComponent<ChooseUnits>();
 
-            Unit options = unitVehiclesPrefabs[0].GetComponent<Unit>();
-            int cost = ((options == null || options.nextUpgradeUnit == null) ? (0) : (options.nextUpgradeCost));
+            Unit firstUnit = unitVehiclesPrefabs[0].GetComponent<Unit>();
+            int cost = ((firstUnit == null || firstUnit.nextUpgradeUnit == null) ? (0) : (firstUnit.nextUpgradeCost));
             panel.upgrade.gameObject.SetActive((cost != 0 && cost <= GameSettings.Instance.Money));
         }
 
@@ -498,8 +498,8 @@ namespace melritec.unity.cosmo.chooseUnitsScene
                 {
                     if (temp != null)
                     {
-                        Unit args = temp.GetComponent<Unit>();
-                        int cost = ((args == null || args.nextUpgradeUnit == null) ? (0) : (args.nextUpgradeCost));
+                        Unit unitBase = temp.GetComponent<Unit>();
+                        int cost = ((unitBase == null || unitBase.nextUpgradeUnit == null) ? (0) : (unitBase.nextUpgradeCost));
                         panel.upgrade.gameObject.SetActive((cost != 0 && cost <= GameSettings.Instance.Money));
                     }
                 }
