@@ -205,8 +205,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene
             panel.removeB.gameObject.SetActive(true);
             panel.addB.gameObject.SetActive(false);
 
-            Unit options = unit;
-            int cost = ((options == null || options.nextUpgradeUnit == null) ? (0) : (options.nextUpgradeCost));
+            int cost = ((unit == null || unit.nextUpgradeUnit == null) ? (0) : (unit.nextUpgradeCost));
             panel.upgrade.gameObject.SetActive((cost != 0 && cost <= GameSettings.Instance.Money));
 
             ChooseUnits.selUnit = unit;
