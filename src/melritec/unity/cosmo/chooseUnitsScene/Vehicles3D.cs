@@ -491,23 +491,23 @@ namespace melritec.unity.cosmo.chooseUnitsScene
                     selectedUnitName = numInPrefabsList;
                 }
 
-                GameObject temp = unitVehiclesPrefabs[numInPrefabsList];
+                GameObject vehicle = unitVehiclesPrefabs[numInPrefabsList];
 
                 if (panel.unitAdded)
                 {
-                    if (temp != null)
+                    if (vehicle != null)
                     {
-                        Unit unitBase = temp.GetComponent<Unit>();
+                        Unit unitBase = vehicle.GetComponent<Unit>();
                         int cost = ((unitBase == null || unitBase.nextUpgradeUnit == null) ? (0) : (unitBase.nextUpgradeCost));
                         panel.upgrade.gameObject.SetActive((cost != 0 && cost <= GameSettings.Instance.Money));
                     }
                 }
                 else
                 {
-                    if (temp != null)
+                    if (vehicle != null)
                     {
-                        Unit unitBase = temp.GetComponent<Unit>();
-                        int ind = unitVehiclesPrefabs.IndexOf(temp);
+                        Unit unitBase = vehicle.GetComponent<Unit>();
+                        int ind = unitVehiclesPrefabs.IndexOf(vehicle);
                         if (panel.libraryUnitsCount[ind] != 0)
                         {
                             int cost = ((unitBase == null || unitBase.nextUpgradeUnit == null) ? (0) : (unitBase.nextUpgradeCost));
@@ -529,8 +529,8 @@ namespace melritec.unity.cosmo.chooseUnitsScene
                 }
                 panel.unitAdded = false;
 
-                if (temp != null)
-                    return temp.GetComponent<Unit>();
+                if (vehicle != null)
+                    return vehicle.GetComponent<Unit>();
             }
             return null;
         }
