@@ -270,7 +270,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene
 
         public void OnUpgrade()
         {
-            int m = GameSettings.Instance.Money;
+            int money = GameSettings.Instance.Money;
             int upgCost = selectedUnit.nextUpgradeCost;
             UnitClassType uType = selectedUnit.unitType;
 
@@ -285,7 +285,7 @@ namespace melritec.unity.cosmo.chooseUnitsScene
 
             Log.message("OnUpgrade type={0} lvl={1}", uType, GameSettings.Instance.GetUnitLevel(uType));
 
-            if (m - upgCost <= selectedUnit.nextUpgradeCost)
+            if (money - upgCost <= selectedUnit.nextUpgradeCost)
             {
                 panel.upgrade.gameObject.SetActive(false);
             }
