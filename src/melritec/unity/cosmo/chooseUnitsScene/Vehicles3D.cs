@@ -556,12 +556,12 @@ namespace melritec.unity.cosmo.chooseUnitsScene
         {
             secondClickStop = false;
             float endTime = Time.time + timer;
-            Unit tmp = SelectedUnit;
+            Unit firstClickUnit = SelectedUnit;
             while (Time.time < endTime)
             {
                 if (Input.touchCount > 0 && Input.touches[0].phase == TouchPhase.Began)
                 {
-                    if (tmp == getMouseClickUnit(Input.touches[0].position)) ChooseUnits.Instance.TryToAddUnitToBar(SelectedUnit, -1);
+                    if (firstClickUnit == getMouseClickUnit(Input.touches[0].position)) ChooseUnits.Instance.TryToAddUnitToBar(SelectedUnit, -1);
                     yield return new WaitForSeconds(doubleClickTimeout);
                     secondClickStop = true;
                 }
