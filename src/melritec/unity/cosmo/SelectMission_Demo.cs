@@ -162,9 +162,7 @@ namespace melritec.unity.cosmo
 				UIRootParent.automatic = false;
 			}
 			
-			int v = (int)(800f * coeff);
-
-			mainMenu.GetComponent<UIRoot2>().minimumHeight = v;
+			mainMenu.GetComponent<UIRoot2>().minimumHeight = (int)(800f * coeff);
 			
 			screenInfo.text = Screen.width +" "+ Screen.height +" "+ infoWindow.transform.localScale +" "+ mapCamera.fullSize;
 			
@@ -195,8 +193,7 @@ namespace melritec.unity.cosmo
 			}
 			
 			for(int i = 0;i < difListOff.Count;i ++){
-				UIButtonClick ub = difListOff[i].GetComponent<UIButtonClick>();
-				ub.AddCallback(OnDifficultySelect);
+				difListOff[i].GetComponent<UIButtonClick>().AddCallback(OnDifficultySelect);
 			}
 			
 			count = Mission.Count;
