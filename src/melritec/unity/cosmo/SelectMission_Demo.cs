@@ -234,9 +234,9 @@ namespace melritec.unity.cosmo
 					TurnMission(ub,mInfo,false);
 				}else{
 					for(int j = 0;j < 3;j ++){
-						GameObject flag = j < (int)ms ? activeStar : notActStar;
+						GameObject starPrefab = j < (int)ms ? activeStar : notActStar;
 						Vector3 pos = Mission[i].transform.position;
-						GameObject star = (GameObject)Instantiate(flag,pos,Quaternion.identity);
+						GameObject star = (GameObject)Instantiate(starPrefab,pos,Quaternion.identity);
 						star.transform.parent = Mission[i].gameObject.transform;
 						
 						star.transform.localScale = new Vector3(18,18,18);
