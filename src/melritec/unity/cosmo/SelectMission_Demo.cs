@@ -367,10 +367,10 @@ namespace melritec.unity.cosmo
 		}
 		
 		
-		private void TurnMission(UIButtonClick addMethod,MissionInfo mi,bool missionsCloseState)
+		private void TurnMission(UIButtonClick missionButton,MissionInfo mi,bool missionsCloseState)
 		{
-			addMethod.GetComponent<BoxCollider>().enabled = false;
-			MissionBlock mp = addMethod.GetComponent<MissionBlock>();
+			missionButton.GetComponent<BoxCollider>().enabled = false;
+			MissionBlock mp = missionButton.GetComponent<MissionBlock>();
 			mp.mission.gameObject.SetActive(false);
 			mp.black.gameObject.SetActive(false);
 			mp.passiveIcon.AddCallback(ShowToolTip);
