@@ -57,7 +57,6 @@ namespace melritec.unity.cosmo
     {
         Locked = -1, // never stored: a mission state that nothing has
         NotCompleted = 0, 		
-        NotOpen = NotCompleted,
         OneStar,
         TwoStar,
 		ThreeStar
@@ -68,7 +67,6 @@ namespace melritec.unity.cosmo
         MissionSucceded = 0,
         MissionInProgress,
         MissionFailed,
-        Win = MissionSucceded,
     }
 
     /// <summary>
@@ -111,7 +109,6 @@ namespace melritec.unity.cosmo
         Transport,
 
         Max,
-        Scout = Airplane,
     }
 
     public enum UnitInfoParams
@@ -124,6 +121,5 @@ namespace melritec.unity.cosmo
         RestoreHP,
 
         Max,		
-        Count = Max,
     }
 }

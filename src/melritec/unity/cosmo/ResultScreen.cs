@@ -94,9 +94,9 @@ namespace melritec.unity.cosmo
 			replay.AddCallback (OnReplayClick);
 			next.AddCallback (OnNextClick);
 
-			LocalizationManager.GetSprite (result, Mission.Instance.Status == MissionStatus.Win ? "Title - You Win_g_" : "Title - You Loose_g_");
+			LocalizationManager.GetSprite (result, Mission.Instance.Status == MissionStatus.MissionSucceded ? "Title - You Win_g_" : "Title - You Loose_g_");
 
-			if (Mission.Instance.Status == MissionStatus.Win) {
+			if (Mission.Instance.Status == MissionStatus.MissionSucceded) {
 				audio.clip = winClip;
             }
 			else
@@ -109,7 +109,7 @@ namespace melritec.unity.cosmo
 
 			MissionInfo info;
 
-			if (Mission.Instance.Status == MissionStatus.Win) {
+			if (Mission.Instance.Status == MissionStatus.MissionSucceded) {
 				info = MissionsInfo.missionsInfo[Math.Min(++index, MissionsInfo.missionsInfo.Length - 1)];
 				
 				if (info.requireStars > GameSettings.Instance.Stars) {
@@ -197,7 +197,7 @@ namespace melritec.unity.cosmo
 			valTextObj = addStisticLine (10, "Money", valPrev.ToString ());
 
 			moneyGained = (int)(moneyGained * (1f + valAchiv / 100f));
-			if (Mission.Instance.Status == MissionStatus.Win) {
+			if (Mission.Instance.Status == MissionStatus.MissionSucceded) {
 				GameSettings.Instance.AddMoney (moneyGained);
 			}
 

@@ -221,7 +221,7 @@ namespace melritec.unity.cosmo
 				
 				MissionState ms = GameSettings.Instance.GetMissionState(mInfo.sceneName);
 				
-				if(ms != MissionState.NotOpen){
+				if(ms != MissionState.NotCompleted){
 					MissionsInfo.LastWinMissionIndex = i;
 				}
 				
@@ -285,7 +285,7 @@ namespace melritec.unity.cosmo
 			
 			ActiveDiffButton();
 			
-			if(ms1 == MissionState.NotOpen){
+			if(ms1 == MissionState.NotCompleted){
 				UIButtonClick.difficultyLevel = 0;
 				OnDifficultySelect();	
 			}
@@ -436,7 +436,7 @@ namespace melritec.unity.cosmo
 					}
 					ActiveDiffButton();
 				
-					if(ms == MissionState.NotOpen){
+					if(ms == MissionState.NotCompleted){
 						UIButtonClick.difficultyLevel = 0;
 						OnDifficultySelect();	
 					}else{
@@ -498,7 +498,7 @@ namespace melritec.unity.cosmo
 				}
 				ActiveDiffButton();
 				
-				if(ms == MissionState.NotOpen){
+				if(ms == MissionState.NotCompleted){
 					UIButtonClick.difficultyLevel = 0;
 					OnDifficultySelect();	
 				}else{
@@ -516,14 +516,14 @@ namespace melritec.unity.cosmo
 			MissionState ms = GameSettings.Instance.GetMissionState(curM.sceneName);
 			
 			for(int i = 1;i < 3;i ++){
-				if(ms == MissionState.NotOpen){
+				if(ms == MissionState.NotCompleted){
 					difListOff[i].gameObject.SetActive(false);
 					difListLabel[i].enabled = false;
 					diffListStars[i].enabled = false;
 					
 					selectLevel.material = new Material(selectLevel.material);
 					selectLevel.mainTexture = activeLevel[i];
-				}else if(ms != MissionState.NotOpen){
+				}else if(ms != MissionState.NotCompleted){
 					difListOff[i].gameObject.SetActive(true);
 					difListLabel[i].enabled = true;
 					diffListStars[i].enabled = true;
@@ -542,7 +542,7 @@ namespace melritec.unity.cosmo
 			MissionState ms = GameSettings.Instance.GetMissionState(curM.sceneName);
 			
 			for(int i = 0;i < difListOff.Count;i ++){
-				if(ms != MissionState.NotOpen){
+				if(ms != MissionState.NotCompleted){
 					difListOff[i].gameObject.SetActive(true);
 				}
 				

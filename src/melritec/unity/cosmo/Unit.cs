@@ -105,7 +105,7 @@ namespace melritec.unity.cosmo
                 }
             }
 
-            if (unitType == UnitClassType.Scout || unitType == UnitClassType.GunTuret)
+            if (unitType == UnitClassType.Airplane || unitType == UnitClassType.GunTuret)
             {
                 airplane = GetComponent<Airplane>();
             }
@@ -251,7 +251,7 @@ namespace melritec.unity.cosmo
             {
                 flyTime += range.deltaFlyTime;
             }
-            if (unitType == UnitClassType.Scout || unitType == UnitClassType.GunTuret)
+            if (unitType == UnitClassType.Airplane || unitType == UnitClassType.GunTuret)
             {
                 flyTime += airplane.deltaFlyTime;
             }
@@ -500,7 +500,7 @@ namespace melritec.unity.cosmo
             {
                 total += 1;
             }
-            else if (unitType == UnitClassType.Scout)
+            else if (unitType == UnitClassType.Airplane)
             {
                 total += 0.4f;
             }
@@ -515,7 +515,7 @@ namespace melritec.unity.cosmo
         // Initiate the rocket effect
         public void BulletEffect()
         {
-            if ((unitType == UnitClassType.Scout || unitType == UnitClassType.GunTuret))
+            if ((unitType == UnitClassType.Airplane || unitType == UnitClassType.GunTuret))
             {
                 StartCoroutine(ScoutShoot(airplane.bulletCount, airplane.bulletShootTime));
             }
@@ -573,7 +573,7 @@ namespace melritec.unity.cosmo
                 return;
             }
             Vector3 pos = new Vector3(transform.position.x, transform.position.y + 1.25f, transform.position.z);
-            if (shootingUnit.unitType == UnitClassType.Scout || shootingUnit.unitType == UnitClassType.GunTuret)
+            if (shootingUnit.unitType == UnitClassType.Airplane || shootingUnit.unitType == UnitClassType.GunTuret)
             {
                 StartCoroutine(ScoutHitEffect(5, 0.25f, pos));
             }
@@ -1322,7 +1322,7 @@ namespace melritec.unity.cosmo
 
         public void AddPickedBonuses(int[] pBonuses)
         {
-            for (int i = 0; i < (int)UnitInfoParams.Count; i++)
+            for (int i = 0; i < (int)UnitInfoParams.Max; i++)
             {
                 pickedBonus[i] += pBonuses[i];
             }
@@ -1334,7 +1334,7 @@ namespace melritec.unity.cosmo
         }
         public void RemovePickedBonus(int[] pBonuses)
         {
-            for (int i = 0; i < (int)UnitInfoParams.Count; i++)
+            for (int i = 0; i < (int)UnitInfoParams.Max; i++)
             {
                 pickedBonus[i] -= pBonuses[i];
             }
@@ -1344,7 +1344,7 @@ namespace melritec.unity.cosmo
 
         public void AddParamBonuses(int[] pBonuses)
         {
-            for (int i = 0; i < (int)UnitInfoParams.Count; i++)
+            for (int i = 0; i < (int)UnitInfoParams.Max; i++)
             {
                 bonusParams[i] += pBonuses[i];
             }
@@ -1356,7 +1356,7 @@ namespace melritec.unity.cosmo
 
         public void AddPercentParamBonuses(float[] pPercentBonuses)
         {
-            for (int i = 0; i < (int)UnitInfoParams.Count; i++)
+            for (int i = 0; i < (int)UnitInfoParams.Max; i++)
             {
                 percentBonuses[i] += pPercentBonuses[i];
             }
@@ -1364,7 +1364,7 @@ namespace melritec.unity.cosmo
 
         public void ApplyBonuses(bool restoreCurrent)
         {
-            for (int i = 0; i < (int)UnitInfoParams.Count; i++)
+            for (int i = 0; i < (int)UnitInfoParams.Max; i++)
             {
                 switch ((UnitInfoParams)i)
                 {

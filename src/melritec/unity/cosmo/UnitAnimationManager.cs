@@ -57,7 +57,7 @@ namespace melritec.unity.cosmo
 		{
 			m_CanCallActiveIdle = false;
 			
-			if (unitType == UnitClassType.Scout) 
+			if (unitType == UnitClassType.Airplane) 
 			{
 				int count = unit.airplane.engines.Length == 5 ? 3 : 2; // main engines first, as Airplane.Start
 				ScoutEngine(unit.airplane.TimeMove, unit.airplane.SpeedMove, unit.airplane.SizeMove, 0, count);
@@ -80,7 +80,7 @@ namespace melritec.unity.cosmo
 
 		public override void EndMoving ()
 		{
-			if (unitType == UnitClassType.Scout) 
+			if (unitType == UnitClassType.Airplane) 
 			{
 				int count = unit.airplane.engines.Length == 5 ? 3 : 2;
 				ScoutEngine(unit.airplane.TimeStop, unit.airplane.SpeedStop, unit.airplane.SizeStop, 0, count);
@@ -186,7 +186,7 @@ namespace melritec.unity.cosmo
 		{
 			yield return new WaitForSeconds(animation["shoot"].length / shootFrame);
 			Vector3 explPos = new Vector3(firePos.transform.position.x, firePos.transform.position.y, firePos.transform.position.z);
-			if (unitType == UnitClassType.Scout || unitType == UnitClassType.GunTuret)
+			if (unitType == UnitClassType.Airplane || unitType == UnitClassType.GunTuret)
 			{
 				List<GameObject> shootExplScout = new List<GameObject>();
 
