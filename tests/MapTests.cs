@@ -135,9 +135,9 @@ namespace CosmoBattles.Tests
 		{
 			MapManager map = Map();
 			HexGridController grid = GameObject.Find("Ground").AddComponent<HexGridController>();
-			grid.ShowSelectionHexGrid(HexType.Move, new[] { P(2, 3), Point.Zero, P(0, 0) });
+			grid.ShowSelectionHexGrid(HexType.Move, new[] { P(2, 3), Point.Unspecified, P(0, 0) });
 			Assert.True(grid.checkIfPointInsideSelection(HexType.Move, P(0, 0)));
-			Assert.False(grid.checkIfPointInsideSelection(HexType.Move, Point.Zero));
+			Assert.False(grid.checkIfPointInsideSelection(HexType.Move, Point.Unspecified));
 			Assert.False(grid.checkIfPointInsideSelection(HexType.Shoot, P(2, 3)));
 			Point[][] rows = grid.GetSelectionGrids();
 			Assert.Equal(new[] { P(2, 3), P(0, 0) }, rows[(int)HexType.Move]);

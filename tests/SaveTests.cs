@@ -108,8 +108,8 @@ namespace CosmoBattles.Tests
 			Assert.Equal(new Point(4, 5), u2.mapPosition);
 			GameSettings.PickedBonusSaved b = new GameSettings.PickedBonusSaved(new[] { 0, 10, 1, 1, 0, 0 }, 1, 0);
 			Assert.Equal(b.CodeToString(), new GameSettings.PickedBonusSaved(b.CodeToString()).CodeToString());
-			GameSettings.BonusSaved bonus = new GameSettings.BonusSaved(2, 3, BonusInfoType.Question, Point.Zero);
-			Assert.Equal(Point.Zero, new GameSettings.BonusSaved(bonus.CodeToString()).MapPosition);
+			GameSettings.BonusSaved bonus = new GameSettings.BonusSaved(2, 3, BonusInfoType.Question, Point.Unspecified);
+			Assert.Equal(Point.Unspecified, new GameSettings.BonusSaved(bonus.CodeToString()).MapPosition);
 			Assert.Equal("0|7,6", new GameSettings.BuildingSaved("0|7,6").CodeToString());
 			Assert.Equal("1|2|3,4", new GameSettings.RespawnSaved("1|2|3,4").CodeToString());
 			Assert.Equal("3|2,6", new GameSettings.ActiveTileSaved("3|2,6").CodeToString());

@@ -20,13 +20,13 @@ namespace melritec.unity
 			}
 		}
 
-		// Point.Zero entries are InputManager's fillers for cells shown as MoveShoot: skipped
+		// Point.Unspecified entries are InputManager's fillers for cells shown as MoveShoot: skipped
 		public void ShowSelectionHexGrid(HexType type, Point[] points)
 		{
 			List<Point> row = new List<Point>();
 			foreach (Point p in points)
 			{
-				if (p != Point.Zero)
+				if (p != Point.Unspecified)
 				{
 					row.Add(p);
 				}

@@ -13,9 +13,6 @@ namespace melritec.unity
 
 		// Off the map: "no cell"
 		public static readonly Point Unspecified = new Point(-1, -1);
-		// The callers' other "no cell" (InputManager fillers, AI Retreat, unspawned saved bonus):
-		// off the map as well, so it never hides the real cell (0,0)
-		public static readonly Point Zero = Unspecified;
 
 		public Point(int x, int y)
 		{

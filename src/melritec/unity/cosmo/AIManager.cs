@@ -189,7 +189,7 @@ namespace melritec.unity.cosmo {
 					}
 					if (target != null && u.unitType == UnitClassType.Arta && MapManager.Instance.CellsDistance(u.MapPosition, target.MapPosition) <= 1) {
 						Point p = Retreat(u, target.MapPosition);
-						if (p == Point.Zero) {
+						if (p == Point.Unspecified) {
 							++count;
 							continue;
 						}
@@ -514,7 +514,7 @@ namespace melritec.unity.cosmo {
 
 		private static Point Retreat (Unit u, Point target) {
 			Point[] cells = MapManager.Instance.GetCellNeighborsIndexesReachable(u.MapPosition, u.CurMoveRadius, u.MoveType);
-			Point returnCell = Point.Zero;
+			Point returnCell = Point.Unspecified;
 			int maxDist = 0;
 			for (int i = 0; i < cells.Length; ++i) {
 				int dist = MapManager.Instance.CellsDistance(target, cells[i]);

@@ -368,7 +368,7 @@ namespace melritec.unity.cosmo {
 							BonusManager.Instance.SpawnControl[j].CurrentDelay,
 							BonusManager.Instance.SpawnControl[j].SpawRoundDelay,
 							BonusManager.Instance.SpawnControl[j].Type,
-							Point.Zero
+							Point.Unspecified
 						);
 					
 				}

@@ -138,8 +138,8 @@ namespace melritec.unity.cosmo
 								{
                                
 									moveShootList.Add(movePoints[i]);
-									movePoints[i] = Point.Zero;
-									shootPoints[j] = Point.Zero;
+									movePoints[i] = Point.Unspecified;
+									shootPoints[j] = Point.Unspecified;
                                
 								}
                            

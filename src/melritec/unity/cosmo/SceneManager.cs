@@ -346,7 +346,7 @@ namespace melritec.unity.cosmo {
                     //восстанавливаем заспавленые бонусы
                     foreach (GameSettings.BonusSaved bs in GameSettings.Instance.SavedBonus)
                     {
-                        if (bs.MapPosition == Point.Zero)
+                        if (bs.MapPosition == Point.Unspecified)
                         {
                             SpawnController spInfo = new SpawnController();
                             spInfo.Type = (BonusInfoType)bs.BonusType;
