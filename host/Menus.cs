@@ -169,7 +169,7 @@ namespace CosmoBattles.Host
 				s.activeStar = starOn;
 				s.notActStar = starOff;
 				s.parent = B.Obj("UI Root", root);
-				s.UIRootParent = s.parent.AddComponent<UIRoot2>();
+				s.UIRootParent = s.parent.AddComponent<UIRoot>();
 				s.Back = B.Button("Back", s.parent);
 				s.screenInfo = B.Label("ScreenInfo", s.parent);
 				s.infoWindow = B.Obj("InfoWindow", s.parent);
@@ -206,7 +206,7 @@ namespace CosmoBattles.Host
 
 				// The mission panel: texts, difficulty buttons, Next.
 				s.mainMenu = B.Obj("MissionPanel", s.parent);
-				s.mainMenu.AddComponent<UIRoot2>();
+				s.mainMenu.AddComponent<UIRoot>();
 				s.missionName = B.Label("MissionName", s.mainMenu);
 				s.missionObjectiveTitle = B.Label("ObjectiveTitle", s.mainMenu);
 				s.missionObjective = B.Label("MissionObjective", s.mainMenu);

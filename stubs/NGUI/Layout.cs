@@ -1,4 +1,4 @@
-// Stand-in for NGUI: layout components (UIPanel, UIAnchor, UIFont, UIViewport, UIRoot2, UIRoot4); they only hold their settings.
+// Stand-in for NGUI: layout components (UIPanel, UIAnchor, UIFont, UIViewport, UIRoot); they only hold their settings.
 using UnityEngine;
 
 namespace melritec.unity.NGUI.UI
@@ -32,14 +32,10 @@ namespace melritec.unity.NGUI.UI
 
 namespace melritec.unity.NGUI.Use
 {
-	public class UIRoot2 : MonoBehaviour
+	public class UIRoot : MonoBehaviour
 	{
 		public bool automatic = true;
 		public int manualHeight = 800;
 		public int minimumHeight = 320;
-	}
-
-	public class UIRoot4 : MonoBehaviour
-	{
 	}
 }

@@ -60,7 +60,7 @@ namespace melritec.unity.cosmo
 		
 		
 		private int touchC;
-		public UIRoot2 UIRootParent;
+		public UIRoot UIRootParent;
 		
 		public UILabel allStars;
 		
@@ -162,7 +162,7 @@ namespace melritec.unity.cosmo
 				UIRootParent.automatic = false;
 			}
 			
-			mainMenu.GetComponent<UIRoot2>().minimumHeight = (int)(800f * coeff);
+			mainMenu.GetComponent<UIRoot>().minimumHeight = (int)(800f * coeff);
 			
 			screenInfo.text = Screen.width +" "+ Screen.height +" "+ infoWindow.transform.localScale +" "+ mapCamera.fullSize;
 			

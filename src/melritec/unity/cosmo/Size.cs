@@ -6,15 +6,15 @@ namespace melritec.unity.cosmo
 {
   public class Size : MonoBehaviour
   {
-    public UIRoot2 panel;
-    public UIRoot4 panel4;
+    public UIRoot panel;
+    public UIRoot panel4;
     public GameObject cameraM;
 
     private void Start()
     {
       if (this.panel != null)
       {
-        UIRoot2 component = this.panel.GetComponent<UIRoot2>();
+        UIRoot component = this.panel.GetComponent<UIRoot>();
         if (Screen.width < 1024)
         {
           component.manualHeight = 690;
