@@ -160,7 +160,7 @@ namespace melritec.unity.cosmo
       if (Screen.width <= 480)
         x = 3785f;
       Vector3 position = new Vector3(x, -665.1369f, 2484.8674f);
-      GameObject instance = UnityEngine.Object.Instantiate((UnityEngine.Object) this.settings, position, Quaternion.identity) as GameObject;
+      GameObject instance = UnityEngine.Object.Instantiate(this.settings, position, Quaternion.identity) as GameObject;
       instance.transform.parent = this.parent.transform;
       instance.transform.localPosition = position;
     }
