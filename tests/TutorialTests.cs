@@ -54,6 +54,13 @@ namespace CosmoBattles.Tests
 			Player.Run(20f);
 			Assert.True(Tutorial.Instance == null);
 			Assert.True(InputManager.Instance.bEnd.collider.enabled);
+			// The shoot step's target dies after the tutorial ended: the shot ends and the mission is won.
+			Unit tank = SceneManager.Instance.factions[1].Units[0];
+			tank.TakeDamage(tank.CurHealth - 1);
+			Player.Run(2f);
+			Tap(tank.MapPosition, 8f);
+			Assert.False(BaseUnit.block);
+			Assert.Contains("You Win", Run("show"));
 		}
 
 		static void ToChooseUnits()

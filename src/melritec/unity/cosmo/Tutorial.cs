@@ -174,7 +174,7 @@ public class Tutorial : MonoBehaviour
                             showArrow();
 
                         objInCell.onDeath += delegate() {
-                            if (!TutorialEvents[m_EventIndex].DestroyArrowOnShootEnd && ShootAnimationInst != null)
+                            if (ShootAnimationInst != null && !TutorialEvents[m_EventIndex].DestroyArrowOnShootEnd)
                             {
                                 Destroy(ShootAnimationInst);
                                 if (GUITutorialsIsEmpty())
