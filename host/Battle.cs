@@ -216,6 +216,34 @@ namespace CosmoBattles.Host
 				GameObject points = B.Obj("Points", root);
 				Objectives(n, mission, enemyPoints, caravan, points);
 
+				// The map objects start before SceneManager too: its restore of a saved battle looks up the used buttons and
+				// moves the flag.
+				// The mine button: a unit stepping on it blows up the mine beside the power plant.
+				GameObject buttonGo = At("ActiveButton", root, ButtonCell);
+				B.Anim(buttonGo, "ButtonMesh", "button_press", 0.5f);
+				ActiveButton button = buttonGo.AddComponent<ActiveButton>();
+				button.tileType = ActiveButton.ActiveTileType.explosion;
+				button.exlMine = At("Mine", root, MineCell);
+				B.Mesh("MineMesh", button.exlMine);
+				button.explosion = explosion;
+				button.damageRange = 40;
+				button.damageCenter = 80;
+
+				// The teleport pair.
+				TeleportationManager ta = Teleport("TeleportA", root, TeleportA), tb = Teleport("TeleportB", root, TeleportB);
+				ta.secondTeleport = tb.gameObject;
+				tb.secondTeleport = ta.gameObject;
+
+				// The flag (a tesseract) a unit carries away.
+				GameObject flagGo = At("Flag", root, FlagCell);
+				FlagManager flag = flagGo.AddComponent<FlagManager>();
+				flag.PickedFlagPrefab = pickedFlag;
+				flag.YOffset = 1f;
+				flag.RespPointToActive = n == 3 || reinforcement == null ? new RespawnPoint[0] : new[] { reinforcement };
+				GameObject tesseract = B.Obj("Tesseract", flagGo);
+				B.Anim(tesseract, "TesseractMesh", "Tesseract_dissect", 1.5f);
+				tesseract.AddComponent<RandomAnimPlayer>().enabled = false;
+
 				// The two sides.
 				SceneManager sm = B.Add<SceneManager>("SceneManager", root);
 				sm.ParentOfStaticObjects = decor;
@@ -279,32 +307,6 @@ namespace CosmoBattles.Host
 				sc.Type = BonusInfoType.Question;
 				sc.SpawRoundDelay = 3;
 				bm.SpawnControl.Add(sc);
-
-				// The mine button: a unit stepping on it blows up the mine beside the power plant.
-				GameObject buttonGo = At("ActiveButton", root, ButtonCell);
-				B.Anim(buttonGo, "ButtonMesh", "button_press", 0.5f);
-				ActiveButton button = buttonGo.AddComponent<ActiveButton>();
-				button.tileType = ActiveButton.ActiveTileType.explosion;
-				button.exlMine = At("Mine", root, MineCell);
-				B.Mesh("MineMesh", button.exlMine);
-				button.explosion = explosion;
-				button.damageRange = 40;
-				button.damageCenter = 80;
-
-				// The teleport pair.
-				TeleportationManager ta = Teleport("TeleportA", root, TeleportA), tb = Teleport("TeleportB", root, TeleportB);
-				ta.secondTeleport = tb.gameObject;
-				tb.secondTeleport = ta.gameObject;
-
-				// The flag (a tesseract) a unit carries away.
-				GameObject flagGo = At("Flag", root, FlagCell);
-				FlagManager flag = flagGo.AddComponent<FlagManager>();
-				flag.PickedFlagPrefab = pickedFlag;
-				flag.YOffset = 1f;
-				flag.RespPointToActive = n == 3 || reinforcement == null ? new RespawnPoint[0] : new[] { reinforcement };
-				GameObject tesseract = B.Obj("Tesseract", flagGo);
-				B.Anim(tesseract, "TesseractMesh", "Tesseract_dissect", 1.5f);
-				tesseract.AddComponent<RandomAnimPlayer>().enabled = false;
 
 				Hud(root, im, unitIcon, bullet, iconCell, tipWindow);
 

@@ -66,14 +66,16 @@ namespace CosmoBattles.Tests
 			StartBattle();
 			Tap(Battle.FlagCell, 3f);
 			EndTurn();
-			Tap(new Point(5, 5), 3f);
+			// The carrier steps on the mine button.
+			Tap(Battle.ButtonCell, 3f);
 			GameSettings.Instance.SaveCurrentGameState();
-			// The flag is a used tile but no button: no button record is saved for it.
-			Assert.Equal(0, PlayerPrefs.GetInt("svATc"));
+			// The flag is a used tile but no button: the button's record alone is saved.
+			Assert.Equal(1, PlayerPrefs.GetInt("svATc"));
 
 			RestartAndContinue();
-			Assert.Matches("Airplane at \\(5,5\\).* with flag", Field());
-			Assert.Empty(GameSettings.Instance.SavedActiveTile);
+			Assert.Matches("Airplane at \\(3,6\\).* with flag", Field());
+			// The used button stays used (a unit leaving it would blow up the mine again).
+			Assert.Null(Mission.Instance.GetActiveTileInCell(Battle.ButtonCell));
 		}
 
 		[Fact]
